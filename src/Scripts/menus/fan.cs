@@ -1,0 +1,31 @@
+using UnityEngine;
+
+public class Fan : MonoBehaviour
+{
+  public SpriteRenderer blades;
+  public SpriteRenderer front;
+  public int speed;
+
+  void Awake()
+  {
+    GetComponent<SpriteRenderer>().sprite = LoadSprites.Load(3, "fan_0");
+    front.GetComponent<SpriteRenderer>().sprite = LoadSprites.Load(3, "fan_2");
+  }
+
+  void Update()
+  {
+    blades.transform.Rotate(Vector3.forward, speed);
+  }
+
+  public void Fast()
+  {
+    blades.GetComponent<SpriteRenderer>().sprite = LoadSprites.Load(3, "fan_3");
+    speed = 40;
+  }
+
+  public void Slow()
+  {
+    blades.GetComponent<SpriteRenderer>().sprite = LoadSprites.Load(3, "fan_1");
+    speed = 20;
+  }
+}
