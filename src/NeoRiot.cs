@@ -63,11 +63,11 @@ public class NeoRiot : World {
 	public override int total_levels { get { return 7; } }
 	public override bool Action(Game.Type game_type, int level) {
 		return game_type == Game.Type.Challenge ||
-				(game_type == Game.Type.Normal && (level == CLIMB1 || level == FOG));
+				(game_type == Game.Type.Story && (level == CLIMB1 || level == FOG));
 	}
 
 	public override bool ShowMoveLabels(Game.Type game_type, int level_idx, int round_idx, int combo_idx) {
-		if (game_type == Game.Type.Normal) {
+		if (game_type == Game.Type.Story) {
 			return level_idx == 0 && round_idx < 2;
 		} else {
 			return round_idx < 1 && combo_idx < 1;
@@ -75,7 +75,7 @@ public class NeoRiot : World {
 	}
 
 	public override int ComboPoseTime(Game.Type game_type, int level_idx, int round_idx) {
-		if (game_type == Game.Type.Normal) {
+		if (game_type == Game.Type.Story) {
 			return 20;
 		} else {
 			return 16;
@@ -377,7 +377,7 @@ public class NeoRiot : World {
 			}
 			return false;
 		} else {
-			if (Data.game_type == Game.Type.Normal) {
+			if (Data.game_type == Game.Type.Story) {
 				if (game.state.time > transition_time_total) {
 					return true;
 				}

@@ -90,7 +90,7 @@ public class Options : MonoBehaviour {
 				sure.gameObject.SetActive(true);
 				sure.Reset(
 					Data.Instance.Text.misc["delete-data-prompt"],
-					buttons: new List<KeyValuePair<string, UnityEngine.Events.UnityAction<MotionActive>>>() {
+					options_info: new List<KeyValuePair<string, UnityEngine.Events.UnityAction<MotionActive>>>() {
 						new KeyValuePair<string, UnityEngine.Events.UnityAction<MotionActive>>(Data.Instance.Text.misc["delete-data-yes"], ( MotionActive m ) => {
 							SaveLoad.DeleteAll();
 							SceneManager.LoadScene("Main");

@@ -69,7 +69,7 @@ public class PauseMenu : MonoBehaviour {
 		are_you_sure.gameObject.SetActive(true);
 		are_you_sure.Reset(
 			Data.Instance.Text.misc["return-map-prompt"],
-			buttons: new System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<string, UnityEngine.Events.UnityAction<MotionActive>>>() {
+			options_info: new System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<string, UnityEngine.Events.UnityAction<MotionActive>>>() {
 				new System.Collections.Generic.KeyValuePair<string, UnityEngine.Events.UnityAction<MotionActive>>(Data.Instance.Text.misc["return-map"], ( MotionActive m ) => {
 					SaveLoad.Save();
 					UnityEngine.SceneManagement.SceneManager.LoadScene("Main");

@@ -51,7 +51,7 @@ class Results : MonoBehaviour {
         return_map.icon.sprite = LoadSprites.Load(0, "skewed box");
         play.icon.sprite = LoadSprites.Load(0, "replay");
 
-        if(Data.game_type == GAME_TYPE.LOW)
+        if(Data.game_type == Game.Type.Story)
         {
             // low score
             photo.sprite = Do.GetSprite("UI/newspapers", (Data.world_idx - 1) * 2);

@@ -46,7 +46,7 @@ public class Sewers : World {
 
     public override bool Action(Game.Type game_type, int level) {
         switch (game_type) {
-        case Game.Type.Growing:
+        case Game.Type.Story:
             return new List<int>{ACTION1, ACTION2, ACTION3}.Contains(level);
         case Game.Type.Challenge:
             return true;
@@ -56,14 +56,14 @@ public class Sewers : World {
     }
 
     public override bool ShowMoveLabels(Game.Type game_type, int level_idx, int round_idx, int combo_idx) {
-        if (game_type == Game.Type.Growing) {
+        if (game_type == Game.Type.Story) {
             return level_idx == 0 && round_idx < 1;
         }
         return round_idx == 0 && combo_idx == 0;
     }
 
     public override int ComboPoseTime(Game.Type game_type, int level_idx, int round_idx) {
-        if (game_type == Game.Type.Growing) {
+        if (game_type == Game.Type.Story) {
             return 18;
         }
         return 15;
@@ -160,7 +160,7 @@ public class Sewers : World {
             boards["DW"].enabled = false;
         }
 
-        if (Data.game_type == Game.Type.Growing) {
+        if (Data.game_type == Game.Type.Story) {
             if (game.level_idx == BOSS) {
                 foreach (var kvp in boards) {
                     kvp.Value.enabled = false;
@@ -305,7 +305,7 @@ public class Sewers : World {
                 }
             }
 
-            if (Data.game_type == Game.Type.Growing) {
+            if (Data.game_type == Game.Type.Story) {
                 if (game.level_idx == BOSS) {
                     foreach (var kvp in boards) {
                         kvp.Value.enabled = false;
@@ -623,7 +623,7 @@ public class Sewers : World {
         return base.CharY(c.field_index);
     }
 
-    public override float CharX(float mult, int field_index)
+    public override float CharX(float mult, int field_index = 0)
     {
         if (mult < 0) {
             return mult * (new float[]{300f,600f,500f})[field_index];

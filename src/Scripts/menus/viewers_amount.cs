@@ -95,7 +95,7 @@ public class ViewersAmount : MonoBehaviour
     trickle_next = this.amt;
   }
 
-  public static ViewersAmount New(Transform parent, Color color, Type? type)
+  public static ViewersAmount New(Transform parent, Color color, Type? type = null)
   {
     var v = new GameObject().AddComponent<ViewersAmount>();
     v.transform.SetParent(parent, false);

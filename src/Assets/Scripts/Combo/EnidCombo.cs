@@ -3,7 +3,7 @@ public class EnidCombo : Combo
 	public EnidCombo(int type, bool flip)
 	{
 		this.type = type;
-		foreach (int num in Combo.enid_combo_moves[type])
+		foreach (int num in EnidCombo.enid_combo_moves[type])
 		{
 			this.moves.Add(new Move(num));
 		}

@@ -51,7 +51,7 @@ class NewsTower : World
 
     public override bool ShowMoveLabels(Game.Type game_type, int level_idx, int round_idx, int combo_idx)
     {
-        if (game_type == Game.Type.Classic)
+        if (game_type == Game.Type.Story)
         {
             return level_idx == 0 && round_idx == 0;
         }
@@ -61,7 +61,7 @@ class NewsTower : World
     
     public override int ComboPoseTime(Game.Type game_type, int level_idx, int round_idx)
     {
-        if (game_type == Game.Type.Classic)
+        if (game_type == Game.Type.Story)
         {
             return 18;
         }
@@ -264,7 +264,7 @@ class NewsTower : World
                         if (c.type == SpriteChar.Type.Opponent && c.field_index == 1)
                         {
                             Do.SetPosition(c, CharV(c) + new Vector3(736, 0));
-                            c.jump_to.Reset(new Vector2(CharX(c) + 736, CharY(c)), new Vector2(CharV(c)), 2, 200);
+                            c.jump_to.Reset(new Vector2(CharX(c) + 736, CharY(c)), CharV(c), 2, 200);
                             camera.SetShake(20);
                         }
                         
@@ -391,7 +391,7 @@ class NewsTower : World
         {
             if (game.level_idx == 0 && game.round_idx == 0 && game.dia_idx == 8 && !nigel_jump)
             {
-                game.opponents[0].jump_to.Reset(new Vector2(1472, CharY(0)), new Vector2(CharV(game.opponents[0])), 20, 400);
+                game.opponents[0].jump_to.Reset(new Vector2(1472, CharY(0)), CharV(game.opponents[0]), 20, 400);
                 nigel_jump = true;
             }
             

@@ -43,7 +43,7 @@ public class UIMoveArrow : MonoBehaviour {
 	int hit = 0;
 	static float scale_size = 0.4f;
 
-	public TouchInput.TouchType type = TouchInput.TouchType.TAP;
+	public TouchInput.TouchType type = TouchInput.TouchType.Tap;
 	public List<Move.Mod> mods = new List<Move.Mod>();
 
 	void Awake () {
@@ -140,7 +140,7 @@ public class UIMoveArrow : MonoBehaviour {
 			front.sprite = unknown_front;
 			front.color = color_1;
 		}
-		else if (type == TouchInput.TouchType.TAP) {
+		else if (type == TouchInput.TouchType.Tap) {
 			back.sprite = tap_back;
 			front.sprite = tap_front;
 		}

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using Game = Data.Game;
 
 public class Main : SceneBehaviour
 {
@@ -192,7 +191,7 @@ public class Main : SceneBehaviour
 
             start_game_tap = Do.CreateImage(start_loading.transform, LoadSprites.Load(0, "tap"), 130, 130);
             start_game_tap.transform.localPosition = new Vector3(130 + 248, 0);
-            MotionScaleCycle.AddTo(start_game_tap.gameObject);
+            MotionScaleCycle.AddTo(start_game_tap.gameObject, 0.1f, 0.1f);
 
             start_loading_text = UITextBox.NewText(
 				start_loading.transform,
@@ -221,7 +220,7 @@ public class Main : SceneBehaviour
                 title_play = new GameObject().AddComponent<SkewedButton>().Init(key_art.transform, Do.GetColor("00D82EFF"), false, LoadSprites.Load(0, "play"));
                 title_play.transform.localPosition = new Vector2(0, -1000);
                 title_play.transform.localScale = new Vector2(0.7f, 0.7f);
-                MotionScaleCycle.AddTo(title_play.gameObject, 0.02f, 0.02f, 2f, local: false);
+                MotionScaleCycle.AddTo(title_play.gameObject, 0.02f, 0.02f, 2f);
                 var button = title_play.GetComponent<UnityEngine.UI.Button>();
                 if(button != null)
                     button.onClick.AddListener(Title__Input);
@@ -386,7 +385,7 @@ public class Main : SceneBehaviour
                 if ((Data.GetScore(Game.Type.Challenge, false, (i + 1)) == 0 && Data.world_unlocks[Data.WorldUnlockType.Challenge][i].Unlocked())
                 || (Data.GetScore(Game.Type.Story, false, (i + 1)) == 0 && (Data.story_progress == worldButton.GetComponent<IntStore>().value)))
                 {
-                    NewIcon.New(worldButton.transform, xPos:100, yPos: 115, scale:0.8f);
+                    NewIcon.New(worldButton.transform, x:100, y: 115, size:0.8f);
                 }
             }
         }

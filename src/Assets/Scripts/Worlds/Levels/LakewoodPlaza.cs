@@ -286,7 +286,7 @@ public class LakewoodPlaza : World
                     if (!ball_bounced && Vector3.Distance(Do.GetPosition(ball), ball.GetComponent<MotionPosTarget>().target) < 100)
                     {
                         ball.GetComponent<MotionPosTarget>().target = new Vector3(1036, 2300);
-                        MotionPosShake.AddTo(fan.gameObject);
+                        MotionPosShake.AddTo(fan.gameObject, 10f, 10f);
                         fan.Fast();
                         fog.GetComponent<MotionPosTarget>().target = new Vector3(0, -2592);
                         sounds.PlaySFX("ENID Kick");

@@ -151,7 +151,7 @@ class RobotFactory : World
             bg_jethros[i].sortingOrder = bg_order - 9;
             bg_jethros[i].transform.localPosition = new Vector3(UnityEngine.Random.Range(217, 603), UnityEngine.Random.Range(80, 400));
             MotionPosCycle.AddTo(bg_jethros[i].gameObject, 100, 0, 30, UnityEngine.Random.Range(0f, 10f));
-            MotionPosTarget.AddTo(bg_jethros[i].gameObject).enabled = false;
+            MotionPosTarget.AddTo(bg_jethros[i].gameObject, Vector3.zero).enabled = false;
             bg_jethros[i].GetComponent<MotionPosTarget>().proportional = false;
             MotionPosJumpTo.AddTo(bg_jethros[i].gameObject );
         }

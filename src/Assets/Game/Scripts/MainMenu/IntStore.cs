@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class IntStore : MonoBehaviour
+{
+    public int value;
+}

@@ -1,0 +1,33 @@
+using System.Collections.Generic;
+
+public class Combo
+{
+	// type of a combo whose moves are listed by hand or made up in code (action levels)
+	public const int CUSTOM = -1;
+
+	public const int TAP = Move.TAP;
+	public const int RIGHT = Move.RIGHT;
+	public const int LEFT = Move.LEFT;
+	public const int DOWN = Move.DOWN;
+	public const int UP = Move.UP;
+
+	// mod codes as written after a move index ("2b" bombs the third move), in the order of Move.Mod
+	public static string[] mod_combos = new string[] { "b", "d", "t", "f" };
+
+	public int type;
+	public List<Move> moves = new List<Move>();
+	public bool special;
+	public bool first;
+
+	// flip: the round is seen flipped; copy: the player repeats the moves without seeing them
+	protected void AdjustMoves(bool flip, bool copy)
+	{
+		foreach (Move move in moves)
+		{
+			if (flip)
+				move.mods.Add(Move.Mod.Flip);
+			if (copy)
+				move.mods.Add(Move.Mod.Missing);
+		}
+	}
+}

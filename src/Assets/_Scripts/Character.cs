@@ -1,0 +1,5 @@
+public class Character
+{
+	public string id;
+	public string name;
+}

@@ -1,0 +1,20 @@
+using System;
+using UnityEngine;
+
+// Calls its function with its GameObject every frame
+public class FunctionBehaviour : MonoBehaviour
+{
+    public Action<GameObject> function;
+
+    void Update()
+    {
+        function(gameObject);
+    }
+
+    public static FunctionBehaviour AddTo(Component c, Action<GameObject> function)
+    {
+        FunctionBehaviour fb = c.gameObject.AddComponent<FunctionBehaviour>();
+        fb.function = function;
+        return fb;
+    }
+}

@@ -1,0 +1,32 @@
+using UnityEngine;
+
+public class MotionPosDir : MonoBehaviour {
+
+	// Direction of the motion in radians
+	public float dir;
+	public float speed;
+	// Change of speed per frame
+	public float mult = 1f;
+	// How many frames the motion lasts, -1 forever
+	public int count = -1;
+
+	void Update () {
+		if (Do.Counter(ref count)) {
+			Do.SetPosition(transform, Mathf.Cos(dir) * speed, Mathf.Sin(dir) * speed);
+			speed *= mult;
+		}
+	}
+
+	public void SetSpeed(float speed) {
+		this.speed = speed;
+	}
+
+	public static MotionPosDir AddTo(GameObject g_o, float dir, float speed, float mult = 1f, int count = -1) {
+		MotionPosDir mpd = g_o.AddComponent<MotionPosDir>();
+		mpd.dir = dir;
+		mpd.speed = speed;
+		mpd.mult = mult;
+		mpd.count = count;
+		return mpd;
+	}
+}

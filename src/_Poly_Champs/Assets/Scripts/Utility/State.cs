@@ -1,0 +1,80 @@
+using System;
+using System.Collections.Generic;
+
+// A state machine driven once a frame by its owner's Update.
+// Changing state runs the old state's exit, then the new state's init, each every
+// frame until it returns true; then the new state's update runs every frame.
+// time counts the frames of the current phase from 0.
+public class State<T> {
+
+	public class StateFunctions {
+		public Func<State<T>, bool> init;
+		public Action<State<T>> update;
+		public Func<State<T>, bool> exit;
+		public Action<State<T>, TouchInput.TouchType, float, float> touch_input;
+	}
+
+	public T value;
+	public T next;
+	public int time;
+	public bool changing;
+
+	Dictionary<T, StateFunctions> functions;
+	bool exiting;
+
+	// The first Update starts the initial state's init.
+	public State(T initial, Dictionary<T, StateFunctions> functions)
+	{
+		this.functions = functions;
+		value = initial;
+		next = initial;
+		changing = true;
+	}
+
+	// Ignored while a change is under way.
+	public void ChangeState(T next)
+	{
+		if (changing)
+			return;
+		this.next = next;
+		changing = true;
+		exiting = true;
+		time = 0;
+	}
+
+	public void Update()
+	{
+		if (exiting)
+		{
+			if (functions[value].exit(this))
+			{
+				exiting = false;
+				value = next;
+				time = 0;
+			}
+			else
+				time++;
+		}
+		else if (changing)
+		{
+			if (functions[value].init(this))
+			{
+				changing = false;
+				time = 0;
+			}
+			else
+				time++;
+		}
+		else
+		{
+			functions[value].update(this);
+			time++;
+		}
+	}
+
+	public void TouchInput(TouchInput.TouchType type, float x, float y)
+	{
+		if (functions[value].touch_input != null)
+			functions[value].touch_input(this, type, x, y);
+	}
+}

@@ -1,0 +1,212 @@
+// Part of the stand-in for the Unity engine: Transform and RectTransform (hierarchy, local and world position, rotation, scale).
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public class Transform : Component
+	{
+		internal Vector3 m_localPosition = new Vector3(0f, 0f, 0f);
+		internal Quaternion m_localRotation = Q(0f, 0f, 0f, 1f);
+		internal Vector3 m_localScale = new Vector3(1f, 1f, 1f);
+		internal Transform m_parent;
+		internal readonly List<Transform> m_children = new List<Transform>();
+
+		protected Transform() { }
+
+		public Vector3 localPosition
+		{
+			get { return m_localPosition; }
+			set { m_localPosition = value; }
+		}
+
+		public Vector3 localScale
+		{
+			get { return m_localScale; }
+			set { m_localScale = value; }
+		}
+
+		public Quaternion localRotation
+		{
+			get { return m_localRotation; }
+			set { m_localRotation = value; }
+		}
+
+		public Vector3 position
+		{
+			get { return m_parent == null ? m_localPosition : m_parent.PointToWorld(m_localPosition); }
+			set { m_localPosition = m_parent == null ? value : m_parent.PointFromWorld(value); }
+		}
+
+		public Quaternion rotation
+		{
+			get { return m_parent == null ? m_localRotation : Mul(m_parent.rotation, m_localRotation); }
+			set { m_localRotation = m_parent == null ? value : Mul(Inverse(m_parent.rotation), value); }
+		}
+
+		public Transform parent
+		{
+			get { return m_parent; }
+		}
+
+		public int childCount { get { return m_children.Count; } }
+
+		public Transform GetChild(int index)
+		{
+			return m_children[index];
+		}
+
+		public void Rotate(Vector3 axis, float angle)
+		{
+			m_localRotation = Mul(m_localRotation, AngleAxis(angle, axis));
+		}
+
+		public void SetAsLastSibling()
+		{
+			if (m_parent != null)
+			{
+				m_parent.m_children.Remove(this);
+				m_parent.m_children.Add(this);
+			}
+			else Player.MoveRoot(gameObject, true);
+		}
+
+		public void SetAsFirstSibling()
+		{
+			if (m_parent != null)
+			{
+				m_parent.m_children.Remove(this);
+				m_parent.m_children.Insert(0, this);
+			}
+			else Player.MoveRoot(gameObject, false);
+		}
+
+		public void SetParent(Transform p)
+		{
+			SetParent(p, true);
+		}
+
+		public void SetParent(Transform p, bool worldPositionStays)
+		{
+			if (p == m_parent) return;
+			GameObject go = gameObject;
+			bool wasActive = go.activeInHierarchy;
+			bool wasInScene = go.inScene;
+			Vector3 wPos = position;
+			Quaternion wRot = rotation;
+			Vector3 wScale = LossyScale();
+
+			if (m_parent != null) m_parent.m_children.Remove(this);
+			else if (wasInScene) Player.RemoveRoot(go);
+			m_parent = p;
+			if (p != null) p.m_children.Add(this);
+			else
+			{
+				go.m_template = false;
+				Player.AddRoot(go);
+			}
+
+			if (worldPositionStays)
+			{
+				position = wPos;
+				rotation = wRot;
+				Vector3 ps = p == null ? new Vector3(1f, 1f, 1f) : p.LossyScale();
+				m_localScale = new Vector3(Div(wScale.x, ps.x), Div(wScale.y, ps.y), Div(wScale.z, ps.z));
+			}
+
+			bool isActive = go.activeInHierarchy;
+			if (isActive != wasActive) Player.ActivationChanged(go, isActive);
+		}
+
+		// ---- world transform helpers (TRS through the parents)
+
+		internal Vector3 PointToWorld(Vector3 p)
+		{
+			Vector3 q = m_localPosition + Rot(m_localRotation, new Vector3(m_localScale.x * p.x, m_localScale.y * p.y, m_localScale.z * p.z));
+			return m_parent == null ? q : m_parent.PointToWorld(q);
+		}
+
+		internal Vector3 PointFromWorld(Vector3 w)
+		{
+			Vector3 q = m_parent == null ? w : m_parent.PointFromWorld(w);
+			q = Rot(Inverse(m_localRotation), q - m_localPosition);
+			return new Vector3(Div(q.x, m_localScale.x), Div(q.y, m_localScale.y), Div(q.z, m_localScale.z));
+		}
+
+		internal Vector3 LossyScale()
+		{
+			Vector3 s = m_localScale;
+			if (m_parent == null) return s;
+			Vector3 ps = m_parent.LossyScale();
+			return new Vector3(s.x * ps.x, s.y * ps.y, s.z * ps.z);
+		}
+
+		static float Div(float a, float b)
+		{
+			return b == 0f ? 0f : a / b;
+		}
+
+		// quaternion arithmetic kept here, on the public x, y, z, w fields only
+		static Quaternion Q(float x, float y, float z, float w)
+		{
+			Quaternion q = default(Quaternion);
+			q.x = x; q.y = y; q.z = z; q.w = w;
+			return q;
+		}
+
+		static Quaternion Mul(Quaternion a, Quaternion b)
+		{
+			return Q(a.w * b.x + a.x * b.w + a.y * b.z - a.z * b.y,
+				a.w * b.y + a.y * b.w + a.z * b.x - a.x * b.z,
+				a.w * b.z + a.z * b.w + a.x * b.y - a.y * b.x,
+				a.w * b.w - a.x * b.x - a.y * b.y - a.z * b.z);
+		}
+
+		static Quaternion Inverse(Quaternion q)
+		{
+			float n = q.x * q.x + q.y * q.y + q.z * q.z + q.w * q.w;
+			if (n == 0f) return Q(0f, 0f, 0f, 1f);
+			return Q(-q.x / n, -q.y / n, -q.z / n, q.w / n);
+		}
+
+		static Quaternion AngleAxis(float angle, Vector3 axis)
+		{
+			float len = (float)System.Math.Sqrt(axis.x * axis.x + axis.y * axis.y + axis.z * axis.z);
+			if (len == 0f) return Q(0f, 0f, 0f, 1f);
+			double half = angle * System.Math.PI / 360.0;
+			float s = (float)System.Math.Sin(half) / len;
+			return Q(axis.x * s, axis.y * s, axis.z * s, (float)System.Math.Cos(half));
+		}
+
+		static Vector3 Rot(Quaternion q, Vector3 v)
+		{
+			float x2 = q.x * 2f, y2 = q.y * 2f, z2 = q.z * 2f;
+			float xx = q.x * x2, yy = q.y * y2, zz = q.z * z2;
+			float xy = q.x * y2, xz = q.x * z2, yz = q.y * z2;
+			float wx = q.w * x2, wy = q.w * y2, wz = q.w * z2;
+			return new Vector3(
+				(1f - (yy + zz)) * v.x + (xy - wz) * v.y + (xz + wy) * v.z,
+				(xy + wz) * v.x + (1f - (xx + zz)) * v.y + (yz - wx) * v.z,
+				(xz - wy) * v.x + (yz + wx) * v.y + (1f - (xx + yy)) * v.z);
+		}
+	}
+
+	public sealed class RectTransform : Transform
+	{
+		internal Vector2 m_sizeDelta = new Vector2(100f, 100f);
+		internal Vector2 m_pivot = new Vector2(0.5f, 0.5f);
+
+		RectTransform() { }
+
+		public Vector2 sizeDelta
+		{
+			get { return m_sizeDelta; }
+			set { m_sizeDelta = value; }
+		}
+
+		public Vector2 pivot
+		{
+			get { return m_pivot; }
+			set { m_pivot = value; }
+		}
+	}
+}
