@@ -611,7 +611,7 @@ public class Main : SceneBehaviour
         Data.world_idx = world_idx;
         Data.follow_up = extra;
 
-        if(game_type == Game.Type.Tutorial)
+        if(game_type == Game.Type.Story)
         {
             Data.loading_scene = "intro";
             SceneManager.LoadScene("TV");
