@@ -72,8 +72,11 @@ public class State<T> {
 		}
 	}
 
+	// Served to the current state, and to the old one during its exit; not to a state whose init is running.
 	public void TouchInput(TouchInput.TouchType type, float x, float y)
 	{
+		if (changing && !exiting)
+			return;
 		if (functions[value].touch_input != null)
 			functions[value].touch_input(this, type, x, y);
 	}
