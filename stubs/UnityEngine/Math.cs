@@ -86,7 +86,7 @@ namespace UnityEngine
 
 		public static Quaternion identity => new Quaternion(0f, 0f, 0f, 1f);
 
-		static Quaternion AngleAxis(float angle, float ax, float ay, float az)
+		internal static Quaternion AngleAxis(float angle, float ax, float ay, float az)
 		{
 			double half = angle * Math.PI / 360.0;
 			float s = (float)Math.Sin(half);

@@ -6,7 +6,7 @@ namespace UnityEngine
 	public class Transform : Component
 	{
 		internal Vector3 m_localPosition = new Vector3(0f, 0f, 0f);
-		internal Quaternion m_localRotation = Q(0f, 0f, 0f, 1f);
+		internal Quaternion m_localRotation = Quaternion.identity;
 		internal Vector3 m_localScale = new Vector3(1f, 1f, 1f);
 		internal Transform m_parent;
 		internal readonly List<Transform> m_children = new List<Transform>();
@@ -39,8 +39,8 @@ namespace UnityEngine
 
 		public Quaternion rotation
 		{
-			get { return m_parent == null ? m_localRotation : Mul(m_parent.rotation, m_localRotation); }
-			set { m_localRotation = m_parent == null ? value : Mul(Inverse(m_parent.rotation), value); }
+			get { return m_parent == null ? m_localRotation : m_parent.rotation * m_localRotation; }
+			set { m_localRotation = m_parent == null ? value : Quaternion.Inverse(m_parent.rotation) * value; }
 		}
 
 		public Transform parent
@@ -57,7 +57,7 @@ namespace UnityEngine
 
 		public void Rotate(Vector3 axis, float angle)
 		{
-			m_localRotation = Mul(m_localRotation, AngleAxis(angle, axis));
+			m_localRotation = m_localRotation * Quaternion.AngleAxis(angle, axis.x, axis.y, axis.z);
 		}
 
 		public void SetAsLastSibling()
@@ -121,14 +121,14 @@ namespace UnityEngine
 
 		internal Vector3 PointToWorld(Vector3 p)
 		{
-			Vector3 q = m_localPosition + Rot(m_localRotation, new Vector3(m_localScale.x * p.x, m_localScale.y * p.y, m_localScale.z * p.z));
+			Vector3 q = m_localPosition + m_localRotation * (new Vector3(m_localScale.x * p.x, m_localScale.y * p.y, m_localScale.z * p.z));
 			return m_parent == null ? q : m_parent.PointToWorld(q);
 		}
 
 		internal Vector3 PointFromWorld(Vector3 w)
 		{
 			Vector3 q = m_parent == null ? w : m_parent.PointFromWorld(w);
-			q = Rot(Inverse(m_localRotation), q - m_localPosition);
+			q = Quaternion.Inverse(m_localRotation) * (q - m_localPosition);
 			return new Vector3(Div(q.x, m_localScale.x), Div(q.y, m_localScale.y), Div(q.z, m_localScale.z));
 		}
 
@@ -143,50 +143,6 @@ namespace UnityEngine
 		static float Div(float a, float b)
 		{
 			return b == 0f ? 0f : a / b;
-		}
-
-		// quaternion arithmetic kept here, on the public x, y, z, w fields only
-		static Quaternion Q(float x, float y, float z, float w)
-		{
-			Quaternion q = default(Quaternion);
-			q.x = x; q.y = y; q.z = z; q.w = w;
-			return q;
-		}
-
-		static Quaternion Mul(Quaternion a, Quaternion b)
-		{
-			return Q(a.w * b.x + a.x * b.w + a.y * b.z - a.z * b.y,
-				a.w * b.y + a.y * b.w + a.z * b.x - a.x * b.z,
-				a.w * b.z + a.z * b.w + a.x * b.y - a.y * b.x,
-				a.w * b.w - a.x * b.x - a.y * b.y - a.z * b.z);
-		}
-
-		static Quaternion Inverse(Quaternion q)
-		{
-			float n = q.x * q.x + q.y * q.y + q.z * q.z + q.w * q.w;
-			if (n == 0f) return Q(0f, 0f, 0f, 1f);
-			return Q(-q.x / n, -q.y / n, -q.z / n, q.w / n);
-		}
-
-		static Quaternion AngleAxis(float angle, Vector3 axis)
-		{
-			float len = (float)System.Math.Sqrt(axis.x * axis.x + axis.y * axis.y + axis.z * axis.z);
-			if (len == 0f) return Q(0f, 0f, 0f, 1f);
-			double half = angle * System.Math.PI / 360.0;
-			float s = (float)System.Math.Sin(half) / len;
-			return Q(axis.x * s, axis.y * s, axis.z * s, (float)System.Math.Cos(half));
-		}
-
-		static Vector3 Rot(Quaternion q, Vector3 v)
-		{
-			float x2 = q.x * 2f, y2 = q.y * 2f, z2 = q.z * 2f;
-			float xx = q.x * x2, yy = q.y * y2, zz = q.z * z2;
-			float xy = q.x * y2, xz = q.x * z2, yz = q.y * z2;
-			float wx = q.w * x2, wy = q.w * y2, wz = q.w * z2;
-			return new Vector3(
-				(1f - (yy + zz)) * v.x + (xy - wz) * v.y + (xz + wy) * v.z,
-				(xy + wz) * v.x + (1f - (xx + zz)) * v.y + (yz - wx) * v.z,
-				(xz - wy) * v.x + (yz + wx) * v.y + (1f - (xx + yy)) * v.z);
 		}
 	}
 
