@@ -74,12 +74,13 @@ namespace UnityEngine.EventSystems
 	// RectTransform's localPosition, localRotation, localScale, sizeDelta and pivot through its parents,
 	// with a root object carrying a Canvas centred on the screen (objects under a root without a Canvas
 	// are not hit). Later in depth-first hierarchy order is on top. Mask and RectMask2D clip what is
-	// under them, as in Unity.
+	// under them, as in Unity. A release away from the press drags the ScrollRect under the press (no click).
 	public class EventSystem : UIBehaviour
 	{
 		public static EventSystem current { get; set; }
 
 		GameObject m_Pressed;
+		Vector2 m_PressPoint;
 
 		void Awake()
 		{
@@ -99,6 +100,7 @@ namespace UnityEngine.EventSystems
 			Vector2 point = Input.mousePosition;
 			if (Input.GetMouseButtonDown(0))
 			{
+				m_PressPoint = point;
 				m_Pressed = HitTest(point);
 				if (m_Pressed != null)
 				{
@@ -108,13 +110,16 @@ namespace UnityEngine.EventSystems
 			}
 			if (Input.GetMouseButtonUp(0))
 			{
+				GameObject scroll = HitTest(m_PressPoint, go => go.GetComponent<ScrollRect>() is ScrollRect sr && sr.enabled);
+				bool dragged = scroll != null && Mathf.Abs(point.y - m_PressPoint.y) >= 10f;
+				if (dragged) scroll.GetComponent<ScrollRect>().Drag(point - m_PressPoint);
 				GameObject pressed = m_Pressed;
 				m_Pressed = null;
 				if (pressed == null) return;
 				GameObject released = HitTest(point);
 				Fire(pressed, EventTriggerType.PointerUp, point);
 				Fire(pressed, EventTriggerType.PointerExit, point);
-				if (released == pressed)
+				if (released == pressed && !dragged)
 				{
 					Fire(pressed, EventTriggerType.PointerClick, point);
 					Button button = pressed.GetComponent<Button>();
@@ -133,7 +138,7 @@ namespace UnityEngine.EventSystems
 		}
 
 		// The topmost target under a screen point (pixels, origin bottom left), or null.
-		internal static GameObject HitTest(Vector2 screenPoint)
+		internal static GameObject HitTest(Vector2 screenPoint, System.Func<GameObject, bool> isTarget = null)
 		{
 			GameObject hit = null;
 			Vector3 centre = new Vector3(Screen.width * 0.5f, Screen.height * 0.5f, 0f);
@@ -142,18 +147,18 @@ namespace UnityEngine.EventSystems
 				if (root == null || !root.activeInHierarchy) continue;
 				if (root.GetComponent<Canvas>() == null) continue;
 				Vector3 local = new Vector3(screenPoint.x - centre.x, screenPoint.y - centre.y, 0f);
-				Visit(root.transform, local, ref hit);
+				Visit(root.transform, local, ref hit, isTarget ?? IsTarget);
 			}
 			return hit;
 		}
 
 		// local: the point in t's own space
-		static void Visit(Transform t, Vector3 local, ref GameObject hit)
+		static void Visit(Transform t, Vector3 local, ref GameObject hit, System.Func<GameObject, bool> isTarget)
 		{
 			GameObject go = t.gameObject;
 			RectTransform rt = t as RectTransform;
 			if (rt != null && Clips(go) && !Inside(rt, local)) return;
-			if (rt != null && IsTarget(go) && Inside(rt, local)) hit = go;
+			if (rt != null && isTarget(go) && Inside(rt, local)) hit = go;
 			for (int i = 0; i < t.childCount; i++)
 			{
 				Transform child = t.GetChild(i);
@@ -161,7 +166,7 @@ namespace UnityEngine.EventSystems
 				Vector3 s = child.localScale;
 				if (s.x == 0f || s.y == 0f) continue;
 				Vector3 p = Quaternion.Inverse(child.localRotation) * (local - child.localPosition);
-				Visit(child, new Vector3(p.x / s.x, p.y / s.y, 0f), ref hit);
+				Visit(child, new Vector3(p.x / s.x, p.y / s.y, 0f), ref hit, isTarget);
 			}
 		}
 

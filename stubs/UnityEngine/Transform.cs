@@ -33,7 +33,7 @@ namespace UnityEngine
 
 		public Vector3 position
 		{
-			get { return m_parent == null ? m_localPosition : m_parent.PointToWorld(m_localPosition); }
+			get { return m_parent == null ? Origin() : m_parent.PointToWorld(m_localPosition); }
 			set { m_localPosition = m_parent == null ? value : m_parent.PointFromWorld(value); }
 		}
 
@@ -121,15 +121,21 @@ namespace UnityEngine
 
 		internal Vector3 PointToWorld(Vector3 p)
 		{
-			Vector3 q = m_localPosition + m_localRotation * (new Vector3(m_localScale.x * p.x, m_localScale.y * p.y, m_localScale.z * p.z));
+			Vector3 q = Origin() + m_localRotation * (new Vector3(m_localScale.x * p.x, m_localScale.y * p.y, m_localScale.z * p.z));
 			return m_parent == null ? q : m_parent.PointToWorld(q);
 		}
 
 		internal Vector3 PointFromWorld(Vector3 w)
 		{
 			Vector3 q = m_parent == null ? w : m_parent.PointFromWorld(w);
-			q = Quaternion.Inverse(m_localRotation) * (q - m_localPosition);
+			q = Quaternion.Inverse(m_localRotation) * (q - Origin());
 			return new Vector3(Div(q.x, m_localScale.x), Div(q.y, m_localScale.y), Div(q.z, m_localScale.z));
+		}
+
+		// a root Canvas sits at the screen's centre whatever its localPosition, as Unity drives it
+		Vector3 Origin()
+		{
+			return m_parent == null && GetComponent<Canvas>() != null ? new Vector3(Screen.width * 0.5f, Screen.height * 0.5f, 0f) : m_localPosition;
 		}
 
 		internal Vector3 LossyScale()

@@ -173,6 +173,15 @@ namespace UnityEngine.UI
 		public bool vertical { get; set; } = true;
 		public Scrollbar horizontalScrollbar { get; set; }
 		public Scrollbar verticalScrollbar { get; set; }
+
+		// a drag by a screen delta moves the content vertically, kept within the viewport (no inertia)
+		internal void Drag(Vector2 delta)
+		{
+			RectTransform view = viewport != null ? viewport : (RectTransform)transform;
+			Vector3 p = content.localPosition;
+			if (vertical) p.y = Mathf.Clamp(p.y + delta.y / content.parent.LossyScale().y, 0f, Mathf.Max(0f, content.sizeDelta.y - view.sizeDelta.y));
+			content.localPosition = p;
+		}
 	}
 
 	[RequireComponent(typeof(UnityEngine.Canvas))]
