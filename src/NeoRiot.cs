@@ -291,7 +291,7 @@ public class NeoRiot : World {
 
 			for (int i = 0; i < game.chars.entering.Count; i++) {
 				SpriteChar c = game.chars.entering[i];
-				if (c.type != SpriteChar.Type.Character) {
+				if (c.type != SpriteChar.Type.Hero) {
 					if (game.level_idx == LION) {
 						Do.SetPosition(c,CharX(c),CharY(c));
 					} else if (game.level_idx == SHA) {
@@ -311,7 +311,7 @@ public class NeoRiot : World {
 			}
 
 			foreach (SpriteChar c in game.chars.remaining) {
-				if (c.type == SpriteChar.Type.Character) {
+				if (c.type == SpriteChar.Type.Hero) {
 					if (game.level_idx == CB) {
 						c.jump_to.Reset(new Vector2(CharX(c),1496f),new Vector2(CharX(c),CharY(c)),20+c.field_index*4,1000f);
 						AnimationData.Pose(c, "idle");

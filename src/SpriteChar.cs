@@ -6,8 +6,7 @@ public class SpriteChar : MonoBehaviour
 	public enum Type
 	{
 		Hero,
-		Opponent,
-		Character = Hero
+		Opponent
 	}
 
 	public static float bounce_mult = 0.05f;
@@ -41,6 +40,7 @@ public class SpriteChar : MonoBehaviour
 		sr.gameObject.AddComponent<SpriteAnimation>();
 		Do.SetSpriteIndex(sr, 0);
 
+		// starts in its slot as World places it by default; worlds move it from there
 		c.ResetScale();
 		Vector3 slot = new Vector3(c.mult() * Game.char_spacing_x[field_index], Game.char_y + Game.char_spacing_y[field_index]);
 		Do.SetPosition(c, slot);
@@ -48,7 +48,7 @@ public class SpriteChar : MonoBehaviour
 		c.pos_target = MotionPosTarget.AddTo(sr.gameObject, slot, 0.2f, true);
 		c.jump_to = MotionPosJumpTo.AddTo(sr.gameObject);
 		c.scale_target = MotionScaleTarget.AddTo(sr.gameObject, sr.transform.localScale, 0.2f, 1f, true);
-		c.scale_target.y_only = true;
+		c.scale_target.y_only = true;	// worlds mirror x themselves
 		c.bounce = MotionScaleCycle.AddTo(sr.gameObject, 0f, bounce_mult, 2f / 3f);
 
 		return c;

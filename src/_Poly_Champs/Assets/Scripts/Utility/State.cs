@@ -31,10 +31,10 @@ public class State<T> {
 		changing = true;
 	}
 
-	// Ignored while a change is under way.
+	// Ignored while the old state is exiting; a state's init may hand on to another state.
 	public void ChangeState(T next)
 	{
-		if (changing)
+		if (exiting)
 			return;
 		this.next = next;
 		changing = true;
