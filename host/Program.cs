@@ -56,6 +56,8 @@ public static class Host
 				break;
 			case "key": Input.PressKey(w[1]); Frames(1); break;
 			case "battery": Player.Battery = Int(w[1]); break;
+			case "pause": Player.SendApplicationPause(true); break;
+			case "resume": Player.SendApplicationPause(false); break;
 			case "screen": Screen(); break;
 			case "quit": return false;
 			default: Player.Print("unknown command: " + w[0]); break;

@@ -105,7 +105,8 @@ public static class Scenes
 		Root("BatteryData", roots).AddComponent<BatteryData>();
 		GameObject camera = Camera(roots);
 		GameObject canvas = Canvas("Canvas", roots);
-		if (GameObject.Find("Loading Canvas") == null) Canvas("Loading Canvas", roots);
+		// kept like the Loading scene's: in Story it carries the outro's TV image into the TV scene
+		if (GameObject.Find("Loading Canvas") == null) UnityEngine.Object.DontDestroyOnLoad(Canvas("Loading Canvas", roots));
 		Behaviour<Game>("Game", canvas, camera, roots);
 		Activate(roots);
 	}

@@ -72,6 +72,7 @@ public class PauseMenu : MonoBehaviour {
 			options_info: new System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<string, UnityEngine.Events.UnityAction<MotionActive>>>() {
 				new System.Collections.Generic.KeyValuePair<string, UnityEngine.Events.UnityAction<MotionActive>>(Data.Instance.Text.misc["return-map"], ( MotionActive m ) => {
 					SaveLoad.Save();
+					Destroy(GameObject.Find("TV Canvas"));
 					UnityEngine.SceneManagement.SceneManager.LoadScene("Main");
 				} ),
 				new System.Collections.Generic.KeyValuePair<string, UnityEngine.Events.UnityAction<MotionActive>>(Data.Instance.Text.misc["nevermind"], (MotionActive m) => {

@@ -405,6 +405,7 @@ public class TVBehaviour : SceneBehaviour
 		Data.result_ads ++;
 		Data.viewers += ScoreData.Ad(1);
 		Data.result_viewers += ScoreData.Ad(1);
+		SaveLoad.Save();
 	}
 
     public void PauseToggle(State<S> state) {
