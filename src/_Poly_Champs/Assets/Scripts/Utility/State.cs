@@ -57,7 +57,10 @@ public class State<T> {
 		}
 		else if (changing)
 		{
-			if (functions[value].init(this))
+			bool done = functions[value].init(this);
+			if (exiting)
+				return;
+			if (done)
 			{
 				changing = false;
 				time = 0;
