@@ -373,6 +373,7 @@ public class Game : SceneBehaviour {
             game_over = new GameObject().AddComponent<GameOver>();
             game_over.transform.SetParent(ui_canvas.transform, false);
             game_over.return_map.GetComponent<Button>().onClick.AddListener(() => {
+                Destroy(GameObject.Find("TV Canvas"));
                 SceneManager.LoadScene("Main");
             });
             game_over.play.GetComponent<Button>().onClick.AddListener(() => {

@@ -155,6 +155,21 @@ public class StoryTests
 	}
 
 	[Fact]
+	public void GameOverReturnToMapLeavesNoTVBehind()
+	{
+		Story.Start();
+		Story.OpenWorld(1);
+		Story.Tap(Data.Instance.Text.misc["play-story"]);
+		Story.PlayUntil(() => Story.Ready);
+		Story.PlayUntil(() => Story.State == Game.S.GameOver, wrong: true);
+		var screen = Play.Run("wait 60", "tap 436 246", "wait 60", "screen");
+		Assert.Equal("Main", Player.ActiveScene);
+		Assert.Null(GameObject.Find("TV Canvas"));
+		Assert.Contains("text \"WORLD SELECT\"", screen);
+		Assert.Empty(Player.Errors);
+	}
+
+	[Fact]
 	public void WorldFinishedShowsTheOutroAndResultsAndSavesProgress()
 	{
 		Story.Start(("current_world", 1), ("current_level", 4), ("current_world_score", 300));
