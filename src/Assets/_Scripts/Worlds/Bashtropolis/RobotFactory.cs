@@ -65,7 +65,7 @@ class RobotFactory : World
 
     public override bool Action(Game.Type game_type, int level)
     {
-        return game_type == Game.Type.Tutorial
+        return game_type == Game.Type.Story
                && (level == 1 || level == 3 || level == 5 || level == 7 || level == 2);
     }
 
@@ -801,7 +801,7 @@ class RobotFactory : World
 
     public override void NextMove(GameWorld game)
     {
-        if (game.combo.type == Combo.CUSTOM && Data.game_type == Game.Type.Tutorial)
+        if (game.combo.type == Combo.CUSTOM && Data.game_type == Game.Type.Story)
         {
             // Figure out what level we are on and move the room/other actors accordingly
             if (game.move_success && !game.move.mods.Contains(Move.Mod.Bomb))

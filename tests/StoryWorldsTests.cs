@@ -1,0 +1,302 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// Story in the Sewers, the Robot Factory and the News Tower (their own levels), the credits after the
+// last world, the follow-up episodes, played through the host; then the custom and action combo rules.
+public class StoryWorldsTests
+{
+	// A save file holding these PlayerPrefs ints ("key value"); the game's statics as a fresh start has them.
+	static string Save(params string[] ints)
+	{
+		string path = Path.GetTempFileName();
+		PlayerPrefs.path = path;
+		SaveLoad.DeleteAll();
+		Data.result_viewers = 0;
+		Data.timeOfLastAd = -1000;
+		File.WriteAllLines(path, ints.Select(i => "i\t" + i.Replace(' ', '\t')));
+		return path;
+	}
+
+	static void Map(params string[] ints)
+	{
+		Play.Start(Save(ints));
+		Play.Run("wait 360", "tap 736 246", "wait 60");
+	}
+
+	// From the map: the world's details, the button with this label, then taps through the TV intro.
+	static void Start(int world, string label)
+	{
+		Tap(GameObject.Find("Main").GetComponent<Main>().world_buttons[world - 1]);
+		Assert.True(Shown(label));
+		Tap(label);
+		Play.Run("wait 30");
+		Assert.Equal("TV", Player.ActiveScene);
+		for (int i = 0; i < 40 && Player.ActiveScene != "Game"; i++) Play.Run("tap 736 1000", "wait 20");
+		Assert.Equal("Game", Player.ActiveScene);
+	}
+
+	static List<string> Tap(Component c)
+	{
+		Transform t = c.transform;
+		RectTransform rt = t as RectTransform;
+		Vector3 p = new Vector3((0.5f - rt.pivot.x) * rt.sizeDelta.x, (0.5f - rt.pivot.y) * rt.sizeDelta.y, 0f);
+		for (; t.parent != null; t = t.parent)
+			p = t.localPosition + t.localRotation * Vector3.Scale(t.localScale, p);
+		return Play.Run("tap " + Mathf.Round(p.x + 736) + " " + Mathf.Round(p.y + 1296));
+	}
+
+	static List<string> Tap(string label)
+	{
+		string line = Play.Run("screen").Last(l => l.StartsWith("button ") && l.EndsWith(" \"" + label + "\""));
+		string[] w = line.Substring(line.IndexOf(" at ") + 4).Split(' ');
+		return Play.Run("tap " + w[0] + " " + w[1]);
+	}
+
+	// Whether a button with this label sits on the screen.
+	static bool Shown(string label)
+	{
+		return Play.Run("wait 30", "screen").Any(l => l.StartsWith("button ") && l.EndsWith(" \"" + label + "\"")
+			&& int.Parse(l.Substring(l.IndexOf(" at ") + 4).Split(' ')[1]) is int y && y > 0 && y < 2592);
+	}
+
+	static string Misc(string key) { return Data.Instance.Text.misc[key]; }
+	static string Text(string text) { return "text \"" + text + "\""; }
+	static int Pref(string key) { return PlayerPrefs.GetInt("A_" + key, -7); }
+	static int Count(int from, string line) { return Player.Printed.Skip(from).Count(l => l == line); }
+
+	static Game Game() { GameObject g = GameObject.Find("Game"); return g == null ? null : g.GetComponent<Game>(); }
+	static Game.S? State() { Game g = Game(); return g == null ? null : g.game_state.value; }
+
+	static IEnumerable<T> Under<T>(Transform t) where T : Component
+	{
+		T c = t.GetComponent<T>();
+		if (c != null && t.gameObject.activeInHierarchy) yield return c;
+		for (int i = 0; i < t.childCount; i++)
+			foreach (T d in Under<T>(t.GetChild(i))) yield return d;
+	}
+
+	// The arrow to follow: it glows in its place; in a copy round it shows "?" and the player repeats from memory.
+	static UIMoveArrow Arrow()
+	{
+		Game game = Game();
+		return game == null ? null : Under<UIMoveArrow>(game.ui_canvas.transform)
+			.FirstOrDefault(a => a.glow.enabled && Mathf.Abs(a.motion_pos_target.target.x) < 736);
+	}
+
+	static bool Bomb() { GameObject g = GameObject.Find("No Tap Icon"); return g != null && g.GetComponent<Image>().enabled; }
+
+	static readonly string[] Swipes = { "tap 736 1000", "swipe 500 1000 1000 1000", "swipe 1000 1000 500 1000", "swipe 736 1250 736 750", "swipe 736 750 736 1250" };
+
+	// Swipes the way the arrows point and leaves bombs alone, taps through dialogue, until `done`;
+	// `slip` once: "bomb" touches the first bomb, "move" swipes one move the wrong way.
+	static void PlayOn(Func<bool> done, string slip = null, int frames = 12000)
+	{
+		for (int start = Time.frameCount; !done() && Time.frameCount - start < frames;)
+		{
+			UIMoveArrow a = Arrow();
+			bool moves = State() == global::Game.S.Moves && !Game().game_state.changing;
+			if (moves && slip == "bomb" && Bomb())
+			{
+				Play.Run("tap 736 1000", "wait 5");
+				slip = null;
+			}
+			else if (moves && slip == "move" && a != null)
+			{
+				Play.Run("wait 12", Swipes[((int)a.type + 1) % 5], "wait 3");
+				slip = null;
+			}
+			else if (moves && a != null)
+				Play.Run(Swipes[(int)a.type], "wait 3");
+			else if (State() == global::Game.S.Dialogue && !Game().game_state.changing)
+				Play.Run("wait 10", "tap 736 1000");
+			else
+				Play.Run("wait 1");
+		}
+	}
+
+	static SpriteChar Char(string id) { return GameObject.Find(id).GetComponent<SpriteChar>(); }
+
+	// Job 1. Each world's own level, continued from the save: surfing the Sewers (lanes, junk jumped, the fish let
+	// pass), running through the factory (walls smashed, the bomb bot ducked), the tower's copy round (the
+	// impostor shows the combo, the player repeats it unseen). One slip costs health; the level is won.
+	[Theory]
+	[InlineData(3, 4, "bomb")]
+	[InlineData(4, 1, "bomb")]
+	[InlineData(5, 5, "move")]
+	public void EachWorldsOwnLevelIsPlayedWithOneSlipAndWon(int world, int level, string slip)
+	{
+		Map("A_exists 1", "A_story_progress " + (world - 1), "A_current_world " + world, "A_current_level " + level);
+		Start(world, Misc("continue-story"));
+		int from = Player.Printed.Count;
+		if (world == 5)
+		{
+			PlayOn(() => State() == global::Game.S.CopyMoves);
+			Play.Run("wait 40");
+			Assert.Contains(Player.Printed.Skip(from), l => l.StartsWith("[audio] Swipe"));
+		}
+		PlayOn(() => Arrow() != null);
+		List<string> screen = Play.Run("screen");
+		int bars = Under<HealthBar>(Game().ui_canvas.transform).Count();
+		if (world == 5)
+		{
+			Assert.Equal(2, bars);
+			Assert.Contains(Move.Mod.Missing, Arrow().mods);
+		}
+		else
+		{
+			Assert.Equal(1, bars);
+			Assert.Contains(Text(Misc("action-combo-" + world)), screen);
+		}
+		if (world == 3)
+		{
+			float dw = Char("DW").pos_target.target.y, rad = Char("RAD").pos_target.target.y;
+			Assert.Equal(Move.UP, (int)Arrow().type);
+			Play.Run(Swipes[Move.UP], "wait 3");
+			Assert.Equal(dw + 300, Char("DW").pos_target.target.y, 1);
+			Assert.Equal(rad + 300, Char("RAD").pos_target.target.y, 1);
+		}
+		PlayOn(() => Pref("current_level") == level + 1, slip);
+		Assert.True(Count(from, "[audio] Fail Combo") >= 1);
+		Assert.Equal(0, Pref("current_world_perfect"));
+		Assert.True(Pref("current_world_score") > 0);
+		Assert.Equal(world, Pref("current_world"));
+		if (world == 3)
+			Assert.True(Count(from, "[audio] SWR Jump") > 0 && Count(from, "[audio] SWR Slap") > 0);
+		if (world == 4)
+			Assert.True(Count(from, "[audio] Explosion") >= 2);
+		Assert.Empty(Player.Errors);
+	}
+
+	// Job 3, its end. The last level of the News Tower: the world is done, the credits roll, then the results.
+	[Fact]
+	public void FinishingTheNewsTowerRollsTheCreditsThenShowsTheResults()
+	{
+		Map("A_exists 1", "A_story_progress 4", "A_viewers 3000", "A_current_world 5", "A_current_level 6", "A_current_world_perfect 1");
+		Start(5, Misc("continue-story"));
+		PlayOn(() => Player.ActiveScene != "Game");
+		Assert.Equal("Credits", Player.ActiveScene);
+		Assert.Equal(5, Pref("story_progress"));
+		Assert.True(Data.result_score > 0);
+		Assert.Equal(Data.result_score, Pref("story_score_5"));
+		Assert.Equal(1, Pref("story_perfects_5"));
+		Assert.Equal(-1, Pref("current_world"));
+		List<string> roll = Play.Run("wait 60", "screen");
+		Assert.Contains(roll, l => l.Contains(Misc("cr-developed-by")));
+		Credits credits = Player.RootsSnapshot().Select(g => g.GetComponent<Credits>()).Single(c => c != null);
+		Tap(credits.transform.GetChild(0));
+		List<string> results = Play.Run("wait 60", "screen");
+		Assert.Equal("Main", Player.ActiveScene);
+		Assert.Contains(Text(Data.result_score + " " + Misc("viewers-tuned-in")), results);
+		Assert.Empty(Player.Errors);
+	}
+
+	// Job 4. The follow-up episode of a finished world, offered once its viewers are reached: its one level from
+	// StoryExtra; its score and perfect kept apart from the story's (a slip loses the perfect); then the outro,
+	// or the credits after the tower.
+	[Theory]
+	[InlineData(1, null)]
+	[InlineData(2, null)]
+	[InlineData(3, "move")]
+	[InlineData(4, null)]
+	[InlineData(5, null)]
+	public void FollowUpEpisodePlaysItsLevelAndRecordsItsScoreAndPerfect(int world, string slip)
+	{
+		int need = ((ViewersUnlock)Data.world_unlocks[Data.WorldUnlockType.FollowUp][world - 1]).key_viewers;
+		Map("A_exists 1", "A_story_progress 5", "A_viewers " + (need - 1));
+		Tap(GameObject.Find("Main").GetComponent<Main>().world_buttons[world - 1]);
+		Assert.False(Shown(Misc("play-follow-up")));
+		Map("A_exists 1", "A_story_progress 5", "A_viewers " + need);
+		Start(world, Misc("play-follow-up"));
+		Assert.True(Data.follow_up);
+		PlayOn(() => Arrow() != null);
+		Assert.Contains(Text(Data.story.GetLevelDialogue(world, 0, 0)[0].text), Play.Run("screen"));
+		PlayOn(() => Player.ActiveScene != "Game", slip);
+		Assert.Equal(world == 5 ? "Credits" : "TV", Player.ActiveScene);
+		Assert.True(Data.result_score > 0);
+		Assert.Equal(Data.result_score, Pref("follow_up_score_" + world));
+		Assert.Equal(slip == null ? 1 : 0, Pref("follow_up_perfects_" + world));
+		Assert.Equal(0, Pref("story_score_" + world));
+		Assert.Equal(0, Pref("story_perfects_" + world));
+		Assert.Equal(5, Pref("story_progress"));
+		for (int i = 0; i < 200 && Player.ActiveScene != "Main"; i++) Play.Run("tap 736 1000", "wait 20");
+		Assert.Equal("Main", Player.ActiveScene);
+		Assert.Empty(Player.Errors);
+	}
+
+	// Custom combos as Data/Levels writes them: a glyph a move, doubled or tripled for a double or triple move,
+	// x a bomb; "=", empty tokens and the line's end are no moves. The Sewers' first surf round as written.
+	[Fact]
+	public void CustomComboGlyphsBecomeMovesWithTheirMods()
+	{
+		Combo c = new CustomCombo("= > ^^  <<< o x v\r".Split(' '));
+		Assert.Equal(Combo.CUSTOM, c.type);
+		Assert.Equal(new[] { Move.RIGHT, Move.UP, Move.LEFT, Move.TAP, Move.BOMB, Move.DOWN }, c.moves.Select(m => m.type));
+		Assert.Equal(new[] { "", "Double", "Triple", "", "Bomb", "" }, c.moves.Select(m => string.Join(",", m.mods)));
+		Assert.False(c.special);
+
+		Player.Reset();
+		Data.game_type = global::Game.Type.Story;
+		Data.follow_up = false;
+		Data.world_idx = 3;
+		Round round = new LevelData().GetRound(1, 0, 0);
+		Assert.Equal(new[] { "4 1 3", "3 1 4" }, round.combos.Select(k => string.Join(" ", k.moves.Select(m => m.type))));
+	}
+
+	// The story's action levels in Data/Levels are custom combos and all others standard ones, as each world
+	// has them; the Sewers' surf combos stay within the three lanes and end in the middle one, where the
+	// world puts the surfers back each round.
+	[Fact]
+	public void StoryActionLevelsAreCustomCombosTheirWorldsCanFollow()
+	{
+		Player.Reset();
+		LevelData levels = new LevelData();
+		Data.game_type = global::Game.Type.Story;
+		Data.follow_up = false;
+		CameraMotion camera = new GameObject("Main Camera").AddComponent<CameraMotion>();
+		int[][] action = { new[] { 1, 4, 6 }, new[] { 1, 2, 3, 5, 7 }, new int[0] };
+		for (int world = 3; world <= 5; world++)
+		{
+			Data.world_idx = world;
+			World w = World.GetWorld(camera, null);
+			for (int level = 0; level < w.total_levels; level++)
+			{
+				Assert.Equal(action[world - 3].Contains(level), w.Action(global::Game.Type.Story, level));
+				Assert.True(levels.NumRounds(level) > 0);
+				for (int r = 0; r < levels.NumRounds(level); r++)
+					foreach (Combo c in levels.GetRound(level, r, 0).combos)
+					{
+						Assert.Equal(w.Action(global::Game.Type.Story, level), c.type == Combo.CUSTOM);
+						if (world != 3 || c.type != Combo.CUSTOM) continue;
+						int lane = 0;
+						foreach (Move m in c.moves)
+							Assert.InRange(lane += m.type == Move.UP ? 1 : m.type == Move.DOWN ? -1 : 0, -1, 1);
+						Assert.Equal(0, lane);
+					}
+			}
+		}
+	}
+
+	// Action combos made in code (the challenges): on two places (the rooftops) the side moves go across and
+	// back in turn, starting across; free moves never open a combo; a Move.BOMB among them is a bomb move.
+	[Fact]
+	public void ActionCombosCrossAndComeBackInTurnAndTheirBombsAreBombMoves()
+	{
+		Player.Reset();
+		for (int i = 0; i < 200; i++)
+		{
+			int r = i % 4;
+			Combo roof = ActionComboCreator.GetActionCombo(r, new List<int> { Move.RIGHT }, new List<int> { Move.LEFT }, new List<int> { Move.UP }, 2, 0, 2);
+			Assert.Equal(3 + r, roof.moves.Count);
+			int[] side = roof.moves.Where(m => m.type != Move.UP).Select(m => m.type).ToArray();
+			Assert.Equal(Enumerable.Range(0, side.Length).Select(k => k % 2 == 0 ? Move.RIGHT : Move.LEFT), side);
+			Combo sewer = ActionComboCreator.GetActionCombo(r, new List<int> { Move.UP }, new List<int> { Move.DOWN }, new List<int> { Move.RIGHT, Move.BOMB }, 3, 1, 1);
+			Assert.Contains(sewer.moves[0].type, new[] { Move.UP, Move.DOWN });
+			Assert.All(sewer.moves, m => Assert.Equal(m.type == Move.BOMB ? new[] { Move.Mod.Bomb } : new Move.Mod[0], m.mods));
+		}
+	}
+}
