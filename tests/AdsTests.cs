@@ -44,7 +44,7 @@ public class AdsTests
 		GameObject slot = new GameObject("Native Ad");
 		slot.transform.SetParent(billboard.transform);
 		ApplyNativeAd apply = slot.AddComponent<ApplyNativeAd>();
-		apply.AdUnitId = "/0000000/App/BreakingNews/Native";
+		apply.AdUnitId = "/0000000/App/ActionNews/Native";
 		apply.TemplateIds = new List<string> { "10000001" };
 		Player.Step();
 		Assert.Null(billboard.sharedMaterial.GetTexture("_MainTex"));

@@ -5,7 +5,7 @@ public class DFPManager : MonoBehaviour
 {
     public static DFPManager Instance;
 
-    public string GameName = "BreakingNews";
+    public string GameName = "ActionNews";
 
     public DFPConfiguration Config = new DFPConfiguration
     {
@@ -15,11 +15,11 @@ public class DFPManager : MonoBehaviour
         {
             new DFPGameConfiguration
             {
-                GameName = "BreakingNews",
+                GameName = "ActionNews",
                 PropertyName = "breakingnews",
                 SchemeName = "breakingnews",
-                AdUnitId = "/0000000/App/BreakingNews",
-                Promo = "BreakingNews",
+                AdUnitId = "/0000000/App/ActionNews",
+                Promo = "ActionNews",
                 PackageName = "com.example.game",
                 TimesPlayedThresholds = new List<int> { 5, 20 },
                 TimeSpentThresholds = new List<int> { 30, 120 },
