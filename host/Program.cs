@@ -73,7 +73,7 @@ public static class Host
 	static int Int(string s) { return int.Parse(s, CultureInfo.InvariantCulture); }
 	static float Float(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
 
-	// Prints the active scene, every active Text's text and every active Button with its centre point.
+	// Prints the active scene, every active Text's text, every active Button with its centre point and the move arrows.
 	static void Screen()
 	{
 		Player.Print("scene " + Player.ActiveScene);
@@ -92,6 +92,15 @@ public static class Host
 		{
 			Vector2 c = Centre(chain);
 			Player.Print("button " + t.gameObject.name + " at " + Mathf.Round(c.x) + " " + Mathf.Round(c.y) + Label(t));
+		}
+		UIMoveArrow arrow = t.GetComponent<UIMoveArrow>();
+		if (onCanvas && arrow != null)
+		{
+			// the move arrows are images: shown as the move they draw ("?" where the round hides it)
+			Vector2 c = Centre(chain);
+			string shown = arrow.mods.Contains(Move.Mod.Missing) ? "?" : arrow.type.ToString();
+			foreach (Move.Mod mod in arrow.mods) if (mod != Move.Mod.Missing) shown += " " + mod;
+			Player.Print("arrow " + shown + " at " + Mathf.Round(c.x) + " " + Mathf.Round(c.y) + (arrow.glow.enabled ? " (current)" : ""));
 		}
 		for (int i = 0; i < t.childCount; i++)
 			if (t.GetChild(i).gameObject.activeSelf) Visit(t.GetChild(i), onCanvas, chain);

@@ -172,6 +172,24 @@ public class StoryWorldsTests
 		Assert.Empty(Player.Errors);
 	}
 
+	// The Robot Factory, levels 1 and 2 played on: Dynamite jumps out with the room at each start and runs back on
+	// stage (the jump hands her over to her MotionPosTarget on landing); Enid's kick sends the guard off at the end.
+	[Fact]
+	public void RobotFactoryHeroesComeBackAfterJumpingOutAndTheGuardIsKickedOff()
+	{
+		Map("A_exists 1", "A_story_progress 3", "A_current_world 4", "A_current_level 1");
+		Start(4, Misc("continue-story"));
+		foreach (int level in new[] { 1, 2 })
+		{
+			PlayOn(() => Pref("current_level") == level && State() == global::Game.S.Dialogue);
+			Play.Run("wait 30");
+			Assert.InRange(Do.GetPosition(Char("DW")).x, -736f, 736f);
+		}
+		PlayOn(() => Pref("current_level") == 3);
+		Assert.True(Do.GetPosition(Char("GUARD")).x > 736);
+		Assert.Empty(Player.Errors);
+	}
+
 	// Job 3, its end. The last level of the News Tower: the world is done, the credits roll, then the results.
 	[Fact]
 	public void FinishingTheNewsTowerRollsTheCreditsThenShowsTheResults()

@@ -8,19 +8,24 @@ public class MotionPosJumpTo : MonoBehaviour {
 	public int frames;
 	// Height of the arc's top above the straight line
 	public float height;
-	// Frames to wait before taking off
+	// Frames to wait at the take-off point before taking off
 	public int delay;
 
 	bool jumping;
 	int time;
+	// The sibling MotionPosTarget the jump takes over, and the target it had before the jump
+	MotionPosTarget sibling;
+	Vector3 sibling_target;
 
-	// After every Update, so a sibling MotionPosTarget cannot move the object while it jumps;
-	// on landing it is held there, unless its caller has paused it with a delay of its own
+	// After every Update, so a sibling MotionPosTarget cannot move the object while it jumps.
+	// Landing re-enables that sibling, unless a MotionPosCycle moves the object now; a delay its caller
+	// gave it during the jump, with no new target, sends it back to the target it had before the jump
 	void LateUpdate () {
 		if (!jumping)
 			return;
 		if (delay > 0) {
 			delay--;
+			Do.SetPosition(transform, from, false);
 			return;
 		}
 		time++;
@@ -30,9 +35,13 @@ public class MotionPosJumpTo : MonoBehaviour {
 		Do.SetPosition(transform, pos, false);
 		if (t >= 1f) {
 			jumping = false;
-			foreach (MotionPosTarget m in GetComponents<MotionPosTarget>())
-				if (m.delay <= 0)
-					m.target = target;
+			if (sibling == null)
+				return;
+			if (sibling.delay > 0 && sibling.target == target)
+				sibling.target = sibling_target;
+			MotionPosCycle cycle = GetComponent<MotionPosCycle>();
+			if (cycle == null || !cycle.enabled)
+				sibling.enabled = true;
 		}
 	}
 
@@ -44,6 +53,13 @@ public class MotionPosJumpTo : MonoBehaviour {
 		this.delay = delay;
 		time = 0;
 		jumping = true;
+		// The sibling MotionPosTarget is aimed at the landing point, so it holds the object there after
+		// landing; a target its caller sets after this stands
+		sibling = GetComponent<MotionPosTarget>();
+		if (sibling != null) {
+			sibling_target = sibling.target;
+			sibling.target = to;
+		}
 	}
 
 	// Stops where the object is
