@@ -5,6 +5,7 @@ using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Play;
 
 // The main menu's jobs: world map and details, options and their pages, delete save, credits, notebook,
 // sound test; then the unlock rules they rest on.
@@ -46,8 +47,6 @@ public class MenuTests
 		return float.Parse(Regex.Match(line, @" at -?\d+ (-?\d+) ").Groups[1].Value);
 	}
 
-	static string Misc(string key) { return Data.Instance.Text.misc[key]; }
-	static string Text(string text) { return "text \"" + text + "\""; }
 	static string Hero(string id) { return Text("<size=75>" + Data.Instance.Text.characters[id].name + " - </size> " + Misc(id + "-desc")); }
 
 	static IEnumerable<T> Under<T>(Transform t) where T : Component

@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -22,4 +24,62 @@ static class Play
 		foreach (string c in commands) Host.Command(c);
 		return Player.Printed.GetRange(from, Player.Printed.Count - from);
 	}
+
+	// A save file holding these PlayerPrefs ints ("key value"); the game's statics as a fresh start has them.
+	public static string Save(params string[] ints)
+	{
+		string path = Path.GetTempFileName();
+		PlayerPrefs.path = path;
+		SaveLoad.DeleteAll();
+		Data.result_viewers = 0;
+		Data.timeOfLastAd = -1000;
+		File.WriteAllLines(path, ints.Select(i => "i\t" + i.Replace(' ', '\t')));
+		return path;
+	}
+
+	// Taps the centre of a UI object on the screen, as the host's screen print-out gives it.
+	public static List<string> Tap(Component c)
+	{
+		Transform t = c.transform;
+		RectTransform rt = t as RectTransform;
+		Vector3 p = new Vector3((0.5f - rt.pivot.x) * rt.sizeDelta.x, (0.5f - rt.pivot.y) * rt.sizeDelta.y, 0f);
+		for (; t.parent != null; t = t.parent)
+			p = t.localPosition + t.localRotation * Vector3.Scale(t.localScale, p);
+		return Run("tap " + Mathf.Round(p.x + 736) + " " + Mathf.Round(p.y + 1296));
+	}
+
+	// Taps the button the screen print-out shows with this label.
+	public static List<string> Tap(string label)
+	{
+		string line = Run("screen").Last(l => l.StartsWith("button ") && l.EndsWith(" \"" + label + "\""));
+		string[] w = line.Substring(line.IndexOf(" at ") + 4).Split(' ');
+		return Run("tap " + w[0] + " " + w[1]);
+	}
+
+	public static string Misc(string key) { return Data.Instance.Text.misc[key]; }
+	public static string Text(string text) { return "text \"" + text + "\""; }
+	public static int Count(int from, string line) { return Player.Printed.Skip(from).Count(l => l == line); }
+
+	public static Game Game() { GameObject g = GameObject.Find("Game"); return g == null ? null : g.GetComponent<Game>(); }
+	public static Game.S? State() { Game g = Game(); return g == null ? null : g.game_state.value; }
+
+	public static IEnumerable<T> Under<T>(Transform t) where T : Component
+	{
+		T c = t.GetComponent<T>();
+		if (c != null && t.gameObject.activeInHierarchy) yield return c;
+		for (int i = 0; i < t.childCount; i++)
+			foreach (T d in Under<T>(t.GetChild(i))) yield return d;
+	}
+
+	// The arrow the player is asked to follow: it glows in its place (not sliding off after its combo);
+	// in a copy round it shows "?" and the player repeats from memory.
+	public static UIMoveArrow Arrow()
+	{
+		Game game = Game();
+		return game == null ? null : Under<UIMoveArrow>(game.ui_canvas.transform)
+			.FirstOrDefault(a => a.glow.enabled && Mathf.Abs(a.motion_pos_target.target.x) < 736);
+	}
+
+	// Whether a bomb is lit (the no-tap icon shows).
+	public static bool Bomb() { GameObject g = GameObject.Find("No Tap Icon"); return g != null && g.GetComponent<Image>().enabled; }
 }

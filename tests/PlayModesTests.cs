@@ -5,23 +5,12 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Play;
 
 // Challenge mode, the tutorial, pause, battery pause, the video ad and vibration, played through the host;
 // then the challenge rounds LevelData generates.
 public class PlayModesTests
 {
-	// A save file holding these PlayerPrefs ints ("key value"); the game's statics as a fresh start has them.
-	static string Save(params string[] ints)
-	{
-		string path = Path.GetTempFileName();
-		PlayerPrefs.path = path;
-		SaveLoad.DeleteAll();
-		Data.result_viewers = 0;
-		Data.timeOfLastAd = -1000;
-		File.WriteAllLines(path, ints.Select(i => "i\t" + i.Replace(' ', '\t')));
-		return path;
-	}
-
 	static readonly string[] Unlocked = { "A_exists 1", "A_story_progress 5", "A_viewers 20000" };
 	const string OPTIONS = "tap 246 193", PAUSE = "tap 736 2426";
 
@@ -40,49 +29,7 @@ public class PlayModesTests
 		Play.Run("wait 5");
 	}
 
-	// The centre of a UI object on the screen, as the host's screen print-out gives it.
-	static List<string> Tap(Component c)
-	{
-		Transform t = c.transform;
-		RectTransform rt = t as RectTransform;
-		Vector3 p = new Vector3((0.5f - rt.pivot.x) * rt.sizeDelta.x, (0.5f - rt.pivot.y) * rt.sizeDelta.y, 0f);
-		for (; t.parent != null; t = t.parent)
-			p = t.localPosition + t.localRotation * Vector3.Scale(t.localScale, p);
-		return Play.Run("tap " + Mathf.Round(p.x + 736) + " " + Mathf.Round(p.y + 1296));
-	}
-
-	// Taps the button the screen print-out shows with this label.
-	static List<string> Tap(string label)
-	{
-		string line = Play.Run("screen").Last(l => l.StartsWith("button ") && l.EndsWith(" \"" + label + "\""));
-		string[] w = line.Substring(line.IndexOf(" at ") + 4).Split(' ');
-		return Play.Run("tap " + w[0] + " " + w[1]);
-	}
-
-	static string Misc(string key) { return Data.Instance.Text.misc[key]; }
-	static string Text(string text) { return "text \"" + text + "\""; }
 	static List<string> Screen() { return Play.Run("screen"); }
-
-	static Game Game() { GameObject g = GameObject.Find("Game"); return g == null ? null : g.GetComponent<Game>(); }
-	static Game.S? State() { Game g = Game(); return g == null ? null : g.game_state.value; }
-
-	static IEnumerable<T> Under<T>(Transform t) where T : Component
-	{
-		T c = t.GetComponent<T>();
-		if (c != null && t.gameObject.activeInHierarchy) yield return c;
-		for (int i = 0; i < t.childCount; i++)
-			foreach (T d in Under<T>(t.GetChild(i))) yield return d;
-	}
-
-	// The arrow the player is asked to follow: it glows in its place (not sliding off after its combo).
-	static UIMoveArrow Arrow()
-	{
-		Game game = Game();
-		return game == null ? null : Under<UIMoveArrow>(game.ui_canvas.transform)
-			.FirstOrDefault(a => a.glow.enabled && Mathf.Abs(a.motion_pos_target.target.x) < 736);
-	}
-
-	static bool NoTap() { GameObject g = GameObject.Find("No Tap Icon"); return g != null && g.GetComponent<Image>().enabled; }
 
 	static readonly string[] Keys = { "space", "right", "left", "down", "up" };
 
@@ -101,8 +48,6 @@ public class PlayModesTests
 				Play.Run("wait 1");
 		}
 	}
-
-	static int Count(int from, string line) { return Player.Printed.Skip(from).Count(l => l == line); }
 
 	// 1. Challenge of each world: rising rounds, the challenge and fail lines, game over, results, the map.
 	[Theory]
@@ -170,14 +115,14 @@ public class PlayModesTests
 		Play.Run("wait 900");
 		Assert.Equal(0, Count(from, "[audio] Fail Combo"));
 		Assert.Equal(global::Game.S.Moves, State());
-		PlayOn(NoTap);
+		PlayOn(Bomb);
 		Play.Run("wait 40");
-		Assert.True(NoTap());
+		Assert.True(Bomb());
 		Play.Run("key space", "wait 30");
 		Assert.Contains(Text(Data.story.GetTutorialFailDialogue(0, 0)[0].text), Screen());
-		PlayOn(NoTap);
+		PlayOn(Bomb);
 		Play.Run("wait 75");
-		Assert.False(NoTap());
+		Assert.False(Bomb());
 		PlayOn(() => Player.ActiveScene == "TV");
 		Assert.Equal(global::Game.Type.Story, Data.game_type);
 		Assert.Equal(1, Data.world_idx);

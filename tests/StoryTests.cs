@@ -110,7 +110,6 @@ static class Story
 
 public class StoryTests
 {
-	static string Text(string s) { return "text \"" + s + "\""; }
 
 	[Theory]
 	[InlineData(1, 1, 0, "Good evening! Dynamite here, live from Lakewood Plaza.", "Kick Ball")]
@@ -120,7 +119,7 @@ public class StoryTests
 		Story.Start(("story_progress", progress), ("current_world", world), ("current_level", level), ("current_world_score", 100));
 		Story.OpenWorld(world);
 		Story.Tap(Data.Instance.Text.misc["continue-story"]);
-		Assert.Contains(Text(intro), Play.Run("tap 736 1000", "wait 20", "screen"));
+		Assert.Contains(Play.Text(intro), Play.Run("tap 736 1000", "wait 20", "screen"));
 		Story.PlayUntil(() => Story.Ready);
 		Assert.Equal(level, Story.Get<int>("level_idx"));
 		Assert.Equal(100, Story.Get<int>("score"));
@@ -141,9 +140,9 @@ public class StoryTests
 		Story.PlayUntil(() => Story.Ready);
 		Story.PlayUntil(() => Story.State == Game.S.GameOver, wrong: true);
 		var screen = Play.Run("wait 60", "screen");
-		Assert.Contains(Text(Data.Instance.Text.misc["last-chance-1"]), screen);
-		Assert.Contains(Text(Data.Instance.Text.misc["game-over-generic"]), screen);
-		Assert.Contains(Text(Data.Instance.Text.misc["gameover"]), screen);
+		Assert.Contains(Play.Text(Data.Instance.Text.misc["last-chance-1"]), screen);
+		Assert.Contains(Play.Text(Data.Instance.Text.misc["game-over-generic"]), screen);
+		Assert.Contains(Play.Text(Data.Instance.Text.misc["gameover"]), screen);
 		Assert.Contains("[ads] preroll played", Player.Printed);
 		Assert.Contains("button Skewed Button at 1036 246", screen);
 		Assert.Contains("button Skewed Button at 436 246", screen);
@@ -177,19 +176,19 @@ public class StoryTests
 		Story.Tap(Data.Instance.Text.misc["continue-story"]);
 		Story.PlayUntil(() => Player.ActiveScene == "Game");
 		Story.PlayUntil(() => Player.ActiveScene == "TV");
-		Assert.Contains(Text("Lakewood Plaza safe again"), Play.Run("wait 10", "screen"));
+		Assert.Contains(Play.Text("Lakewood Plaza safe again"), Play.Run("wait 10", "screen"));
 		Story.PlayUntil(() => Player.ActiveScene == "Main");
 		var results = Play.Run("wait 60", "screen");
-		Assert.Contains(Text("<size=90>Fog Fight at Lakewood Plaza!</size>\\nReporter Dynamite battles through the plaza\\n"), results);
+		Assert.Contains(Play.Text("<size=90>Fog Fight at Lakewood Plaza!</size>\\nReporter Dynamite battles through the plaza\\n"), results);
 		Assert.True(Data.result_score > 300);
-		Assert.Contains(Text(Data.result_score + " viewers tuned in!"), results);
+		Assert.Contains(Play.Text(Data.result_score + " viewers tuned in!"), results);
 		Assert.Equal(1, PlayerPrefs.GetInt("A_story_progress"));
 		Assert.Equal(Data.result_score, PlayerPrefs.GetInt("A_story_score_1"));
 		Assert.Equal(-1, PlayerPrefs.GetInt("A_current_world"));
 		Assert.True(PlayerPrefs.GetInt("A_viewers") >= Data.result_score);
 		var map = Play.Run("tap 436 166", "wait 90", "screen");
 		Assert.Contains(map, l => l.StartsWith("button New Game Object at 386 2186"));
-		Assert.Contains(Text(Data.Instance.Text.misc["area-2"]), Story.OpenWorld(2));
+		Assert.Contains(Play.Text(Data.Instance.Text.misc["area-2"]), Story.OpenWorld(2));
 		Assert.Empty(Player.Errors);
 	}
 
@@ -252,10 +251,10 @@ public class StoryTests
 	{
 		Story.Enter(Story.Round("200", "0", "0", "0"));
 		var fast = Play.Run(Story.Gesture(Move.RIGHT), "wait 2", Story.Gesture(Move.LEFT), "wait 2", Story.Gesture(Move.TAP), "screen");
-		Assert.Contains(Text(Data.Instance.Text.misc["rating-0"]), fast);
+		Assert.Contains(Play.Text(Data.Instance.Text.misc["rating-0"]), fast);
 		Story.PlayUntil(() => Story.Ready && Story.Get<int>("combo_idx") == 1);
 		var slow = Play.Run(Story.Gesture(Move.RIGHT), "wait 150", Story.Gesture(Move.LEFT), "wait 150", Story.Gesture(Move.TAP), "screen");
-		Assert.Contains(Text(Data.Instance.Text.misc["rating-3"]), slow);
+		Assert.Contains(Play.Text(Data.Instance.Text.misc["rating-3"]), slow);
 		Assert.Equal(2, Story.Get<int>("streak"));
 		Story.PlayUntil(() => Story.Ready && Story.Get<int>("combo_idx") == 2);
 		Play.Run("wait " + (int)(Story.Game.ComboTimeTotal() * 30 + 5));

@@ -5,23 +5,12 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Play;
 
 // Story in the Sewers, the Robot Factory and the News Tower (their own levels), the credits after the
 // last world, the follow-up episodes, played through the host; then the custom and action combo rules.
 public class StoryWorldsTests
 {
-	// A save file holding these PlayerPrefs ints ("key value"); the game's statics as a fresh start has them.
-	static string Save(params string[] ints)
-	{
-		string path = Path.GetTempFileName();
-		PlayerPrefs.path = path;
-		SaveLoad.DeleteAll();
-		Data.result_viewers = 0;
-		Data.timeOfLastAd = -1000;
-		File.WriteAllLines(path, ints.Select(i => "i\t" + i.Replace(' ', '\t')));
-		return path;
-	}
-
 	static void Map(params string[] ints)
 	{
 		Play.Start(Save(ints));
@@ -40,23 +29,6 @@ public class StoryWorldsTests
 		Assert.Equal("Game", Player.ActiveScene);
 	}
 
-	static List<string> Tap(Component c)
-	{
-		Transform t = c.transform;
-		RectTransform rt = t as RectTransform;
-		Vector3 p = new Vector3((0.5f - rt.pivot.x) * rt.sizeDelta.x, (0.5f - rt.pivot.y) * rt.sizeDelta.y, 0f);
-		for (; t.parent != null; t = t.parent)
-			p = t.localPosition + t.localRotation * Vector3.Scale(t.localScale, p);
-		return Play.Run("tap " + Mathf.Round(p.x + 736) + " " + Mathf.Round(p.y + 1296));
-	}
-
-	static List<string> Tap(string label)
-	{
-		string line = Play.Run("screen").Last(l => l.StartsWith("button ") && l.EndsWith(" \"" + label + "\""));
-		string[] w = line.Substring(line.IndexOf(" at ") + 4).Split(' ');
-		return Play.Run("tap " + w[0] + " " + w[1]);
-	}
-
 	// Whether a button with this label sits on the screen.
 	static bool Shown(string label)
 	{
@@ -64,32 +36,7 @@ public class StoryWorldsTests
 			&& int.Parse(l.Substring(l.IndexOf(" at ") + 4).Split(' ')[1]) is int y && y > 0 && y < 2592);
 	}
 
-	static string Misc(string key) { return Data.Instance.Text.misc[key]; }
-	static string Text(string text) { return "text \"" + text + "\""; }
 	static int Pref(string key) { return PlayerPrefs.GetInt("A_" + key, -7); }
-	static int Count(int from, string line) { return Player.Printed.Skip(from).Count(l => l == line); }
-
-	static Game Game() { GameObject g = GameObject.Find("Game"); return g == null ? null : g.GetComponent<Game>(); }
-	static Game.S? State() { Game g = Game(); return g == null ? null : g.game_state.value; }
-
-	static IEnumerable<T> Under<T>(Transform t) where T : Component
-	{
-		T c = t.GetComponent<T>();
-		if (c != null && t.gameObject.activeInHierarchy) yield return c;
-		for (int i = 0; i < t.childCount; i++)
-			foreach (T d in Under<T>(t.GetChild(i))) yield return d;
-	}
-
-	// The arrow to follow: it glows in its place; in a copy round it shows "?" and the player repeats from memory.
-	static UIMoveArrow Arrow()
-	{
-		Game game = Game();
-		return game == null ? null : Under<UIMoveArrow>(game.ui_canvas.transform)
-			.FirstOrDefault(a => a.glow.enabled && Mathf.Abs(a.motion_pos_target.target.x) < 736);
-	}
-
-	static bool Bomb() { GameObject g = GameObject.Find("No Tap Icon"); return g != null && g.GetComponent<Image>().enabled; }
-
 	static readonly string[] Swipes = { "tap 736 1000", "swipe 500 1000 1000 1000", "swipe 1000 1000 500 1000", "swipe 736 1250 736 750", "swipe 736 750 736 1250" };
 
 	// Swipes the way the arrows point and leaves bombs alone, taps through dialogue, until `done`;
