@@ -54,6 +54,8 @@ public static class Host
 				Input.SetMouse(Float(w[3]), Float(w[4]));
 				Input.Release(); Frames(1);
 				break;
+			case "press": Input.SetMouse(Float(w[1]), Float(w[2])); Input.Press(); Frames(1); break;
+			case "release": Input.Release(); Frames(1); break;
 			case "key": Input.PressKey(w[1]); Frames(1); break;
 			case "battery": Player.Battery = Int(w[1]); break;
 			case "pause": Player.SendApplicationPause(true); break;
@@ -98,7 +100,7 @@ public static class Host
 		{
 			// the move arrows are images: shown as the move they draw ("?" where the round hides it)
 			Vector2 c = Centre(chain);
-			string shown = arrow.mods.Contains(Move.Mod.Missing) ? "?" : arrow.type.ToString();
+			string shown = arrow.front.sprite != null && arrow.front.sprite.name == "unknown_front" ? "?" : arrow.type.ToString();
 			foreach (Move.Mod mod in arrow.mods) if (mod != Move.Mod.Missing) shown += " " + mod;
 			Player.Print("arrow " + shown + " at " + Mathf.Round(c.x) + " " + Mathf.Round(c.y) + (arrow.glow.enabled ? " (current)" : ""));
 		}

@@ -238,8 +238,10 @@ public class Game : SceneBehaviour {
                 }
 
             } else if (game_state.value == S.GameOver) {
-                if (!Data.adIsBeingWatched)
+                if (!Data.adIsBeingWatched) {
+                    Destroy(GameObject.Find("TV Canvas"));
                     SceneManager.LoadScene ("Main");
+                }
             }
         }
 
@@ -1245,6 +1247,7 @@ public class Game : SceneBehaviour {
         // Loading the Outro
 		if (Data.game_type == Type.Story) {
 			if (Data.world_idx == 5) {
+				Destroy(GameObject.Find("TV Canvas"));
 				SceneManager.LoadScene ("Credits");
 			} else {
 	            if (state.time == 1) {

@@ -457,7 +457,7 @@ public class NeoRiot : World {
 						if (i == 2) {
 							Do.SetPosition(left_signs.Offset(i),sign_x, sign_y+action_distance*2);
 							left_signs.Offset(i).enabled = NextSide(game.combo_idx,move_idx) == LEFT;
-							Do.SetSpriteIndex(left_signs.Offset(i), UnityEngine.Random.Range(0,3)*2);
+							Do.SetSpriteIndex(left_signs.Offset(i), UnityEngine.Random.Range(0,3)*2, true);
 						}
 						left_signs.Offset(i).GetComponent<MotionPosTarget>().target = new Vector3(sign_x, sign_y+(i-1)*action_distance);
 
@@ -465,7 +465,7 @@ public class NeoRiot : World {
 						if (i == 2) {
 							Do.SetPosition(right_signs.Offset(i),-sign_x, sign_y+action_distance*2);
 							right_signs.Offset(i).enabled = NextSide(game.combo_idx,move_idx) == RIGHT;
-							Do.SetSpriteIndex(right_signs.Offset(i), UnityEngine.Random.Range(0,3)*2);
+							Do.SetSpriteIndex(right_signs.Offset(i), UnityEngine.Random.Range(0,3)*2, true);
 						}
 						right_signs.Offset(i).GetComponent<MotionPosTarget>().target = new Vector3(-sign_x, sign_y+(i-1)*action_distance);
 					}

@@ -79,13 +79,15 @@ public class MenuTests
 		List<Image> path = Components<MotionFillTarget>().Select(f => f.GetComponent<Image>()).ToList();
 		Assert.Equal(2, path.Count);
 		Assert.All(path, p => Assert.Equal(1f, p.fillAmount, 2));
+		// the exit prompt takes a tap on it: world 2 under it stays shut
+		Assert.DoesNotContain("[audio] Map Open", Play.Run("key escape", "wait 20", "tap 386 2186", "wait 10"));
 		Assert.Empty(Player.Errors);
 	}
 
 	[Fact]
 	public void WorldDetailsShowTheAreaLocksHighScoresAndTheModesUnlocked()
 	{
-		Menu(Save("A_exists 1", "A_story_progress 5", "A_viewers 5000", "A_current_world 1"));
+		Menu(Save("A_exists 1", "A_story_progress 5", "A_viewers 5000", "A_current_world 1", "A_challenge_score_1 350"));
 		List<string> screen = Play.Run("tap 300 988", "wait 30", "screen");
 		Assert.Contains("[audio] Map Open", screen);
 		Assert.Contains(Text(Misc("area-1")), screen);
@@ -98,6 +100,10 @@ public class MenuTests
 		Assert.Contains(Text("Beat the game, reach 10000 viewers to unlock"), screen);
 		Assert.Contains(Text("Beat the game, reach 7500 viewers to unlock"), screen);
 		Assert.True(Y(screen, Misc("play-story")) < 2592 && Y(screen, Misc("play-challenge")) > 2592 && Y(screen, Misc("play-follow-up")) > 2592);
+		// the panel is set again for each world: world 2's unplayed challenge badge and listeners do not stay
+		Play.Run("key escape", "wait 10", "tap 386 2186", "wait 30", "key escape", "wait 10", "tap 300 988", "wait 30");
+		Assert.DoesNotContain(Under<Text>(GameObject.Find("World Details").transform), t => t.text == Misc("new"));
+		Assert.Single(Play.Run(Tap(Misc("play-follow-up")), "wait 5"), "[audio] Map Open");
 		// before Robot Factory, world 1's challenge is locked by the story
 		Menu(Save("A_exists 1", "A_story_progress 2", "A_story_score_1 350"));
 		screen = Play.Run("tap 300 988", "wait 30", "screen");
@@ -184,9 +190,10 @@ public class MenuTests
 		Assert.Equal("Main", Player.ActiveScene);
 		// held down, fast-forward rolls at 20 a frame where the roll runs at 5 (some 3000 frames to its end)
 		Play.Run("wait 60", OPTIONS, "wait 30");
-		Play.Run(Tap(Misc("credits")));
+		Play.Run(Tap(Misc("credits")), "press 1386 136");
 		int frames = 0;
-		while (Player.ActiveScene == "Credits" && frames < 3000) { Play.Run("tap 1386 136"); frames += 2; }
+		while (Player.ActiveScene == "Credits" && frames < 3000) { Play.Run("wait 10"); frames += 10; }
+		Play.Run("release");
 		Assert.Equal("Main", Player.ActiveScene);
 		Assert.InRange(frames, 500, 1000);
 		Assert.Empty(Player.Errors);
@@ -208,8 +215,12 @@ public class MenuTests
 	public void NotebookHoldsWhatTheStoryReachedAndTurnsPagesBySwipesAndTabs()
 	{
 		Menu(Save("A_exists 1", "A_story_progress 2"));
+		Assert.DoesNotContain("[audio] Notes Page Flip", Play.Run("swipe 1100 1300 400 1300", "wait 10"));
 		List<string> screen = Play.Run(NOTEBOOK, "wait 30", "screen");
 		Assert.Contains("[audio] Notes Enter", screen);
+		// the page takes a tap on it: world 2 under it stays shut
+		Assert.DoesNotContain("[audio] Map Open", Play.Run("tap 386 2186", "wait 10"));
+		Assert.True(Components<Notebook>().Single().active);
 		// story 2: heroes DW to CB (13, three pages), 8 combos, notes 0-3 (two pages)
 		Assert.Contains(Hero("DW"), screen);
 		Assert.Contains(Hero("RAD"), screen);

@@ -61,7 +61,7 @@ static class Story
 	}
 
 	// One player action: a tap on a TV or Game dialogue, the due move (or a wrong one), else a frame.
-	public static List<string> Step(bool wrong = false)
+	public static List<string> Step(bool wrong = false, int wait = 6)
 	{
 		if (Player.ActiveScene == "TV")
 		{
@@ -72,18 +72,18 @@ static class Story
 		{
 			if (State == global::Game.S.Dialogue && !Game.game_state.changing && Game.game_state.time > 8) return Play.Run("tap 736 1000", "wait 20");
 			if (Ready && !Due.mods.Contains(Move.Mod.Bomb))
-				return Play.Run(Gesture(wrong ? (Due.type == Move.TAP ? Move.UP : Move.TAP) : Due.type), "wait 6");
+				return Play.Run(Gesture(wrong ? (Due.type == Move.TAP ? Move.UP : Move.TAP) : Due.type), "wait " + wait);
 		}
 		return Play.Run("wait 1");
 	}
 
-	public static List<string> PlayUntil(Func<bool> done, bool wrong = false)
+	public static List<string> PlayUntil(Func<bool> done, bool wrong = false, int wait = 6)
 	{
 		List<string> lines = new List<string>();
 		for (int i = 0; !done(); i++)
 		{
 			Assert.True(i < 20000, "did not get there");
-			lines.AddRange(Step(wrong));
+			lines.AddRange(Step(wrong, wait));
 		}
 		return lines;
 	}
@@ -111,10 +111,11 @@ static class Story
 public class StoryTests
 {
 
+	// Neo Riot's climb swiped quickly (7.5 a second): each sign breaks once, every right swipe counts.
 	[Theory]
-	[InlineData(1, 1, 0, "Good evening! Dynamite here, live from Lakewood Plaza.", "Kick Ball")]
-	[InlineData(2, 3, 1, "Dynamite reporting from the streets of Neo Riot City!", "Neon Sign Crunch")]
-	public void LevelWonBySendingTheRightMoves(int world, int level, int progress, string intro, string effect)
+	[InlineData(1, 1, 0, "Good evening! Dynamite here, live from Lakewood Plaza.", "Kick Ball", 6)]
+	[InlineData(2, 3, 1, "Dynamite reporting from the streets of Neo Riot City!", "Neon Sign Crunch", 2)]
+	public void LevelWonBySendingTheRightMoves(int world, int level, int progress, string intro, string effect, int wait)
 	{
 		Story.Start(("story_progress", progress), ("current_world", world), ("current_level", level), ("current_world_score", 100));
 		Story.OpenWorld(world);
@@ -123,7 +124,7 @@ public class StoryTests
 		Story.PlayUntil(() => Story.Ready);
 		Assert.Equal(level, Story.Get<int>("level_idx"));
 		Assert.Equal(100, Story.Get<int>("score"));
-		Assert.Contains("[audio] " + effect, Story.PlayUntil(() => Story.InLevel(level + 1)));
+		Assert.Contains("[audio] " + effect, Story.PlayUntil(() => Story.InLevel(level + 1), wait: wait));
 		Assert.Equal(6, Story.Get<int>("hero_health_idx"));
 		Assert.True(Story.Get<int>("streak") >= 2);
 		Story.PlayUntil(() => Story.Ready);
@@ -153,15 +154,17 @@ public class StoryTests
 		Assert.Empty(Player.Errors);
 	}
 
-	[Fact]
-	public void GameOverReturnToMapLeavesNoTVBehind()
+	[Theory]
+	[InlineData("tap 436 246")]
+	[InlineData("key escape")]
+	public void GameOverReturnToMapLeavesNoTVBehind(string back)
 	{
 		Story.Start();
 		Story.OpenWorld(1);
 		Story.Tap(Data.Instance.Text.misc["play-story"]);
 		Story.PlayUntil(() => Story.Ready);
 		Story.PlayUntil(() => Story.State == Game.S.GameOver, wrong: true);
-		var screen = Play.Run("wait 60", "tap 436 246", "wait 60", "screen");
+		var screen = Play.Run("wait 60", back, "wait 60", "screen");
 		Assert.Equal("Main", Player.ActiveScene);
 		Assert.Null(GameObject.Find("TV Canvas"));
 		Assert.Contains("text \"WORLD SELECT\"", screen);
@@ -228,6 +231,17 @@ public class StoryTests
 		Play.Run(Story.Gesture(Move.LEFT), "wait 6", Story.Gesture(Move.TAP), "wait 2");
 		Assert.Equal(1, Story.Get<int>("combo_idx"));
 		Assert.Equal(Game.S.Moves, Story.State);
+	}
+
+	// The round's last combo ends in a frame that also takes a finger: Moves is left, the input goes nowhere.
+	[Fact]
+	public void InputAsTheRoundEndsIsNotTakenByTheMovesItLeaves()
+	{
+		Story.Enter(Story.Round("200", "0"));
+		Play.Run(Story.Gesture(Move.RIGHT), "wait 6", Story.Gesture(Move.LEFT), "wait 6", Story.Gesture(Move.TAP));
+		for (int i = 0; i < 60 && Story.State == Game.S.Moves; i++) Play.Run("press 736 1200", "release");
+		Assert.Equal(Game.S.Dialogue, Story.State);
+		Assert.Empty(Player.Errors);
 	}
 
 	[Fact]

@@ -114,8 +114,8 @@ public class StoryWorldsTests
 		Assert.Equal(world, Pref("current_world"));
 		if (world == 3)
 			Assert.True(Count(from, "[audio] SWR Jump") > 0 && Count(from, "[audio] SWR Slap") > 0);
-		if (world == 4)
-			Assert.True(Count(from, "[audio] Explosion") >= 2);
+		if (world == 4)   // the bomb bot has run to Dynamite and blown up
+			Assert.False((bool)typeof(RobotFactory).GetField("bomb_lock", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Story.Get<World>("world")));
 		Assert.Empty(Player.Errors);
 	}
 
@@ -145,6 +145,7 @@ public class StoryWorldsTests
 		Start(5, Misc("continue-story"));
 		PlayOn(() => Player.ActiveScene != "Game");
 		Assert.Equal("Credits", Player.ActiveScene);
+		Assert.Null(GameObject.Find("TV Canvas"));
 		Assert.Equal(5, Pref("story_progress"));
 		Assert.True(Data.result_score > 0);
 		Assert.Equal(Data.result_score, Pref("story_score_5"));

@@ -69,8 +69,9 @@ namespace UnityEngine.EventSystems
 		}
 	}
 
-	// The host puts one in each scene. On a press it finds the topmost active interactable Button or
-	// enabled EventTrigger whose rectangle holds Input.mousePosition; rectangles come from each
+	// The host puts one in each scene. On a press the topmost enabled Graphic (Image, Text) whose rectangle
+	// holds Input.mousePosition takes it, and it goes to the nearest interactable Button or enabled
+	// EventTrigger at or above that Graphic, else nowhere; rectangles come from each
 	// RectTransform's localPosition, localRotation, localScale, sizeDelta and pivot through its parents,
 	// with a root object carrying a Canvas centred on the screen (objects under a root without a Canvas
 	// are not hit). Later in depth-first hierarchy order is on top. Mask and RectMask2D clip what is
@@ -137,9 +138,10 @@ namespace UnityEngine.EventSystems
 			trigger.Execute(id, new PointerEventData(this) { position = point });
 		}
 
-		// The topmost target under a screen point (pixels, origin bottom left), or null.
+		// The target at or above the topmost Graphic under a screen point (pixels, origin bottom left), or null.
 		internal static GameObject HitTest(Vector2 screenPoint, System.Func<GameObject, bool> isTarget = null)
 		{
+			isTarget = isTarget ?? IsTarget;
 			GameObject hit = null;
 			Vector3 centre = new Vector3(Screen.width * 0.5f, Screen.height * 0.5f, 0f);
 			foreach (GameObject root in Player.RootsSnapshot())
@@ -147,18 +149,20 @@ namespace UnityEngine.EventSystems
 				if (root == null || !root.activeInHierarchy) continue;
 				if (root.GetComponent<Canvas>() == null) continue;
 				Vector3 local = new Vector3(screenPoint.x - centre.x, screenPoint.y - centre.y, 0f);
-				Visit(root.transform, local, ref hit, isTarget ?? IsTarget);
+				Visit(root.transform, local, ref hit);
 			}
-			return hit;
+			for (Transform t = hit != null ? hit.transform : null; t != null; t = t.parent)
+				if (isTarget(t.gameObject)) return t.gameObject;
+			return null;
 		}
 
 		// local: the point in t's own space
-		static void Visit(Transform t, Vector3 local, ref GameObject hit, System.Func<GameObject, bool> isTarget)
+		static void Visit(Transform t, Vector3 local, ref GameObject hit)
 		{
 			GameObject go = t.gameObject;
 			RectTransform rt = t as RectTransform;
 			if (rt != null && Clips(go) && !Inside(rt, local)) return;
-			if (rt != null && isTarget(go) && Inside(rt, local)) hit = go;
+			if (rt != null && go.GetComponent<Graphic>() is Graphic g && g.enabled && Inside(rt, local)) hit = go;
 			for (int i = 0; i < t.childCount; i++)
 			{
 				Transform child = t.GetChild(i);
@@ -166,7 +170,7 @@ namespace UnityEngine.EventSystems
 				Vector3 s = child.localScale;
 				if (s.x == 0f || s.y == 0f) continue;
 				Vector3 p = Quaternion.Inverse(child.localRotation) * (local - child.localPosition);
-				Visit(child, new Vector3(p.x / s.x, p.y / s.y, 0f), ref hit, isTarget);
+				Visit(child, new Vector3(p.x / s.x, p.y / s.y, 0f), ref hit);
 			}
 		}
 

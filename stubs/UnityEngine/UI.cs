@@ -174,6 +174,15 @@ namespace UnityEngine.UI
 		public Scrollbar horizontalScrollbar { get; set; }
 		public Scrollbar verticalScrollbar { get; set; }
 
+		// Unity stretches the viewport over the scroll view; the stand-in has no anchors, so it fits it here
+		void LateUpdate()
+		{
+			if (viewport == null) return;
+			Vector2 size = ((RectTransform)transform).sizeDelta, pivot = ((RectTransform)transform).pivot;
+			viewport.sizeDelta = size;
+			viewport.localPosition = new Vector3((viewport.pivot.x - pivot.x) * size.x, (viewport.pivot.y - pivot.y) * size.y);
+		}
+
 		// a drag by a screen delta moves the content vertically, kept within the viewport (no inertia)
 		internal void Drag(Vector2 delta)
 		{

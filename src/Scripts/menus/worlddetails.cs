@@ -46,6 +46,7 @@ public class WorldDetails : MonoBehaviour
 
   Lock challenge_lock;
   Lock extra_lock;
+  Image challenge_new;
 
   void Awake()
   {
@@ -147,6 +148,7 @@ public class WorldDetails : MonoBehaviour
       else if (world_idx == 5)
         sounds.PlayVOWithAll("RDW", "Win");
     });
+    play_follow_up.GetComponent<Button>().onClick.RemoveAllListeners();
     play_follow_up.GetComponent<Button>().onClick.AddListener(() => {
       Main.StartGame(Game.Type.Story, world_idx, true);
       sounds.PlaySFX("Map Open", 0.92f, 0.0f);
@@ -163,10 +165,14 @@ public class WorldDetails : MonoBehaviour
 
     extra_lock.transform.localPosition = new Vector3(0, 5184);
 
+    exit.GetComponent<Button>().onClick.RemoveAllListeners();
     exit.GetComponent<Button>().onClick.AddListener(() => {
       gameObject.SetActive(false);
       main.ResetFG();
     });
+
+    if (challenge_new != null)
+      Destroy(challenge_new.gameObject);
 
     // Check what should be in the screen
     if (Data.story_progress < world_idx)
@@ -235,7 +241,7 @@ public class WorldDetails : MonoBehaviour
       challenge_lock.transform.localPosition = new Vector3(360, 262);
 
       if (Data.GetScore(Game.Type.Challenge, false, world_idx) == 0 && Data.world_unlocks[Data.WorldUnlockType.Challenge][world_idx-1].Unlocked())
-        NewIcon.New(play_challenge.transform, 250, 215, 0.8f);
+        challenge_new = NewIcon.New(play_challenge.transform, 250, 215, 0.8f);
     }
   }
 }

@@ -587,7 +587,7 @@ public class Main : SceneBehaviour
 
     public void MainMenu__Input(State<S> state, TouchInput.TouchType type, float x, float y)
     {
-        if(notebook.gameObject.activeInHierarchy)
+        if(notebook.active)
         {
             if(type == TouchInput.TouchType.Right)
             {

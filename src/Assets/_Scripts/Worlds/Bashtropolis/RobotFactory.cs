@@ -165,7 +165,7 @@ class RobotFactory : World
 
         bomb_bot = Do.CreateSpriteRenderer(LoadSprites.Load(3, "explode bot"));
         Do.SetPosition(bomb_bot, -1036, bomb_y);
-        MotionPosTarget.AddTo(bomb_bot.gameObject, Do.GetPosition(bomb_bot), 70);
+        MotionPosTarget.AddTo(bomb_bot.gameObject, Do.GetPosition(bomb_bot), 70, false);
         bomb_bot.sortingOrder = fg_order + 100;
 
         vial_bot = VialBot.New();

@@ -75,10 +75,10 @@ public class State<T> {
 		}
 	}
 
-	// Served to the current state, and to the old one during its exit; not to a state whose init is running.
+	// Served only to a state that is running its update, not during its init or exit.
 	public void TouchInput(TouchInput.TouchType type, float x, float y)
 	{
-		if (changing && !exiting)
+		if (changing)
 			return;
 		if (functions[value].touch_input != null)
 			functions[value].touch_input(this, type, x, y);
