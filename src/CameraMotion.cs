@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-// The scene camera's moves: zoom (half the height it sees), position kept inside y_min..y_max,
-// following a character, shake, rotation, nod and the mirror of flipped rounds.
 public class CameraMotion : MonoBehaviour
 {
 	public static Dictionary<string, float> zoom_labels = new Dictionary<string, float>() {

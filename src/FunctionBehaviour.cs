@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 
-// Calls its function with its GameObject every frame
 public class FunctionBehaviour : MonoBehaviour
 {
     public Action<GameObject> function;

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-// Flash where a blow lands; Start() plays it again, then it deactivates itself
 public class Hit : MonoBehaviour
 {
     static int frames = 10;

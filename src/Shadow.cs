@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 
-// A tinted after-image of the character, trailing behind it while its sprite index passes the test
 public class Shadow : MonoBehaviour
 {
     public SpriteRenderer shadow;

@@ -1,15 +1,12 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-// Sparks bursting from the object it is parented to, after delay frames
 public class Sparks : MonoBehaviour
 {
     public List<Color> colors = new List<Color> { Color.white };
     public float x_range;
     public int delay;
-    // Frames since the start
     public int count;
-    // Side the sparks fly to, 1 or -1
     public int dir = 1;
 
     static int num = 8;

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-// A character standing on the stage: its sprite sheet "Characters/<id>", animation and motions.
 public class SpriteChar : MonoBehaviour
 {
 	public enum Type
@@ -12,7 +11,6 @@ public class SpriteChar : MonoBehaviour
 	public static float bounce_mult = 0.05f;
 	static float scale = 1.5f;
 
-	// y squash per move type (TAP, RIGHT, LEFT, DOWN, UP) and for a finished combo
 	static float[] move_scales = new float[] { 0.85f, 0.92f, 0.92f, 0.8f, 1.15f };
 	static float combo_scale = 1.25f;
 
@@ -40,7 +38,6 @@ public class SpriteChar : MonoBehaviour
 		sr.gameObject.AddComponent<SpriteAnimation>();
 		Do.SetSpriteIndex(sr, 0);
 
-		// starts in its slot as World places it by default; worlds move it from there
 		c.ResetScale();
 		Vector3 slot = new Vector3(c.mult() * Game.char_spacing_x[field_index], Game.char_y + Game.char_spacing_y[field_index]);
 		Do.SetPosition(c, slot);

@@ -77,6 +77,7 @@ public class DataTests : IDisposable
 		Assert.All(climb, c => Assert.Equal(Combo.CUSTOM, c.type));
 		Assert.Equal("> ^D < ^", Moves(climb[2]));
 		Assert.Equal("v xB o", Moves(Levels(2).GetRound(6, 0, 0).combos.Single())); // "= v x o"
+		Assert.Equal("> ^D <T o xB v", Moves(new CustomCombo("= > ^^  <<< o x v\r".Split(' ')))); // empty tokens and the line's end are no moves
 	}
 
 	[Fact]

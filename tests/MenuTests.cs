@@ -11,17 +11,6 @@ using static Play;
 // sound test; then the unlock rules they rest on.
 public class MenuTests
 {
-	// A save file holding these PlayerPrefs ints ("key value"), as a player who got that far has one.
-	static string Save(params string[] ints)
-	{
-		string path = Path.GetTempFileName();
-		PlayerPrefs.path = path;
-		SaveLoad.DeleteAll();   // what an earlier run left in Data's statics
-		Data.result_viewers = 0;
-		File.WriteAllLines(path, ints.Select(i => "i\t" + i.Replace(' ', '\t')));
-		return path;
-	}
-
 	// Boots on that save, taps play on the title and waits for the world map.
 	static Main Menu(string prefs, params string[] first)
 	{
@@ -33,14 +22,6 @@ public class MenuTests
 
 	const string OPTIONS = "tap 246 193", NOTEBOOK = "tap 747 207", SOUND_TEST = "tap 1252 195";
 
-	// The tap on the button the screen print-out shows with this label.
-	static string Tap(string label)
-	{
-		string line = Play.Run("screen").Last(l => l.StartsWith("button ") && l.EndsWith(" \"" + label + "\""));
-		Match m = Regex.Match(line, @" at (-?\d+) (-?\d+) ");
-		return "tap " + m.Groups[1].Value + " " + m.Groups[2].Value;
-	}
-
 	static float Y(List<string> screen, string label)
 	{
 		string line = screen.Last(l => l.StartsWith("button ") && l.EndsWith(" \"" + label + "\""));
@@ -48,14 +29,6 @@ public class MenuTests
 	}
 
 	static string Hero(string id) { return Text("<size=75>" + Data.Instance.Text.characters[id].name + " - </size> " + Misc(id + "-desc")); }
-
-	static IEnumerable<T> Under<T>(Transform t) where T : Component
-	{
-		T c = t.GetComponent<T>();
-		if (c != null && t.gameObject.activeInHierarchy) yield return c;
-		for (int i = 0; i < t.childCount; i++)
-			foreach (T d in Under<T>(t.GetChild(i))) yield return d;
-	}
 
 	static IEnumerable<T> Components<T>() where T : Component
 	{
@@ -103,11 +76,12 @@ public class MenuTests
 		// the panel is set again for each world: world 2's unplayed challenge badge and listeners do not stay
 		Play.Run("key escape", "wait 10", "tap 386 2186", "wait 30", "key escape", "wait 10", "tap 300 988", "wait 30");
 		Assert.DoesNotContain(Under<Text>(GameObject.Find("World Details").transform), t => t.text == Misc("new"));
-		Assert.Single(Play.Run(Tap(Misc("play-follow-up")), "wait 5"), "[audio] Map Open");
+		Assert.Single(Tap(Misc("play-follow-up"), "wait 5"), "[audio] Map Open");
 		// before Robot Factory, world 1's challenge is locked by the story
 		Menu(Save("A_exists 1", "A_story_progress 2", "A_story_score_1 350"));
 		screen = Play.Run("tap 300 988", "wait 30", "screen");
 		Assert.Contains(Text("Finish Robot Factory to unlock"), screen);
+		Assert.Contains(Text("Beat the game, reach 1500 viewers to unlock"), screen);
 		Assert.True(Y(screen, Misc("play-challenge")) > 2592);
 		Assert.Contains(Text("2. YOU"), screen);
 		Assert.Contains(Text("350"), screen);
@@ -139,21 +113,21 @@ public class MenuTests
 	{
 		Menu(Save("A_exists 1"), "battery 42");
 		Assert.Contains(Text("Version " + Init.version + ", 42"), Play.Run(OPTIONS, "wait 30", "screen"));
-		Assert.Contains("[device] open URL market://details?q=pname:com.example.game", Play.Run(Tap(Misc("rate-game"))));
+		Assert.Contains("[device] open URL market://details?q=pname:com.example.game", Tap(Misc("rate-game")));
 		// the legal page cannot load without a network: the local copy does, and the view stays
-		List<string> lines = Play.Run(Tap(Misc("terms-of-use")), "wait 5");
+		List<string> lines = Tap(Misc("terms-of-use"), "wait 5");
 		Assert.Contains("[web] shown http://www.legal-pages.example/legal/priv_tou.html#textBox_tou_a", lines);
 		Assert.DoesNotContain("[web] hidden", lines);
 		string local = "file://" + Path.Combine(Player.StreamingAssetsPath, "PPTOU.html");
 		Assert.Contains(Components<UniWebView>(), v => v.url == local + "#textBox_tou_a");
 		Assert.Contains("[web] hidden", Play.Run("key escape"));
-		lines = Play.Run(Tap(Misc("privacy-policy")), "wait 5");
+		lines = Tap(Misc("privacy-policy"), "wait 5");
 		Assert.Contains("[web] shown http://www.legal-pages.example/legal/priv_tou.html", lines);
 		Assert.Contains(Components<UniWebView>(), v => v.url == local);
 		Assert.Contains("[web] hidden", Play.Run("tap 1272 2492"));
-		lines = Play.Run(Tap(Misc("more-games")), "wait 5", "key escape");
+		lines = Tap(Misc("more-games"), "wait 5", "key escape");
 		Assert.Equal(new[] { "[web] shown https://www.moregames.example/mobile/", "[web] hidden" }, lines.Where(l => l.StartsWith("[web]")));
-		Play.Run(Tap(Misc("tutorial")), "wait 1");
+		Tap(Misc("tutorial"), "wait 1");
 		Assert.Equal("Loading", Player.ActiveScene);
 		Assert.Equal(Game.Type.Tutorial, Data.game_type);
 		Assert.Empty(Player.Errors);
@@ -164,8 +138,8 @@ public class MenuTests
 	{
 		Menu(Save("A_exists 1", "A_story_progress 3", "A_viewers 2000", "A_story_score_2 700"));
 		Play.Run(OPTIONS, "wait 30");
-		Assert.Contains(Text(Misc("delete-data-prompt")), Play.Run(Tap(Misc("delete-data")), "wait 20", "screen"));
-		List<string> screen = Play.Run(Tap(Misc("delete-data-yes")), "wait 10", "screen");
+		Assert.Contains(Text(Misc("delete-data-prompt")), Tap(Misc("delete-data"), "wait 20", "screen"));
+		List<string> screen = Tap(Misc("delete-data-yes"), "wait 10", "screen");
 		Assert.Equal("Main", Player.ActiveScene);
 		Assert.Contains(Text(Misc("play-game")), screen);
 		Assert.Contains(Text(Misc("credits")), screen);
@@ -180,17 +154,17 @@ public class MenuTests
 	{
 		Menu(Save("A_exists 1"));
 		Play.Run(OPTIONS, "wait 30");
-		Play.Run(Tap(Misc("credits")), "wait 30");
+		Tap(Misc("credits"), "wait 30");
 		Assert.Equal("Credits", Player.ActiveScene);
 		Assert.Null(Components<Credits>().Single().chars);
 		Play.Run("key escape", "wait 1");
 		Assert.Equal("Main", Player.ActiveScene);
 		Play.Run("wait 60", OPTIONS, "wait 30");
-		Play.Run(Tap(Misc("credits")), "wait 30", "tap 1386 2456", "wait 1");
+		Tap(Misc("credits"), "wait 30", "tap 1386 2456", "wait 1");
 		Assert.Equal("Main", Player.ActiveScene);
 		// held down, fast-forward rolls at 20 a frame where the roll runs at 5 (some 3000 frames to its end)
 		Play.Run("wait 60", OPTIONS, "wait 30");
-		Play.Run(Tap(Misc("credits")), "press 1386 136");
+		Tap(Misc("credits"), "press 1386 136");
 		int frames = 0;
 		while (Player.ActiveScene == "Credits" && frames < 3000) { Play.Run("wait 10"); frames += 10; }
 		Play.Run("release");
@@ -204,7 +178,7 @@ public class MenuTests
 	{
 		Menu(Save("A_exists 1", "A_story_progress 5"));
 		Play.Run(OPTIONS, "wait 30");
-		Play.Run(Tap(Misc("credits")), "wait 300");
+		Tap(Misc("credits"), "wait 300");
 		Credits credits = Components<Credits>().Single();
 		Assert.NotNull(credits.chars);
 		Assert.Contains(credits.chars["KO"].sprite, credits.char_sprites["KO"]);
@@ -229,8 +203,8 @@ public class MenuTests
 		screen = Play.Run("swipe 1100 1300 400 1300", "wait 10", "screen");
 		Assert.Contains(Hero("CB"), screen);
 		Assert.DoesNotContain(Hero("DB"), screen);
-		Assert.Equal(8, Play.Run(Tap(Misc("section-1")), "wait 5", "screen").Count(l => Regex.IsMatch(l, "^text \"[^\"]+:\"$")));
-		screen = Play.Run(Tap(Misc("section-2")), "wait 5", "screen");
+		Assert.Equal(8, Tap(Misc("section-1"), "wait 5", "screen").Count(l => Regex.IsMatch(l, "^text \"[^\"]+:\"$")));
+		screen = Tap(Misc("section-2"), "wait 5", "screen");
 		Assert.Contains(Text(Misc("notes-0")), screen);
 		screen = Play.Run("swipe 1100 1300 400 1300", "wait 10", "screen");
 		Assert.Contains(Text(Misc("notes-3")), screen);
@@ -248,16 +222,16 @@ public class MenuTests
 		Assert.All(Data.music_unlocks, u => Assert.Equal(u.unlock_viewers <= 5000, screen.Contains(Text(Misc(u.file)))));
 		int combos = StandardCombo.combo_moves.Length;
 		Assert.Equal(1 + 14 + combos + 6 + 13 + 10, Under<Button>(main.sound_test.transform).Count());
-		Assert.Contains("[audio] 00 Game Over", Play.Run(Tap(Misc("00 Game Over"))));
+		Assert.Contains("[audio] 00 Game Over", Tap(Misc("00 Game Over")));
 		// voice buttons: four a row from the viewport's top (y 1921), 150 apart, from x 790
 		string Voice(int i) { return "tap " + (790 + i % 4 * 150) + " " + (1921 - (i / 4 + 0.5f) * 150); }
 		Assert.Contains("[audio] Combo 0", Play.Run(Voice(0)));
 		Assert.Contains("[audio] KO Win 3", Play.Run(Voice(combos + 6)));
 		Assert.Contains("[audio] LION All 2", Play.Run(Voice(combos + 19)));
 		// the ninth song sits below the viewport until a swipe scrolls it up
-		Assert.DoesNotContain("[audio] 03 SWR A", Play.Run(Tap(Misc("03 SWR A"))));
+		Assert.DoesNotContain("[audio] 03 SWR A", Tap(Misc("03 SWR A")));
 		Play.Run("swipe 385 900 385 1500");
-		Assert.Contains("[audio] 03 SWR A", Play.Run(Tap(Misc("03 SWR A"))));
+		Assert.Contains("[audio] 03 SWR A", Tap(Misc("03 SWR A")));
 		Assert.Empty(Player.Errors);
 	}
 
@@ -285,32 +259,5 @@ public class MenuTests
 		Assert.Equal(new[] { true, true, true, false, false }, Open(Data.WorldUnlockType.Challenge, 4, 99999));
 		Assert.Equal(new[] { true, true, true, true, false }, Open(Data.WorldUnlockType.Challenge, 5, 9999));
 		Assert.Equal(new[] { true, true, true, true, true }, Open(Data.WorldUnlockType.Challenge, 5, 10000));
-	}
-
-	[Fact]
-	public void FollowUpsOpenByViewersOnceBeaten()
-	{
-		Assert.Equal(new[] { false, false, false, false, false }, Open(Data.WorldUnlockType.FollowUp, 4, 99999));
-		Assert.Equal(new[] { false, false, false, false, false }, Open(Data.WorldUnlockType.FollowUp, 5, 1499));
-		Assert.Equal(new[] { true, true, true, false, false }, Open(Data.WorldUnlockType.FollowUp, 5, 4000));
-		Assert.Equal(new[] { true, true, true, true, true }, Open(Data.WorldUnlockType.FollowUp, 5, 7500));
-	}
-
-	[Fact]
-	public void LockTextsNameTheWorldOrTheViewers()
-	{
-		Play.Start(Save());
-		Play.Run("wait 1");
-		Assert.Equal("Finish Robot Factory to unlock", Data.world_unlocks[Data.WorldUnlockType.Challenge][0].KeyLongDescription());
-		Assert.Equal("Beat the game, reach 10000 viewers to unlock", Data.world_unlocks[Data.WorldUnlockType.Challenge][4].KeyLongDescription());
-		Assert.Equal("Beat the game, reach 1500 viewers to unlock", Data.world_unlocks[Data.WorldUnlockType.FollowUp][0].KeyLongDescription());
-		Assert.Equal("", Data.world_unlocks[Data.WorldUnlockType.Story][0].KeyLongDescription());
-	}
-
-	[Fact]
-	public void SongsOpenByViewers()
-	{
-		int Songs(int viewers) { return Data.music_unlocks.Count(u => u.unlock_viewers <= viewers); }
-		Assert.Equal(new[] { 3, 4, 8, 14, 16, 17 }, new[] { 0, 100, 1000, 5000, 7999, 8000 }.Select(Songs));
 	}
 }

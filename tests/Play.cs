@@ -1,6 +1,8 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -48,12 +50,12 @@ static class Play
 		return Run("tap " + Mathf.Round(p.x + 736) + " " + Mathf.Round(p.y + 1296));
 	}
 
-	// Taps the button the screen print-out shows with this label.
-	public static List<string> Tap(string label)
+	// Taps the button the screen print-out shows with this label, then runs `then`.
+	public static List<string> Tap(string label, params string[] then)
 	{
 		string line = Run("screen").Last(l => l.StartsWith("button ") && l.EndsWith(" \"" + label + "\""));
 		string[] w = line.Substring(line.IndexOf(" at ") + 4).Split(' ');
-		return Run("tap " + w[0] + " " + w[1]);
+		return Run(new[] { "tap " + w[0] + " " + w[1] }.Concat(then).ToArray());
 	}
 
 	public static string Misc(string key) { return Data.Instance.Text.misc[key]; }
@@ -82,4 +84,48 @@ static class Play
 
 	// Whether a bomb is lit (the no-tap icon shows).
 	public static bool Bomb() { GameObject g = GameObject.Find("No Tap Icon"); return g != null && g.GetComponent<Image>().enabled; }
+
+	public static readonly string[] Swipes = { "tap 736 1000", "swipe 500 1000 1000 1000", "swipe 1000 1000 500 1000", "swipe 736 1250 736 750", "swipe 736 750 736 1250" };
+
+	// The Game's own state, read to know which gesture is due (the player reads it off the screen).
+	public static T Get<T>(string field) { return (T)typeof(Game).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Game()); }
+	public static Move Due() { return Get<Combo>("combo").moves[Get<int>("move_idx")]; }
+
+	// A move is due and the game takes it: Moves running, the round's intro and the last combo's pose over.
+	public static bool Ready()
+	{
+		return Player.ActiveScene == "Game" && Game() != null && State() == global::Game.S.Moves && !Game().game_state.changing
+			&& Get<int>("round_intro_timer") < 0 && Get<int>("combo_pose_timer") <= 0 && Get<Combo>("combo") != null
+			&& Get<int>("move_idx") < Get<Combo>("combo").moves.Count;
+	}
+
+	// Plays until `done`: taps through the TV's and the game's dialogue, sends the gesture due (`wait` frames
+	// after each) and leaves bombs alone. `slip`: "move" sends one wrong gesture, "bomb" touches the first
+	// bomb, "fail" sends every gesture wrong.
+	public static List<string> PlayOn(Func<bool> done, string slip = null, int wait = 3, int frames = 12000)
+	{
+		int from = Player.Printed.Count;
+		for (int start = Time.frameCount; !done();)
+		{
+			Assert.True(Time.frameCount - start < frames, "did not get there");
+			bool bomb = Ready() && Due().mods.Contains(Move.Mod.Bomb);
+			if (bomb && slip == "bomb")
+			{
+				Run("tap 736 1000", "wait 5");
+				slip = null;
+			}
+			else if (Ready() && !bomb && (slip == "move" || slip == "fail"))
+			{
+				Run("wait 12", Swipes[Due().type == Move.TAP ? Move.UP : Move.TAP], "wait " + wait);
+				if (slip == "move") slip = null;
+			}
+			else if (Ready() && !bomb)
+				Run(Swipes[Due().type], "wait " + wait);
+			else if (Player.ActiveScene == "TV" || State() == global::Game.S.Dialogue && !Game().game_state.changing && Game().game_state.time > 8)
+				Run("tap 736 1000", "wait 10");
+			else
+				Run("wait 1");
+		}
+		return Player.Printed.GetRange(from, Player.Printed.Count - from);
+	}
 }

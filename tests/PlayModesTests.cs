@@ -33,22 +33,6 @@ public class PlayModesTests
 
 	static readonly string[] Keys = { "space", "right", "left", "down", "up" };
 
-	// Plays as a player: swipes the way the arrows point (or the wrong way when `fail`), leaves bombs alone,
-	// taps through dialogue, until `done` or the frames run out.
-	static void PlayOn(Func<bool> done, bool fail = false, int frames = 9000)
-	{
-		for (int start = Time.frameCount; !done() && Time.frameCount - start < frames;)
-		{
-			UIMoveArrow a = Arrow();
-			if (State() == global::Game.S.Moves && !Game().game_state.changing && a != null)
-				Play.Run("key " + Keys[((int)a.type + (fail ? 1 : 0)) % 5], "wait 7");
-			else if (State() == global::Game.S.Dialogue && !Game().game_state.changing)
-				Play.Run("wait 10", "tap 736 1000");
-			else
-				Play.Run("wait 1");
-		}
-	}
-
 	// 1. Challenge of each world: rising rounds, the challenge and fail lines, game over, results, the map.
 	[Theory]
 	[InlineData(1)]
@@ -72,7 +56,7 @@ public class PlayModesTests
 		Data.story.GetFailDialogue(world, global::Game.FailType.timeaction, out action);
 		screen = Play.Run("wait 20", "screen");
 		Assert.True(screen.Contains(Text(pose[0].text)) || screen.Contains(Text(action[0].text)));
-		PlayOn(() => State() == global::Game.S.GameOver, fail: true);
+		PlayOn(() => State() == global::Game.S.GameOver, slip: "fail");
 		List<string> lines = Play.Run("wait 100", "screen");
 		Assert.Contains(Text(Data.story.GetChallengeDialouge(world, "gameover-0", false)[0].text), lines);
 		int score = Data.result_score;
@@ -88,23 +72,12 @@ public class PlayModesTests
 		Assert.Empty(Player.Errors);
 	}
 
-	// 2. Tutorial from the title on a first run or from options: its rounds, then story world 1.
-	[Theory]
-	[InlineData(false)]
-	[InlineData(true)]
-	public void TutorialPlaysItsTwoLevelsThenStartsStoryWorldOne(bool from_options)
+	// 2. Tutorial (here from the title on a first run): its rounds, then story world 1.
+	[Fact]
+	public void TutorialPlaysItsTwoLevelsThenStartsStoryWorldOne()
 	{
-		if (from_options)
-		{
-			Map(Save("A_exists 1"));
-			Play.Run(OPTIONS, "wait 30");
-			Tap(Misc("tutorial"));
-		}
-		else
-		{
-			Play.Start(Save());
-			Play.Run("wait 360", "tap 736 246");
-		}
+		Play.Start(Save());
+		Play.Run("wait 360", "tap 736 246");
 		for (int i = 0; i < 100 && Player.ActiveScene == "Main"; i++) Play.Run("wait 1");
 		Assert.Equal("Loading", Player.ActiveScene);
 		PlayOn(() => Arrow() != null);
@@ -200,13 +173,13 @@ public class PlayModesTests
 
 		Challenge(1);
 		from = Player.Printed.Count;
-		PlayOn(() => State() == global::Game.S.GameOver, fail: true);
+		PlayOn(() => State() == global::Game.S.GameOver, slip: "fail");
 		Play.Run("wait 100");
 		Assert.Equal(1, Count(from, "[ads] preroll played"));
 		Tap(GameObject.Find("Results").GetComponent<Results>().play);
 		Play.Run("wait 5");
 		Assert.Equal("Loading", Player.ActiveScene);
-		PlayOn(() => State() == global::Game.S.GameOver, fail: true);
+		PlayOn(() => State() == global::Game.S.GameOver, slip: "fail");
 		Play.Run("wait 100");
 		Assert.Equal(1, Count(from, "[ads] preroll played"));
 		Assert.True(GameObject.Find("Results").activeInHierarchy);

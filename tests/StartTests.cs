@@ -7,13 +7,6 @@ public class StartTests
 {
 	const string Play_button = "tap 736 246";
 
-	static string SaveWithProgress()
-	{
-		string prefs = Path.GetTempFileName();
-		File.WriteAllText(prefs, "i\tA_exists\t1\n");
-		return prefs;
-	}
-
 	[Fact]
 	public void BootPlaysTheLogoMovieShowsTheBannerAndReachesTheTitle()
 	{
@@ -43,7 +36,7 @@ public class StartTests
 	[Fact]
 	public void PlayWithASaveOpensTheWorldMap()
 	{
-		Play.Start(SaveWithProgress());
+		Play.Start(Play.Save("A_exists 1"));
 		var lines = Play.Run("wait 360", Play_button, "wait 60", "screen");
 		Assert.Equal("Main", Player.ActiveScene);
 		Assert.Contains("text \"WORLD SELECT\"", lines);
@@ -53,7 +46,7 @@ public class StartTests
 	[Fact]
 	public void EscapeOnTheMainMenuAsksBeforeQuitting()
 	{
-		Play.Start(SaveWithProgress());
+		Play.Start(Play.Save("A_exists 1"));
 		var prompt = Play.Run("wait 360", Play_button, "wait 60", "key escape", "wait 20", "screen");
 		Assert.Contains("text \"Are you sure you want to exit?\"", prompt);
 		Assert.Contains("button Skewed Button at 1048 1106 \"" + Data.Instance.Text.misc["nevermind"] + "\"", prompt);

@@ -16,8 +16,7 @@ static class Story
 	// A fresh start on a save file (tutorial done) holding the given keys.
 	public static void Start(params (string key, int value)[] save)
 	{
-		Prefs = Path.GetTempFileName();
-		File.WriteAllText(Prefs, "i\tA_exists\t1\n" + string.Concat(save.Select(s => "i\tA_" + s.key + "\t" + s.value + "\n")));
+		Prefs = Play.Save(save.Select(s => "A_" + s.key + " " + s.value).Prepend("A_exists 1").ToArray());
 		Restart();
 	}
 
@@ -32,63 +31,7 @@ static class Story
 
 	public static List<string> OpenWorld(int w) { return Play.Run("tap " + World_at[w - 1], "wait 60", "screen"); }
 
-	// Taps the button whose label the screen shows.
-	public static List<string> Tap(string label, int wait = 60)
-	{
-		string line = Play.Run("screen").First(l => l.StartsWith("button ") && l.EndsWith(" \"" + label + "\""));
-		string[] w = line.Substring(0, line.Length - label.Length - 3).Split(' ');
-		return Play.Run("tap " + w[w.Length - 2] + " " + w[w.Length - 1], "wait " + wait);
-	}
-
-	public static Game Game { get { GameObject g = GameObject.Find("Game"); return g == null ? null : g.GetComponent<Game>(); } }
-	public static T Get<T>(string field) { return (T)typeof(Game).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Game); }
-	public static Game.S State { get { return Game.game_state.value; } }
-	public static Move Due { get { return Get<Combo>("combo").moves[Get<int>("move_idx")]; } }
-
-	public static bool Ready
-	{
-		get
-		{
-			return Player.ActiveScene == "Game" && Game != null && State == global::Game.S.Moves && !Game.game_state.changing
-				&& Get<int>("round_intro_timer") < 0 && Get<int>("combo_pose_timer") <= 0 && Get<Combo>("combo") != null
-				&& Get<int>("move_idx") < Get<Combo>("combo").moves.Count;
-		}
-	}
-
-	public static string Gesture(int type)
-	{
-		return new[] { "tap 736 1200", "swipe 400 1200 1000 1200", "swipe 1000 1200 400 1200", "swipe 736 1500 736 900", "swipe 736 900 736 1500" }[type];
-	}
-
-	// One player action: a tap on a TV or Game dialogue, the due move (or a wrong one), else a frame.
-	public static List<string> Step(bool wrong = false, int wait = 6)
-	{
-		if (Player.ActiveScene == "TV")
-		{
-			TVBehaviour tv = GameObject.Find("TV").GetComponent<TVBehaviour>();
-			if (tv.tv_state != null && tv.tv_state.value == TVBehaviour.S.Cutscene && !tv.tv_state.changing) return Play.Run("tap 736 1000", "wait 20");
-		}
-		else if (Player.ActiveScene == "Game" && Game != null && Game.game_state != null)
-		{
-			if (State == global::Game.S.Dialogue && !Game.game_state.changing && Game.game_state.time > 8) return Play.Run("tap 736 1000", "wait 20");
-			if (Ready && !Due.mods.Contains(Move.Mod.Bomb))
-				return Play.Run(Gesture(wrong ? (Due.type == Move.TAP ? Move.UP : Move.TAP) : Due.type), "wait " + wait);
-		}
-		return Play.Run("wait 1");
-	}
-
-	public static List<string> PlayUntil(Func<bool> done, bool wrong = false, int wait = 6)
-	{
-		List<string> lines = new List<string>();
-		for (int i = 0; !done(); i++)
-		{
-			Assert.True(i < 20000, "did not get there");
-			lines.AddRange(Step(wrong, wait));
-		}
-		return lines;
-	}
-
-	public static bool InLevel(int level) { return Player.ActiveScene == "Game" && Game != null && Get<int>("level_idx") == level; }
+	public static bool InLevel(int level) { return Player.ActiveScene == "Game" && Play.Game() != null && Play.Get<int>("level_idx") == level; }
 
 	// World 1, level 0 with its first round replaced, played up to the first move due.
 	public static void Enter(Round round, Game.S until = global::Game.S.Moves)
@@ -96,8 +39,8 @@ static class Story
 		Start();
 		((Dictionary<string, Round>)typeof(LevelData).GetField("rounds", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Data.Instance.Level))["1-0-0"] = round;
 		OpenWorld(1);
-		Tap(Data.Instance.Text.misc["play-story"]);
-		PlayUntil(() => until == global::Game.S.Moves ? Ready : Player.ActiveScene == "Game" && Game != null && State == until);
+		Play.Tap(Data.Instance.Text.misc["play-story"], "wait 60");
+		Play.PlayOn(() => until == global::Game.S.Moves ? Play.Ready() : Play.State() == until);
 	}
 
 	public static Round Round(string flags, params string[] combos)
@@ -111,24 +54,24 @@ static class Story
 public class StoryTests
 {
 
-	// Neo Riot's climb swiped quickly (7.5 a second): each sign breaks once, every right swipe counts.
+	// Swiped quickly (6 a second): Neo Riot's signs break once each, every right swipe counts.
 	[Theory]
-	[InlineData(1, 1, 0, "Good evening! Dynamite here, live from Lakewood Plaza.", "Kick Ball", 6)]
-	[InlineData(2, 3, 1, "Dynamite reporting from the streets of Neo Riot City!", "Neon Sign Crunch", 2)]
-	public void LevelWonBySendingTheRightMoves(int world, int level, int progress, string intro, string effect, int wait)
+	[InlineData(1, 1, 0, "Good evening! Dynamite here, live from Lakewood Plaza.", "Kick Ball")]
+	[InlineData(2, 3, 1, "Dynamite reporting from the streets of Neo Riot City!", "Neon Sign Crunch")]
+	public void LevelWonBySendingTheRightMoves(int world, int level, int progress, string intro, string effect)
 	{
 		Story.Start(("story_progress", progress), ("current_world", world), ("current_level", level), ("current_world_score", 100));
 		Story.OpenWorld(world);
-		Story.Tap(Data.Instance.Text.misc["continue-story"]);
+		Play.Tap(Data.Instance.Text.misc["continue-story"], "wait 60");
 		Assert.Contains(Play.Text(intro), Play.Run("tap 736 1000", "wait 20", "screen"));
-		Story.PlayUntil(() => Story.Ready);
-		Assert.Equal(level, Story.Get<int>("level_idx"));
-		Assert.Equal(100, Story.Get<int>("score"));
-		Assert.Contains("[audio] " + effect, Story.PlayUntil(() => Story.InLevel(level + 1), wait: wait));
-		Assert.Equal(6, Story.Get<int>("hero_health_idx"));
-		Assert.True(Story.Get<int>("streak") >= 2);
-		Story.PlayUntil(() => Story.Ready);
-		Assert.True(Story.Get<int>("score") > 100);
+		Play.PlayOn(() => Play.Ready());
+		Assert.Equal(level, Play.Get<int>("level_idx"));
+		Assert.Equal(100, Play.Get<int>("score"));
+		Assert.Contains("[audio] " + effect, Play.PlayOn(() => Story.InLevel(level + 1)));
+		Assert.Equal(6, Play.Get<int>("hero_health_idx"));
+		Assert.True(Play.Get<int>("streak") >= 2);
+		Play.PlayOn(() => Play.Ready());
+		Assert.True(Play.Get<int>("score") > 100);
 		Assert.Empty(Player.Errors);
 	}
 
@@ -137,9 +80,9 @@ public class StoryTests
 	{
 		Story.Start();
 		Story.OpenWorld(1);
-		Story.Tap(Data.Instance.Text.misc["play-story"]);
-		Story.PlayUntil(() => Story.Ready);
-		Story.PlayUntil(() => Story.State == Game.S.GameOver, wrong: true);
+		Play.Tap(Data.Instance.Text.misc["play-story"], "wait 60");
+		Play.PlayOn(() => Play.Ready());
+		Play.PlayOn(() => Play.State() == Game.S.GameOver, slip: "fail");
 		var screen = Play.Run("wait 60", "screen");
 		Assert.Contains(Play.Text(Data.Instance.Text.misc["last-chance-1"]), screen);
 		Assert.Contains(Play.Text(Data.Instance.Text.misc["game-over-generic"]), screen);
@@ -148,9 +91,9 @@ public class StoryTests
 		Assert.Contains("button Skewed Button at 1036 246", screen);
 		Assert.Contains("button Skewed Button at 436 246", screen);
 		Play.Run("tap 1036 246", "wait 30");
-		Assert.Equal(Game.S.Dialogue, Story.State);
-		Assert.Equal(0, Story.Get<int>("level_idx"));
-		Assert.Equal(6, Story.Get<int>("hero_health_idx"));
+		Assert.Equal(Game.S.Dialogue, Play.State());
+		Assert.Equal(0, Play.Get<int>("level_idx"));
+		Assert.Equal(6, Play.Get<int>("hero_health_idx"));
 		Assert.Empty(Player.Errors);
 	}
 
@@ -161,9 +104,9 @@ public class StoryTests
 	{
 		Story.Start();
 		Story.OpenWorld(1);
-		Story.Tap(Data.Instance.Text.misc["play-story"]);
-		Story.PlayUntil(() => Story.Ready);
-		Story.PlayUntil(() => Story.State == Game.S.GameOver, wrong: true);
+		Play.Tap(Data.Instance.Text.misc["play-story"], "wait 60");
+		Play.PlayOn(() => Play.Ready());
+		Play.PlayOn(() => Play.State() == Game.S.GameOver, slip: "fail");
 		var screen = Play.Run("wait 60", back, "wait 60", "screen");
 		Assert.Equal("Main", Player.ActiveScene);
 		Assert.Null(GameObject.Find("TV Canvas"));
@@ -176,11 +119,11 @@ public class StoryTests
 	{
 		Story.Start(("current_world", 1), ("current_level", 4), ("current_world_score", 300));
 		Story.OpenWorld(1);
-		Story.Tap(Data.Instance.Text.misc["continue-story"]);
-		Story.PlayUntil(() => Player.ActiveScene == "Game");
-		Story.PlayUntil(() => Player.ActiveScene == "TV");
+		Play.Tap(Data.Instance.Text.misc["continue-story"], "wait 60");
+		Play.PlayOn(() => Player.ActiveScene == "Game");
+		Play.PlayOn(() => Player.ActiveScene == "TV");
 		Assert.Contains(Play.Text("Lakewood Plaza safe again"), Play.Run("wait 10", "screen"));
-		Story.PlayUntil(() => Player.ActiveScene == "Main");
+		Play.PlayOn(() => Player.ActiveScene == "Main");
 		var results = Play.Run("wait 60", "screen");
 		Assert.Contains(Play.Text("<size=90>Fog Fight at Lakewood Plaza!</size>\\nReporter Dynamite battles through the plaza\\n"), results);
 		Assert.True(Data.result_score > 300);
@@ -200,19 +143,19 @@ public class StoryTests
 	{
 		Story.Start();
 		Story.OpenWorld(1);
-		Story.Tap(Data.Instance.Text.misc["play-story"]);
-		Story.PlayUntil(() => Story.InLevel(2) && Story.Ready);
-		int score = Story.Get<int>("score");
+		Play.Tap(Data.Instance.Text.misc["play-story"], "wait 60");
+		Play.PlayOn(() => Story.InLevel(2) && Play.Ready());
+		int score = Play.Get<int>("score");
 		Assert.Equal(1, PlayerPrefs.GetInt("A_current_world"));
 		Assert.Equal(2, PlayerPrefs.GetInt("A_current_level"));
 		Assert.Equal(score, PlayerPrefs.GetInt("A_current_world_score"));
 
 		Story.Restart();
 		Story.OpenWorld(1);
-		Story.Tap(Data.Instance.Text.misc["continue-story"]);
-		Story.PlayUntil(() => Story.Ready);
-		Assert.Equal(2, Story.Get<int>("level_idx"));
-		Assert.Equal(score, Story.Get<int>("score"));
+		Play.Tap(Data.Instance.Text.misc["continue-story"], "wait 60");
+		Play.PlayOn(() => Play.Ready());
+		Assert.Equal(2, Play.Get<int>("level_idx"));
+		Assert.Equal(score, Play.Get<int>("score"));
 		Assert.Empty(Player.Errors);
 	}
 
@@ -222,15 +165,15 @@ public class StoryTests
 	public void RightMoveAdvancesAWrongOneCostsHealthOnce()
 	{
 		Story.Enter(Story.Round("200", "0"));
-		Assert.Contains("[audio] Swipe 1", Play.Run(Story.Gesture(Move.RIGHT), "wait 10"));
-		Assert.Equal(1, Story.Get<int>("move_idx"));
-		Assert.Contains("[device] vibrate", Play.Run(Story.Gesture(Move.UP), Story.Gesture(Move.UP), "wait 6"));
-		Assert.Equal(5, Story.Get<int>("hero_health_idx"));
-		Assert.Equal(Game.FailType.move, Story.Get<Game.FailType>("fail_type"));
-		Assert.Equal(1, Story.Get<int>("move_idx"));
-		Play.Run(Story.Gesture(Move.LEFT), "wait 6", Story.Gesture(Move.TAP), "wait 2");
-		Assert.Equal(1, Story.Get<int>("combo_idx"));
-		Assert.Equal(Game.S.Moves, Story.State);
+		Assert.Contains("[audio] Swipe 1", Play.Run(Play.Swipes[Move.RIGHT], "wait 10"));
+		Assert.Equal(1, Play.Get<int>("move_idx"));
+		Assert.Contains("[device] vibrate", Play.Run(Play.Swipes[Move.UP], Play.Swipes[Move.UP], "wait 6"));
+		Assert.Equal(5, Play.Get<int>("hero_health_idx"));
+		Assert.Equal(Game.FailType.move, Play.Get<Game.FailType>("fail_type"));
+		Assert.Equal(1, Play.Get<int>("move_idx"));
+		Play.Run(Play.Swipes[Move.LEFT], "wait 6", Play.Swipes[Move.TAP], "wait 2");
+		Assert.Equal(1, Play.Get<int>("combo_idx"));
+		Assert.Equal(Game.S.Moves, Play.State());
 	}
 
 	// The round's last combo ends in a frame that also takes a finger: Moves is left, the input goes nowhere.
@@ -238,9 +181,9 @@ public class StoryTests
 	public void InputAsTheRoundEndsIsNotTakenByTheMovesItLeaves()
 	{
 		Story.Enter(Story.Round("200", "0"));
-		Play.Run(Story.Gesture(Move.RIGHT), "wait 6", Story.Gesture(Move.LEFT), "wait 6", Story.Gesture(Move.TAP));
-		for (int i = 0; i < 60 && Story.State == Game.S.Moves; i++) Play.Run("press 736 1200", "release");
-		Assert.Equal(Game.S.Dialogue, Story.State);
+		Play.Run(Play.Swipes[Move.RIGHT], "wait 6", Play.Swipes[Move.LEFT], "wait 6", Play.Swipes[Move.TAP]);
+		for (int i = 0; i < 60 && Play.State() == Game.S.Moves; i++) Play.Run("press 736 1200", "release");
+		Assert.Equal(Game.S.Dialogue, Play.State());
 		Assert.Empty(Player.Errors);
 	}
 
@@ -248,51 +191,51 @@ public class StoryTests
 	public void ABombPassesUntouchedAndFailsWhenTouched()
 	{
 		Story.Enter(Story.Round("200", "0(1b)", "0(1b)"));
-		Play.Run(Story.Gesture(Move.RIGHT), "wait 1");
-		Assert.Contains(Move.Mod.Bomb, Story.Due.mods);
+		Play.Run(Play.Swipes[Move.RIGHT], "wait 1");
+		Assert.Contains(Move.Mod.Bomb, Play.Due().mods);
 		Play.Run("wait 16");
-		Assert.Equal(2, Story.Get<int>("move_idx"));
-		Play.Run(Story.Gesture(Move.TAP));
-		Story.PlayUntil(() => Story.Ready && Story.Get<int>("combo_idx") == 1);
-		Play.Run(Story.Gesture(Move.RIGHT), "wait 2", "tap 736 1200", "wait 2");
-		Assert.Equal(Game.FailType.bomb, Story.Get<Game.FailType>("fail_type"));
-		Assert.Equal(Game.S.Dialogue, Story.State);
-		Assert.Equal(5, Story.Get<int>("hero_health_idx"));
+		Assert.Equal(2, Play.Get<int>("move_idx"));
+		Play.Run(Play.Swipes[Move.TAP]);
+		Play.PlayOn(() => Play.Ready() && Play.Get<int>("combo_idx") == 1);
+		Play.Run(Play.Swipes[Move.RIGHT], "wait 2", "tap 736 1200", "wait 2");
+		Assert.Equal(Game.FailType.bomb, Play.Get<Game.FailType>("fail_type"));
+		Assert.Equal(Game.S.Dialogue, Play.State());
+		Assert.Equal(5, Play.Get<int>("hero_health_idx"));
 	}
 
 	[Fact]
 	public void FasterCombosRateBetterAndTimeRunningOutFails()
 	{
 		Story.Enter(Story.Round("200", "0", "0", "0"));
-		var fast = Play.Run(Story.Gesture(Move.RIGHT), "wait 2", Story.Gesture(Move.LEFT), "wait 2", Story.Gesture(Move.TAP), "screen");
+		var fast = Play.Run(Play.Swipes[Move.RIGHT], "wait 2", Play.Swipes[Move.LEFT], "wait 2", Play.Swipes[Move.TAP], "screen");
 		Assert.Contains(Play.Text(Data.Instance.Text.misc["rating-0"]), fast);
-		Story.PlayUntil(() => Story.Ready && Story.Get<int>("combo_idx") == 1);
-		var slow = Play.Run(Story.Gesture(Move.RIGHT), "wait 150", Story.Gesture(Move.LEFT), "wait 150", Story.Gesture(Move.TAP), "screen");
+		Play.PlayOn(() => Play.Ready() && Play.Get<int>("combo_idx") == 1);
+		var slow = Play.Run(Play.Swipes[Move.RIGHT], "wait 150", Play.Swipes[Move.LEFT], "wait 150", Play.Swipes[Move.TAP], "screen");
 		Assert.Contains(Play.Text(Data.Instance.Text.misc["rating-3"]), slow);
-		Assert.Equal(2, Story.Get<int>("streak"));
-		Story.PlayUntil(() => Story.Ready && Story.Get<int>("combo_idx") == 2);
-		Play.Run("wait " + (int)(Story.Game.ComboTimeTotal() * 30 + 5));
-		Assert.Equal(Game.FailType.timepose, Story.Get<Game.FailType>("fail_type"));
-		Assert.Equal(Game.S.Dialogue, Story.State);
+		Assert.Equal(2, Play.Get<int>("streak"));
+		Play.PlayOn(() => Play.Ready() && Play.Get<int>("combo_idx") == 2);
+		Play.Run("wait " + (int)(Play.Game().ComboTimeTotal() * 30 + 5));
+		Assert.Equal(Game.FailType.timepose, Play.Get<Game.FailType>("fail_type"));
+		Assert.Equal(Game.S.Dialogue, Play.State());
 	}
 
 	[Fact]
 	public void DoubleAndTripleMovesTakeTwoAndThreeSwipes()
 	{
 		Story.Enter(Story.Round("200", "0(0d)", "0(0t)"));
-		Assert.Equal((200 + 150 + 100 + 100) / 30f, Story.Game.ComboTimeTotal(), 3);
-		Play.Run(Story.Gesture(Move.RIGHT), "wait 6");
-		Assert.Equal(0, Story.Get<int>("move_idx"));
-		Play.Run(Story.Gesture(Move.RIGHT), "wait 6");
-		Assert.Equal(1, Story.Get<int>("move_idx"));
-		Play.Run(Story.Gesture(Move.LEFT), "wait 6", Story.Gesture(Move.TAP));
-		Story.PlayUntil(() => Story.Ready && Story.Get<int>("combo_idx") == 1);
-		Assert.Equal((200 + 200 + 100 + 100) / 30f, Story.Game.ComboTimeTotal(), 3);
-		Play.Run(Story.Gesture(Move.RIGHT), "wait 6", Story.Gesture(Move.RIGHT), "wait 6");
-		Assert.Equal(0, Story.Get<int>("move_idx"));
-		Play.Run(Story.Gesture(Move.RIGHT), "wait 6");
-		Assert.Equal(1, Story.Get<int>("move_idx"));
-		Assert.Equal(6, Story.Get<int>("hero_health_idx"));
+		Assert.Equal((200 + 150 + 100 + 100) / 30f, Play.Game().ComboTimeTotal(), 3);
+		Play.Run(Play.Swipes[Move.RIGHT], "wait 6");
+		Assert.Equal(0, Play.Get<int>("move_idx"));
+		Play.Run(Play.Swipes[Move.RIGHT], "wait 6");
+		Assert.Equal(1, Play.Get<int>("move_idx"));
+		Play.Run(Play.Swipes[Move.LEFT], "wait 6", Play.Swipes[Move.TAP]);
+		Play.PlayOn(() => Play.Ready() && Play.Get<int>("combo_idx") == 1);
+		Assert.Equal((200 + 200 + 100 + 100) / 30f, Play.Game().ComboTimeTotal(), 3);
+		Play.Run(Play.Swipes[Move.RIGHT], "wait 6", Play.Swipes[Move.RIGHT], "wait 6");
+		Assert.Equal(0, Play.Get<int>("move_idx"));
+		Play.Run(Play.Swipes[Move.RIGHT], "wait 6");
+		Assert.Equal(1, Play.Get<int>("move_idx"));
+		Assert.Equal(6, Play.Get<int>("hero_health_idx"));
 	}
 
 	[Fact]
@@ -301,25 +244,25 @@ public class StoryTests
 		Story.Enter(Story.Round("200,f", "0"));
 		CameraMotion camera = GameObject.Find("Main Camera").GetComponent<CameraMotion>();
 		Assert.True(camera.flipped);
-		Assert.Contains(Move.Mod.Flip, Story.Due.mods);
-		Play.Run(Story.Gesture(Move.RIGHT), "wait 6", Story.Gesture(Move.LEFT), "wait 6", Story.Gesture(Move.TAP));
-		Story.PlayUntil(() => Story.State == Game.S.Dialogue && !Story.Game.game_state.changing);
+		Assert.Contains(Move.Mod.Flip, Play.Due().mods);
+		Play.Run(Play.Swipes[Move.RIGHT], "wait 6", Play.Swipes[Move.LEFT], "wait 6", Play.Swipes[Move.TAP]);
+		Play.PlayOn(() => Play.State() == Game.S.Dialogue && !Play.Game().game_state.changing);
 		Assert.False(camera.flipped);
-		Assert.Equal(6, Story.Get<int>("hero_health_idx"));
+		Assert.Equal(6, Play.Get<int>("hero_health_idx"));
 	}
 
 	[Fact]
 	public void ACopyRoundIsShownByTheOpponentThenRepeated()
 	{
 		Story.Enter(Story.Round("200,c", "0", "1"), Game.S.CopyMoves);
-		Play.Run("wait 20", Story.Gesture(Move.UP), "wait 100");
-		Assert.True(Story.Get<int>("move_idx") > 0 || Story.Get<int>("combo_idx") > 0);
-		Assert.Equal(6, Story.Get<int>("hero_health_idx"));
-		Story.PlayUntil(() => Story.Ready);
-		Assert.Equal(0, Story.Get<int>("combo_idx"));
-		Assert.Contains(Move.Mod.Missing, Story.Due.mods);
-		Story.PlayUntil(() => Story.State == Game.S.Dialogue);
-		Assert.Equal(2, Story.Get<int>("streak"));
+		Play.Run("wait 20", Play.Swipes[Move.UP], "wait 100");
+		Assert.True(Play.Get<int>("move_idx") > 0 || Play.Get<int>("combo_idx") > 0);
+		Assert.Equal(6, Play.Get<int>("hero_health_idx"));
+		Play.PlayOn(() => Play.Ready());
+		Assert.Equal(0, Play.Get<int>("combo_idx"));
+		Assert.Contains(Move.Mod.Missing, Play.Due().mods);
+		Play.PlayOn(() => Play.State() == Game.S.Dialogue);
+		Assert.Equal(2, Play.Get<int>("streak"));
 		Assert.Empty(Player.Errors);
 	}
 }

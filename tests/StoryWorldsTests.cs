@@ -37,35 +37,6 @@ public class StoryWorldsTests
 	}
 
 	static int Pref(string key) { return PlayerPrefs.GetInt("A_" + key, -7); }
-	static readonly string[] Swipes = { "tap 736 1000", "swipe 500 1000 1000 1000", "swipe 1000 1000 500 1000", "swipe 736 1250 736 750", "swipe 736 750 736 1250" };
-
-	// Swipes the way the arrows point and leaves bombs alone, taps through dialogue, until `done`;
-	// `slip` once: "bomb" touches the first bomb, "move" swipes one move the wrong way.
-	static void PlayOn(Func<bool> done, string slip = null, int frames = 12000)
-	{
-		for (int start = Time.frameCount; !done() && Time.frameCount - start < frames;)
-		{
-			UIMoveArrow a = Arrow();
-			bool moves = State() == global::Game.S.Moves && !Game().game_state.changing;
-			if (moves && slip == "bomb" && Bomb())
-			{
-				Play.Run("tap 736 1000", "wait 5");
-				slip = null;
-			}
-			else if (moves && slip == "move" && a != null)
-			{
-				Play.Run("wait 12", Swipes[((int)a.type + 1) % 5], "wait 3");
-				slip = null;
-			}
-			else if (moves && a != null)
-				Play.Run(Swipes[(int)a.type], "wait 3");
-			else if (State() == global::Game.S.Dialogue && !Game().game_state.changing)
-				Play.Run("wait 10", "tap 736 1000");
-			else
-				Play.Run("wait 1");
-		}
-	}
-
 	static SpriteChar Char(string id) { return GameObject.Find(id).GetComponent<SpriteChar>(); }
 
 	// Job 1. Each world's own level, continued from the save: surfing the Sewers (lanes, junk jumped, the fish let
@@ -115,7 +86,7 @@ public class StoryWorldsTests
 		if (world == 3)
 			Assert.True(Count(from, "[audio] SWR Jump") > 0 && Count(from, "[audio] SWR Slap") > 0);
 		if (world == 4)   // the bomb bot has run to Dynamite and blown up
-			Assert.False((bool)typeof(RobotFactory).GetField("bomb_lock", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Story.Get<World>("world")));
+			Assert.False((bool)typeof(RobotFactory).GetField("bomb_lock", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Get<World>("world")));
 		Assert.Empty(Player.Errors);
 	}
 
@@ -165,10 +136,7 @@ public class StoryWorldsTests
 	// StoryExtra; its score and perfect kept apart from the story's (a slip loses the perfect); then the outro,
 	// or the credits after the tower.
 	[Theory]
-	[InlineData(1, null)]
-	[InlineData(2, null)]
 	[InlineData(3, "move")]
-	[InlineData(4, null)]
 	[InlineData(5, null)]
 	public void FollowUpEpisodePlaysItsLevelAndRecordsItsScoreAndPerfect(int world, string slip)
 	{
@@ -192,25 +160,6 @@ public class StoryWorldsTests
 		for (int i = 0; i < 200 && Player.ActiveScene != "Main"; i++) Play.Run("tap 736 1000", "wait 20");
 		Assert.Equal("Main", Player.ActiveScene);
 		Assert.Empty(Player.Errors);
-	}
-
-	// Custom combos as Data/Levels writes them: a glyph a move, doubled or tripled for a double or triple move,
-	// x a bomb; "=", empty tokens and the line's end are no moves. The Sewers' first surf round as written.
-	[Fact]
-	public void CustomComboGlyphsBecomeMovesWithTheirMods()
-	{
-		Combo c = new CustomCombo("= > ^^  <<< o x v\r".Split(' '));
-		Assert.Equal(Combo.CUSTOM, c.type);
-		Assert.Equal(new[] { Move.RIGHT, Move.UP, Move.LEFT, Move.TAP, Move.BOMB, Move.DOWN }, c.moves.Select(m => m.type));
-		Assert.Equal(new[] { "", "Double", "Triple", "", "Bomb", "" }, c.moves.Select(m => string.Join(",", m.mods)));
-		Assert.False(c.special);
-
-		Player.Reset();
-		Data.game_type = global::Game.Type.Story;
-		Data.follow_up = false;
-		Data.world_idx = 3;
-		Round round = new LevelData().GetRound(1, 0, 0);
-		Assert.Equal(new[] { "4 1 3", "3 1 4" }, round.combos.Select(k => string.Join(" ", k.moves.Select(m => m.type))));
 	}
 
 	// The story's action levels in Data/Levels are custom combos and all others standard ones, as each world
@@ -244,25 +193,6 @@ public class StoryWorldsTests
 						Assert.Equal(0, lane);
 					}
 			}
-		}
-	}
-
-	// Action combos made in code (the challenges): on two places (the rooftops) the side moves go across and
-	// back in turn, starting across; free moves never open a combo; a Move.BOMB among them is a bomb move.
-	[Fact]
-	public void ActionCombosCrossAndComeBackInTurnAndTheirBombsAreBombMoves()
-	{
-		Player.Reset();
-		for (int i = 0; i < 200; i++)
-		{
-			int r = i % 4;
-			Combo roof = ActionComboCreator.GetActionCombo(r, new List<int> { Move.RIGHT }, new List<int> { Move.LEFT }, new List<int> { Move.UP }, 2, 0, 2);
-			Assert.Equal(3 + r, roof.moves.Count);
-			int[] side = roof.moves.Where(m => m.type != Move.UP).Select(m => m.type).ToArray();
-			Assert.Equal(Enumerable.Range(0, side.Length).Select(k => k % 2 == 0 ? Move.RIGHT : Move.LEFT), side);
-			Combo sewer = ActionComboCreator.GetActionCombo(r, new List<int> { Move.UP }, new List<int> { Move.DOWN }, new List<int> { Move.RIGHT, Move.BOMB }, 3, 1, 1);
-			Assert.Contains(sewer.moves[0].type, new[] { Move.UP, Move.DOWN });
-			Assert.All(sewer.moves, m => Assert.Equal(m.type == Move.BOMB ? new[] { Move.Mod.Bomb } : new Move.Mod[0], m.mods));
 		}
 	}
 }

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-// Random numbers that avoid recent repeats: every value of [0, n) comes once before any comes again (a shuffle bag per n)
 public class NewRandom
 {
     Dictionary<int, List<int>> bags = new Dictionary<int, List<int>>();
@@ -14,7 +13,6 @@ public class NewRandom
         return Next(n, new List<int>());
     }
 
-    // k different values of [0, n) (all n of them if k > n)
     public List<int> NextUniques(int n, int k)
     {
         List<int> values = new List<int>();

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-// The frames an object can show: Do.SetSpriteIndex and SpriteAnimation pick from them.
 public class SpriteData : MonoBehaviour
 {
     public Sprite[] sprites;

@@ -2,8 +2,6 @@ using UnityEngine;
 using UnityEngine.Events;
 using FreeWheel;
 
-// The game's wrapper around the FreeWheel video ad service: a preroll that played to the end
-// invokes showPlayedFine, then showEnded in every case.
 public class FreeWheelController : MonoBehaviour
 {
 	public static FreeWheelController instance;

@@ -3,12 +3,8 @@ using UnityEngine;
 
 public static class ActionComboCreator
 {
-	// Combo r (0..3) of a challenge action round, 3 + r moves. The heroes stand on one of `places`
-	// places (Neo Riot City: the left and right buildings; Sewers: three lanes): a move from `forward`
-	// takes them one place up, one from `back` one place down, and every combo starts from and ends
-	// on place `start`, so the combos of a round follow each other from where the last one left off.
-	// Moves from `free` keep the place; they never open a combo (Neo Riot City's first jump must reach
-	// the sign across) and come at most `free_run` in a row. A Move.BOMB entry is a move with the Bomb mod.
+	// Every combo ends on place `start` so that a round's combos follow on from each other; a free move
+	// never opens one (Neo Riot City's first jump must reach the sign across).
 	public static Combo GetActionCombo(int r, List<int> forward, List<int> back, List<int> free, int places, int start, int free_run)
 	{
 		int length = 3 + r;

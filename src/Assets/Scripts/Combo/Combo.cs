@@ -2,7 +2,6 @@ using System.Collections.Generic;
 
 public class Combo
 {
-	// type of a combo whose moves are listed by hand or made up in code (action levels)
 	public const int CUSTOM = -1;
 
 	public const int TAP = Move.TAP;
@@ -11,7 +10,6 @@ public class Combo
 	public const int DOWN = Move.DOWN;
 	public const int UP = Move.UP;
 
-	// mod codes as written after a move index ("2b" bombs the third move), in the order of Move.Mod
 	public static string[] mod_combos = new string[] { "b", "d", "t", "f" };
 
 	public int type;
@@ -19,7 +17,6 @@ public class Combo
 	public bool special;
 	public bool first;
 
-	// flip: the round is seen flipped; copy: the player repeats the moves without seeing them
 	protected void AdjustMoves(bool flip, bool copy)
 	{
 		foreach (Move move in moves)

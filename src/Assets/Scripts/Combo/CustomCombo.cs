@@ -1,9 +1,6 @@
 public class CustomCombo : Combo
 {
-	// One token per move, the glyphs in Move's order: o tap, > right, < left, v down, ^ up, x bomb.
-	// A glyph written twice or three times is a double or triple move ("^^" climbs twice).
-	// Other tokens are skipped: "=" opens a line of Data/Levels holding one custom combo
-	// ("= > ^ <"), and Split leaves "" and "\r".
+	// Other tokens are skipped: "=" opens the line in Data/Levels, and Split leaves "" and "\r".
 	static string glyphs = "o><v^x";
 
 	public CustomCombo(string[] tokens)

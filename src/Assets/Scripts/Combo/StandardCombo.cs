@@ -1,7 +1,6 @@
 public class StandardCombo : Combo
 {
-	// mods: a comma list of <move index><code from Combo.mod_combos>, as "(1b,3d)" from Data/Levels
-	// or "1b,3d," from LevelData.MakeMods
+	// mods come as "(1b,3d)" from Data/Levels and as "1b,3d," from LevelData.MakeMods
 	public StandardCombo(int type, string mods, bool special, bool flipped, bool copy)
 	{
 		this.type = type;
@@ -20,8 +19,6 @@ public class StandardCombo : Combo
 		base.AdjustMoves(flipped, copy);
 	}
 
-	// Named by the misc keys combo-1..combo-9; the tutorial teaches 0-3, Lakewood Plaza adds 4,
-	// Neo Riot City 5-7 and the Sewers 8 (the Notebook shows 4, 5, 8, then 9 as the story goes on).
 	public static int[][] combo_moves = new int[][]
 	{
 		new int[] { Combo.RIGHT, Combo.LEFT, Combo.TAP },

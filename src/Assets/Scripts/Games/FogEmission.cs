@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-// Puffs of fog rising from the object (the thrown vial) from Startup until Stop
 public class FogEmission : MonoBehaviour
 {
     static int num = 6;

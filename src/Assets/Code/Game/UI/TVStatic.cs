@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
-// Flickering grey noise bands over a TV picture; alpha 0 hides it, 1 covers the picture
 public class TVStatic : MonoBehaviour {
 	public float alpha;
 

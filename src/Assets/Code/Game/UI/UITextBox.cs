@@ -3,11 +3,9 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
-// A text on a background Image (New), and the game's way of making any UI text (NewText).
 public class UITextBox : MonoBehaviour {
 
 	public Text text;
-	// The background follows its text's size, plus padding.
 	public bool fit;
 	public Vector2 padding;
 

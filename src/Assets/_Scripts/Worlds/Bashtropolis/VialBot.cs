@@ -1,6 +1,5 @@
 using UnityEngine;
 
-// The flying robot that carries in and throws the vial in the last Robot Factory level.
 class VialBot
 {
     public static SpriteRenderer New()

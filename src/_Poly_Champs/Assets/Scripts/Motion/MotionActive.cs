@@ -4,7 +4,6 @@ using UnityEngine.Events;
 
 public class MotionActive : MonoBehaviour {
 
-	// Frames until the object is deactivated; 0 or -1 never
 	public int count;
 	public Func<MotionActive, bool> condition;
 	public UnityAction<MotionActive> action;

@@ -5,7 +5,6 @@ public class MotionColorCycle : MonoBehaviour {
 
 	public Color color1 = Color.white;
 	public Color color2 = Color.white;
-	// Part of a full cycle (color1 -> color2 -> color1) done per frame
 	public float speed = .01f;
 	public float start;
 

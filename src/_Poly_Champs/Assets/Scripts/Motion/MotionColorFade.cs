@@ -3,9 +3,7 @@ using UnityEngine.UI;
 
 public class MotionColorFade : MonoBehaviour {
 
-	// Change of alpha per frame
 	public float fade_amt;
-	// Change of fade_amt per frame
 	public float amt_mult = 1f;
 
 	void Update () {

@@ -7,7 +7,6 @@ public class MotionLensFlare : MonoBehaviour {
 	public Vector3 from;
 	public Vector3 to;
 	public Color color = Color.white;
-	// Alpha kept per frame
 	public float fade = .95f;
 
 	void Update () {

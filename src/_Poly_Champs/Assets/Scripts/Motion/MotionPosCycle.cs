@@ -3,11 +3,8 @@ using UnityEngine;
 public class MotionPosCycle : MonoBehaviour {
 
 	public float amplitude;
-	// Direction of the motion in radians
 	public float angle;
-	// Seconds per cycle
 	public float period = 1;
-	// Part of the cycle done
 	public float start;
 
 	float last_offset;

@@ -2,12 +2,9 @@ using UnityEngine;
 
 public class MotionPosDir : MonoBehaviour {
 
-	// Direction of the motion in radians
 	public float dir;
 	public float speed;
-	// Change of speed per frame
 	public float mult = 1f;
-	// How many frames the motion lasts, -1 forever
 	public int count = -1;
 
 	void Update () {

@@ -4,22 +4,16 @@ public class MotionPosJumpTo : MonoBehaviour {
 
 	public Vector3 from;
 	public Vector3 target;
-	// Frames from take-off to landing
 	public int frames;
-	// Height of the arc's top above the straight line
 	public float height;
-	// Frames to wait at the take-off point before taking off
 	public int delay;
 
 	bool jumping;
 	int time;
-	// The sibling MotionPosTarget the jump takes over, and the target it had before the jump
 	MotionPosTarget sibling;
 	Vector3 sibling_target;
 
 	// After every Update, so a sibling MotionPosTarget cannot move the object while it jumps.
-	// Landing re-enables that sibling, unless a MotionPosCycle moves the object now; a delay its caller
-	// gave it during the jump, with no new target, sends it back to the target it had before the jump
 	void LateUpdate () {
 		if (!jumping)
 			return;
@@ -53,8 +47,7 @@ public class MotionPosJumpTo : MonoBehaviour {
 		this.delay = delay;
 		time = 0;
 		jumping = true;
-		// The sibling MotionPosTarget is aimed at the landing point, so it holds the object there after
-		// landing; a target its caller sets after this stands
+		// aimed at the landing point, the sibling holds the object there after landing
 		sibling = GetComponent<MotionPosTarget>();
 		if (sibling != null) {
 			sibling_target = sibling.target;
@@ -62,7 +55,6 @@ public class MotionPosJumpTo : MonoBehaviour {
 		}
 	}
 
-	// Stops where the object is
 	public void End() {
 		jumping = false;
 	}

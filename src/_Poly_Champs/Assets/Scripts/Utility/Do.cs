@@ -4,17 +4,9 @@ using System.Globalization;
 using UnityEngine;
 using UnityEngine.UI;
 
-// Shortcuts used all over the game: positions on the 1472 x 2592 reference screen,
-// images and sprites, sprite sheets, colours and small number helpers.
 public static class Do {
 
-	// Positions
-	//
-	// relative: add to the current local position instead of replacing it.
-	// proportional: x is given on the reference screen and scaled by the screen's
-	// proportion (ScaleProportion); GetPosition gives it back unscaled.
-
-	// Moves a Transform by (x, y): Motion components pass deltas here.
+	// adds: Motion components pass deltas here
 	public static void SetPosition(this Transform transform, float x, float y)
 	{
 		transform.localPosition += new Vector3(ScaleProportion(x), y, 0f);
@@ -32,6 +24,8 @@ public static class Do {
 		SetPosition(component.gameObject, position.x, position.y, relative, proportional);
 	}
 
+	// proportional: x is given on the reference screen and scaled by the screen's proportion;
+	// GetPosition gives it back unscaled.
 	public static void SetPosition(this GameObject g_o, float x, float y,
 		bool relative = false, bool proportional = true)
 	{
@@ -54,8 +48,6 @@ public static class Do {
 		Vector3 pos = g_o.transform.localPosition;
 		return new Vector3(pos.x / Proportion(), pos.y, pos.z);
 	}
-
-	// Creation
 
 	public static Image CreateImage(Transform parent, float width, float height)
 	{
@@ -105,15 +97,12 @@ public static class Do {
 		return sr;
 	}
 
-	// Instantiates the prefab named after the class ("Prefabs/Fan") under parent.
 	public static T CreatePrefab<T>(Transform parent) where T : Component
 	{
 		GameObject g_o = UnityEngine.Object.Instantiate(Resources.Load("Prefabs/" + typeof(T).Name) as GameObject);
 		g_o.transform.SetParent(parent, false);
 		return g_o.GetComponent<T>();
 	}
-
-	// Sprites (under Resources/Images/)
 
 	public static Sprite GetSprite(string path)
 	{
@@ -166,8 +155,6 @@ public static class Do {
 		animation.SetAnimation(indexes, fps, loop, append);
 	}
 
-	// Scaling
-
 	// Backgrounds are drawn for a screen scale_height (1792) high: scale them up to the 2592 screen.
 	public static void SetBGScale(Component component, bool mirror_x = false, bool mirror_y = false,
 		bool proportional = true)
@@ -185,7 +172,6 @@ public static class Do {
 			1f);
 	}
 
-	// The screen's width / height against the reference 1472 x 2592.
 	static float Proportion()
 	{
 		return ((float)Screen.width / (float)Screen.height) / (1472f / 2592f);
@@ -211,9 +197,6 @@ public static class Do {
 		return Vector3.Scale(a, b);
 	}
 
-	// Colours
-
-	// "RRGGBB" or "RRGGBBAA"
 	public static Color GetColor(string hex)
 	{
 		float r = int.Parse(hex.Substring(0, 2), NumberStyles.HexNumber) / 255f;
@@ -225,7 +208,6 @@ public static class Do {
 		return new Color(r, g, b, a);
 	}
 
-	// amount > 0 moves towards white, < 0 towards black.
 	public static Color SetBrightness(Color color, float amount)
 	{
 		if (amount > 0)
@@ -246,7 +228,6 @@ public static class Do {
 		return new Color(r ?? color.r, g ?? color.g, b ?? color.b, a ?? color.a);
 	}
 
-	// Colour of the object's SpriteRenderer, Image or Text.
 	public static void SetColor(this GameObject g_o, Color color)
 	{
 		if (g_o.GetComponent<SpriteRenderer>() != null)
@@ -256,8 +237,6 @@ public static class Do {
 		else if (g_o.GetComponent<Text>() != null)
 			g_o.GetComponent<Text>().color = color;
 	}
-
-	// Numbers
 
 	public static bool Near(float a, float b, float range)
 	{
@@ -279,7 +258,6 @@ public static class Do {
 		return Mod(current + 1, n);
 	}
 
-	// count < 0 runs forever, > 0 counts down, 0 has stopped.
 	public static bool Counter(ref int count)
 	{
 		if (count < 0)
@@ -292,7 +270,6 @@ public static class Do {
 		return false;
 	}
 
-	// True once every period calls.
 	public static bool Timer(ref int time, int period)
 	{
 		time++;
@@ -309,7 +286,6 @@ public static class Do {
 		return Mathf.Clamp(value, min, max);
 	}
 
-	// Folds values[start..end) onto seed.
 	public static T Reduce<T>(Func<T, T, T> f, T[] values, T seed, int start, int end)
 	{
 		T result = seed;
@@ -318,7 +294,6 @@ public static class Do {
 		return result;
 	}
 
-	// A negative index counts from the end.
 	public static T Get<T>(List<T> list, int index)
 	{
 		if (index < 0)

@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-// A state machine driven once a frame by its owner's Update.
-// Changing state runs the old state's exit, then the new state's init, each every
-// frame until it returns true; then the new state's update runs every frame.
-// time counts the frames of the current phase from 0.
+// A change runs the old state's exit, then the new state's init, each every frame until it returns true.
 public class State<T> {
 
 	public class StateFunctions {
@@ -22,7 +19,6 @@ public class State<T> {
 	Dictionary<T, StateFunctions> functions;
 	bool exiting;
 
-	// The first Update starts the initial state's init.
 	public State(T initial, Dictionary<T, StateFunctions> functions)
 	{
 		this.functions = functions;
