@@ -11,15 +11,6 @@ using static Play;
 // sound test; then the unlock rules they rest on.
 public class MenuTests
 {
-	// Boots on that save, taps play on the title and waits for the world map.
-	static Main Menu(string prefs, params string[] first)
-	{
-		Play.Start(prefs);
-		Play.Run(first);
-		Play.Run("wait 360", "tap 736 246", "wait 60");
-		return GameObject.Find("Main").GetComponent<Main>();
-	}
-
 	const string OPTIONS = "tap 246 193", NOTEBOOK = "tap 747 207", SOUND_TEST = "tap 1252 195";
 
 	static float Y(List<string> screen, string label)
@@ -38,7 +29,7 @@ public class MenuTests
 	[Fact]
 	public void WorldMapOpensWorldsUpToTheNextAndShowsAwardsBadgesViewersAndPath()
 	{
-		Main main = Menu(Save("A_exists 1", "A_story_progress 2", "A_viewers 5000", "A_story_score_1 500", "A_story_perfects_1 1"));
+		Main main = Map(Save("A_exists 1", "A_story_progress 2", "A_viewers 5000", "A_story_score_1 500", "A_story_perfects_1 1"));
 		List<string> screen = Play.Run("wait 30", "screen");
 		Assert.Equal(new[] { true, true, true, false, false }, main.world_buttons.Select(b => b.GetComponent<Button>() != null));
 		// its first children: story award, challenge award, story perfect, follow-up perfect; world 1's story 500 beats the best CPU score (400) and was perfect
@@ -60,7 +51,7 @@ public class MenuTests
 	[Fact]
 	public void WorldDetailsShowTheAreaLocksHighScoresAndTheModesUnlocked()
 	{
-		Menu(Save("A_exists 1", "A_story_progress 5", "A_viewers 5000", "A_current_world 1", "A_challenge_score_1 350"));
+		Map(Save("A_exists 1", "A_story_progress 5", "A_viewers 5000", "A_current_world 1", "A_challenge_score_1 350"));
 		List<string> screen = Play.Run("tap 300 988", "wait 30", "screen");
 		Assert.Contains("[audio] Map Open", screen);
 		Assert.Contains(Text(Misc("area-1")), screen);
@@ -78,7 +69,7 @@ public class MenuTests
 		Assert.DoesNotContain(Under<Text>(GameObject.Find("World Details").transform), t => t.text == Misc("new"));
 		Assert.Single(Tap(Misc("play-follow-up"), "wait 5"), "[audio] Map Open");
 		// before Robot Factory, world 1's challenge is locked by the story
-		Menu(Save("A_exists 1", "A_story_progress 2", "A_story_score_1 350"));
+		Map(Save("A_exists 1", "A_story_progress 2", "A_story_score_1 350"));
 		screen = Play.Run("tap 300 988", "wait 30", "screen");
 		Assert.Contains(Text("Finish Robot Factory to unlock"), screen);
 		Assert.Contains(Text("Beat the game, reach 1500 viewers to unlock"), screen);
@@ -92,14 +83,14 @@ public class MenuTests
 	public void OptionsTogglesChangeDataAndSoundsAndPersistAcrossARestart()
 	{
 		string prefs = Save("A_exists 1", "A_story_progress 1");
-		Menu(prefs);
+		Map(prefs);
 		Play.Run(OPTIONS, "wait 30", "tap 366 2096", "tap 736 2096", "tap 1106 2096");
 		Sounds sounds = GameObject.Find("Sounds").GetComponent<Sounds>();
 		Assert.False(Data.music || Data.sound || Data.vibration);
 		Assert.True(sounds.music.mute);
 		Assert.Equal(0f, sounds.GetComponent<AudioSource>().volume);
 		Assert.Equal(new[] { 0, 0, 0 }, new[] { "music", "sound", "vibration" }.Select(k => PlayerPrefs.GetInt(k, 1)));
-		Menu(prefs);
+		Map(prefs);
 		Assert.False(Data.music || Data.sound || Data.vibration);
 		Assert.True(GameObject.Find("Sounds").GetComponent<Sounds>().music.mute);
 		Play.Run(OPTIONS, "wait 30", "tap 366 2096");
@@ -111,7 +102,7 @@ public class MenuTests
 	[Fact]
 	public void OptionsShowVersionAndBatteryRateTheGameOpenThePagesAndStartTheTutorial()
 	{
-		Menu(Save("A_exists 1"), "battery 42");
+		Map(Save("A_exists 1"), "battery 42");
 		Assert.Contains(Text("Version " + Init.version + ", 42"), Play.Run(OPTIONS, "wait 30", "screen"));
 		Assert.Contains("[device] open URL market://details?q=pname:com.example.game", Tap(Misc("rate-game")));
 		// the legal page cannot load without a network: the local copy does, and the view stays
@@ -136,7 +127,7 @@ public class MenuTests
 	[Fact]
 	public void DeleteSaveAsksWipesTheSaveAndReturnsToTheTitleWithoutTheOption()
 	{
-		Menu(Save("A_exists 1", "A_story_progress 3", "A_viewers 2000", "A_story_score_2 700"));
+		Map(Save("A_exists 1", "A_story_progress 3", "A_viewers 2000", "A_story_score_2 700"));
 		Play.Run(OPTIONS, "wait 30");
 		Assert.Contains(Text(Misc("delete-data-prompt")), Tap(Misc("delete-data"), "wait 20", "screen"));
 		List<string> screen = Tap(Misc("delete-data-yes"), "wait 10", "screen");
@@ -152,7 +143,7 @@ public class MenuTests
 	[Fact]
 	public void CreditsRollAndReturnToMainByExitEscapeOrTheEndFasterWithFastForward()
 	{
-		Menu(Save("A_exists 1"));
+		Map(Save("A_exists 1"));
 		Play.Run(OPTIONS, "wait 30");
 		Tap(Misc("credits"), "wait 30");
 		Assert.Equal("Credits", Player.ActiveScene);
@@ -176,7 +167,7 @@ public class MenuTests
 	[Fact]
 	public void CreditsDanceOnceTheStoryIsDone()
 	{
-		Menu(Save("A_exists 1", "A_story_progress 5"));
+		Map(Save("A_exists 1", "A_story_progress 5"));
 		Play.Run(OPTIONS, "wait 30");
 		Tap(Misc("credits"), "wait 300");
 		Credits credits = Components<Credits>().Single();
@@ -188,7 +179,7 @@ public class MenuTests
 	[Fact]
 	public void NotebookHoldsWhatTheStoryReachedAndTurnsPagesBySwipesAndTabs()
 	{
-		Menu(Save("A_exists 1", "A_story_progress 2"));
+		Map(Save("A_exists 1", "A_story_progress 2"));
 		Assert.DoesNotContain("[audio] Notes Page Flip", Play.Run("swipe 1100 1300 400 1300", "wait 10"));
 		List<string> screen = Play.Run(NOTEBOOK, "wait 30", "screen");
 		Assert.Contains("[audio] Notes Enter", screen);
@@ -215,7 +206,7 @@ public class MenuTests
 	[Fact]
 	public void SoundTestPlaysEachUnlockedSongAndTheVoicesTheStoryReached()
 	{
-		Main main = Menu(Save("A_exists 1", "A_story_progress 2", "A_viewers 5000"));
+		Main main = Map(Save("A_exists 1", "A_story_progress 2", "A_viewers 5000"));
 		List<string> screen = Play.Run(SOUND_TEST, "wait 30", "screen");
 		Assert.Contains("[audio] Soundboard Enter", screen);
 		// songs up to 5000 viewers (14 of 17); voices: DW's combos and wins, then story 1's and story 2's

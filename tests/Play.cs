@@ -19,6 +19,15 @@ static class Play
 		Host.Start();
 	}
 
+	// Boots on the save, runs `first`, taps play on the title and waits for the world map.
+	public static Main Map(string prefs, params string[] first)
+	{
+		Start(prefs);
+		Run(first);
+		Run("wait 360", "tap 736 246", "wait 60");
+		return GameObject.Find("Main").GetComponent<Main>();
+	}
+
 	// Runs the commands and returns the lines they printed.
 	public static List<string> Run(params string[] commands)
 	{
@@ -94,7 +103,7 @@ static class Play
 	// A move is due and the game takes it: Moves running, the round's intro and the last combo's pose over.
 	public static bool Ready()
 	{
-		return Player.ActiveScene == "Game" && Game() != null && State() == global::Game.S.Moves && !Game().game_state.changing
+		return State() == global::Game.S.Moves && !Game().game_state.changing
 			&& Get<int>("round_intro_timer") < 0 && Get<int>("combo_pose_timer") <= 0 && Get<Combo>("combo") != null
 			&& Get<int>("move_idx") < Get<Combo>("combo").moves.Count;
 	}
@@ -108,18 +117,18 @@ static class Play
 		for (int start = Time.frameCount; !done();)
 		{
 			Assert.True(Time.frameCount - start < frames, "did not get there");
-			bool bomb = Ready() && Due().mods.Contains(Move.Mod.Bomb);
+			bool ready = Ready(), bomb = ready && Due().mods.Contains(Move.Mod.Bomb);
 			if (bomb && slip == "bomb")
 			{
 				Run("tap 736 1000", "wait 5");
 				slip = null;
 			}
-			else if (Ready() && !bomb && (slip == "move" || slip == "fail"))
+			else if (ready && !bomb && (slip == "move" || slip == "fail"))
 			{
 				Run("wait 12", Swipes[Due().type == Move.TAP ? Move.UP : Move.TAP], "wait " + wait);
 				if (slip == "move") slip = null;
 			}
-			else if (Ready() && !bomb)
+			else if (ready && !bomb)
 				Run(Swipes[Due().type], "wait " + wait);
 			else if (Player.ActiveScene == "TV" || State() == global::Game.S.Dialogue && !Game().game_state.changing && Game().game_state.time > 8)
 				Run("tap 736 1000", "wait 10");

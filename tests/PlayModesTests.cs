@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -13,12 +12,6 @@ public class PlayModesTests
 {
 	static readonly string[] Unlocked = { "A_exists 1", "A_story_progress 5", "A_viewers 20000" };
 	const string OPTIONS = "tap 246 193", PAUSE = "tap 736 2426";
-
-	static void Map(string prefs)
-	{
-		Play.Start(prefs);
-		Play.Run("wait 360", "tap 736 246", "wait 60");
-	}
 
 	static void Challenge(int world)
 	{

@@ -1,6 +1,4 @@
-using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -25,8 +23,7 @@ static class Story
 	{
 		Data.ResetScores();
 		Data.timeOfLastAd = -1000;
-		Play.Start(Prefs);
-		Play.Run("wait 360", "tap 736 246", "wait 60");
+		Play.Map(Prefs);
 	}
 
 	public static List<string> OpenWorld(int w) { return Play.Run("tap " + World_at[w - 1], "wait 60", "screen"); }

@@ -1,6 +1,4 @@
-using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -11,12 +9,6 @@ using static Play;
 // last world, the follow-up episodes, played through the host; then the custom and action combo rules.
 public class StoryWorldsTests
 {
-	static void Map(params string[] ints)
-	{
-		Play.Start(Save(ints));
-		Play.Run("wait 360", "tap 736 246", "wait 60");
-	}
-
 	// From the map: the world's details, the button with this label, then taps through the TV intro.
 	static void Start(int world, string label)
 	{
@@ -48,7 +40,7 @@ public class StoryWorldsTests
 	[InlineData(5, 5, "move")]
 	public void EachWorldsOwnLevelIsPlayedWithOneSlipAndWon(int world, int level, string slip)
 	{
-		Map("A_exists 1", "A_story_progress " + (world - 1), "A_current_world " + world, "A_current_level " + level);
+		Map(Save("A_exists 1", "A_story_progress " + (world - 1), "A_current_world " + world, "A_current_level " + level));
 		Start(world, Misc("continue-story"));
 		int from = Player.Printed.Count;
 		if (world == 5)
@@ -95,7 +87,7 @@ public class StoryWorldsTests
 	[Fact]
 	public void RobotFactoryHeroesComeBackAfterJumpingOutAndTheGuardIsKickedOff()
 	{
-		Map("A_exists 1", "A_story_progress 3", "A_current_world 4", "A_current_level 1");
+		Map(Save("A_exists 1", "A_story_progress 3", "A_current_world 4", "A_current_level 1"));
 		Start(4, Misc("continue-story"));
 		foreach (int level in new[] { 1, 2 })
 		{
@@ -112,7 +104,7 @@ public class StoryWorldsTests
 	[Fact]
 	public void FinishingTheNewsTowerRollsTheCreditsThenShowsTheResults()
 	{
-		Map("A_exists 1", "A_story_progress 4", "A_viewers 3000", "A_current_world 5", "A_current_level 6", "A_current_world_perfect 1");
+		Map(Save("A_exists 1", "A_story_progress 4", "A_viewers 3000", "A_current_world 5", "A_current_level 6", "A_current_world_perfect 1"));
 		Start(5, Misc("continue-story"));
 		PlayOn(() => Player.ActiveScene != "Game");
 		Assert.Equal("Credits", Player.ActiveScene);
@@ -141,10 +133,10 @@ public class StoryWorldsTests
 	public void FollowUpEpisodePlaysItsLevelAndRecordsItsScoreAndPerfect(int world, string slip)
 	{
 		int need = ((ViewersUnlock)Data.world_unlocks[Data.WorldUnlockType.FollowUp][world - 1]).key_viewers;
-		Map("A_exists 1", "A_story_progress 5", "A_viewers " + (need - 1));
+		Map(Save("A_exists 1", "A_story_progress 5", "A_viewers " + (need - 1)));
 		Tap(GameObject.Find("Main").GetComponent<Main>().world_buttons[world - 1]);
 		Assert.False(Shown(Misc("play-follow-up")));
-		Map("A_exists 1", "A_story_progress 5", "A_viewers " + need);
+		Map(Save("A_exists 1", "A_story_progress 5", "A_viewers " + need));
 		Start(world, Misc("play-follow-up"));
 		Assert.True(Data.follow_up);
 		PlayOn(() => Arrow() != null);
