@@ -45,7 +45,7 @@ public class NeoRiot : World {
 	int action_move_idx = 0;
 	bool hero_side = LEFT;
 
-	static int transition_time_total = 7;
+	int transition_time_total = 7;
 	Move next_move;
 
 	float fall_speed = 0f;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -45,6 +46,12 @@ public class DataTests : IDisposable
 
 		LevelData plaza = Levels(1);
 		Assert.Equal(180, plaza.GetRound(1, 1, 0).combo_time); // "1-1(180):" then ">:" keeps the time
+
+		// a fractional time reads the same on a device whose locale writes it "7,5"
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		try { Assert.Equal(7.5f, new Round(new[] { "7.5" }, 200, out _).combo_time); }
+		finally { CultureInfo.CurrentCulture = culture; }
 
 		LevelData factory = Levels(4);
 		Round flipped = factory.GetRound(0, 3, 0), last = factory.GetRound(8, 0, 0);

@@ -104,7 +104,7 @@ public class MenuTests
 	{
 		Map(Save("A_exists 1"), "battery 42");
 		Assert.Contains(Text("Version " + Init.version + ", 42"), Play.Run(OPTIONS, "wait 30", "screen"));
-		Assert.Contains("[device] open URL market://details?q=pname:com.example.game", Tap(Misc("rate-game")));
+		Assert.Contains("[device] open URL market://details?id=com.example.game", Tap(Misc("rate-game")));
 		// the legal page cannot load without a network: the local copy does, and the view stays
 		List<string> lines = Tap(Misc("terms-of-use"), "wait 5");
 		Assert.Contains("[web] shown http://www.legal-pages.example/legal/priv_tou.html#textBox_tou_a", lines);

@@ -72,6 +72,22 @@ public class StoryTests
 		Assert.Empty(Player.Errors);
 	}
 
+	// A news line that closes a cutscene shows on the TV's banner; the next tap ends the cutscene.
+	[Fact]
+	public void ANewsLineLastInTheCutsceneShowsOnTheBannerThenTheNextTapEndsIt()
+	{
+		Story.Start();
+		Story.OpenWorld(1);
+		Play.Tap(Data.Instance.Text.misc["play-story"], "wait 60");
+		GameObject.Find("TV").GetComponent<TVBehaviour>().dialogue = new List<Dialogue> {
+			new Dialogue { speaker = Data.Instance.Text.characters["NEWS"], text = "Plaza reopens" }, new Dialogue { end = true } };
+		Assert.Contains(Play.Text("Plaza reopens"), Play.Run("tap 736 1000", "wait 10", "screen"));
+		Assert.Equal("TV", Player.ActiveScene);
+		Play.Run("tap 736 1000", "wait 60");
+		Assert.Equal("Game", Player.ActiveScene);
+		Assert.Empty(Player.Errors);
+	}
+
 	[Fact]
 	public void LevelLostByWrongMovesEndsInGameOverThenReplays()
 	{

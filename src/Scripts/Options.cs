@@ -124,7 +124,7 @@ public class Options : MonoBehaviour {
 	}
 
 	void RateGame() {
-		Application.OpenURL("market://details?q=pname:com.example.game");
+		Application.OpenURL("market://details?id=com.example.game");
 	}
 
 	public bool Toggle(bool? set = null) {

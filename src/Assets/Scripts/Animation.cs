@@ -83,7 +83,10 @@ class SpriteAnimation : MonoBehaviour
             {
                 animations = animations.GetRange(1, animations.Count - 1);
                 if(animations.Count>0)
+                {
                     animations[0].Start();
+                    Do.SetSpriteIndex(gameObject, animations[0].sprite_indexes[0], false);
+                }
             }
         }
         else

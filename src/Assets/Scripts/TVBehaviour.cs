@@ -294,6 +294,7 @@ public class TVBehaviour : SceneBehaviour
                 tv.tv_text.gameObject.SetActive(true);
                 dia_idx++;
                 tv_total++;
+                if (dia_idx >= dialogue.Count || dialogue[dia_idx].end) return;
             }
 
             bool shout = false, radio = false;

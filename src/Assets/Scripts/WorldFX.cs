@@ -63,7 +63,7 @@ public class Fog : MonoBehaviour // Fog effect with drifting wisps, puffs and fa
                 SpriteRenderer sp = Do.CreateSpriteRenderer(LoadSprites.Load(1, "fog waft"));
                 sp.name = "waft " + i + "-" + j;
                 sp.transform.SetParent(transform, false);
-                sp.transform.localScale = Do.ScaleProportion(new Vector3(1.8f + i / 2, 1.5f + i, 1));
+                sp.transform.localScale = Do.ScaleProportion(new Vector3(1.8f + i / 2f, 1.5f + i, 1));
                 sp.color = new Color(1, 1, 1, 0.5f);
                 sp.transform.localPosition = new Vector3(j * (sp.bounds.size.x - 100), -i * 100);
                 sp.sortingOrder = World.fg_order + 10;

@@ -53,7 +53,7 @@ public class SaveLoad {
 	public static void Load(int file) {
 		if (PlayerPrefs.GetInt(names[file] + "exists", 0) == 1) {
 			Data.file = file;
-			Data.last_save_time_secs = 0.0f;
+			Data.last_save_time_secs = Time.realtimeSinceStartup;
 			Data.viewers = PlayerPrefs.GetInt(names[file] + "viewers",0);
 			Data.story_progress = PlayerPrefs.GetInt(names[file] + "story_progress",0);
 			for(int i = 1; i<6; ++i) {

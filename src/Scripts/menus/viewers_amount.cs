@@ -92,7 +92,7 @@ public class ViewersAmount : MonoBehaviour
     if (prev.HasValue)
       trickle_last = prev.Value;
     Set(trickle_last);
-    trickle_next = this.amt;
+    trickle_next = amt;
   }
 
   public static ViewersAmount New(Transform parent, Color color, Type? type = null)

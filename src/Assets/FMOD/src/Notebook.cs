@@ -360,7 +360,7 @@ public class Notebook : MonoBehaviour {
 	    			ChangeSection(current_section,current_page+offset,true);
 				}
 
-				if (current_section==2 && current_page+offset>=pages[2].Count-1) {
+				if (current_section==2 && current_page>=pages[2].Count-1) {
 					page_turn.gameObject.SetActive(false);
 				} else {
 					page_turn.gameObject.SetActive(true);	

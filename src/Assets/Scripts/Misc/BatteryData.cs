@@ -16,7 +16,7 @@ public class BatteryData : MonoBehaviour
 	private static void CheckLowBattery()
 	{
 		int batteryLevel = BatteryData.GetBatteryLevel();
-		if (batteryLevel == BatteryData.lowBatteryThreshold && BatteryData.lastBattery > BatteryData.lowBatteryThreshold)
+		if (batteryLevel <= BatteryData.lowBatteryThreshold && BatteryData.lastBattery > BatteryData.lowBatteryThreshold)
 		{
 			BatteryData.lowBattery = true;
 		}

@@ -41,8 +41,8 @@ public class UITV : MonoBehaviour {
 		mask_down.GetComponent<RectTransform>().pivot = new Vector2(.5f, 0);
 		mask_down.transform.localPosition = new Vector3(0, -1750);
 
-		mask_right = Do.CreateImage(transform, Do.GetColor("160044FF"), 875, 1140);
-		mask_right.transform.localPosition = new Vector3(-1110, -20);
+		mask_left = Do.CreateImage(transform, Do.GetColor("160044FF"), 875, 1140);
+		mask_left.transform.localPosition = new Vector3(-1110, -20);
 
 		mask_right = Do.CreateImage(transform, Do.GetColor("160044FF"), 875, 1140);
 		mask_right.transform.localPosition = new Vector3(1110, -20);

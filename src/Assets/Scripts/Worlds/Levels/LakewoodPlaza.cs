@@ -202,7 +202,10 @@ public class LakewoodPlaza : World
                             c.jump_to.Reset(new Vector2(CharX(c), CharY(c)),
                                 new Vector2(1472, CharY(c)), 8, 100, 8);
                         }
+                    }
 
+                    if (game.chars.leaving.Count > 0)
+                    {
                         sounds.PlaySFX("Swipe 2");
                         sounds.PlaySFX("ENID Kick", 0.4f, 0.25f);
                         sounds.PlayVO("RAD", "Lose");

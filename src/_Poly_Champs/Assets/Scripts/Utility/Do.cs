@@ -119,7 +119,7 @@ public static class Do {
 		return Resources.LoadAll<Sprite>("Images/" + path);
 	}
 
-	// Shows frame index of the object's SpriteData; -1 (Animation.DO_NOTHING) hides a SpriteRenderer.
+	// Shows frame index of the object's SpriteData; -1 (Animation.DO_NOTHING) hides a SpriteRenderer until a frame is set again.
 	public static void SetSpriteIndex(Component component, int index, bool stop_animation = false)
 	{
 		SetSpriteIndex(component.gameObject, index, stop_animation);
@@ -131,14 +131,18 @@ public static class Do {
 			g_o.GetComponent<SpriteAnimation>().EndAnimation();
 
 		SpriteRenderer sr = g_o.GetComponent<SpriteRenderer>();
+		SpriteData data = g_o.GetComponent<SpriteData>();
 		if (index == Animation.DO_NOTHING)
 		{
 			if (sr != null)
 				sr.enabled = false;
+			if (data != null)
+				data.index = index;
 			return;
 		}
 
-		SpriteData data = g_o.GetComponent<SpriteData>();
+		if (sr != null && data.index == Animation.DO_NOTHING)
+			sr.enabled = true;
 		data.index = index;
 		if (sr != null)
 			sr.sprite = data.sprites[index];

@@ -149,6 +149,7 @@ public class Music {
     {
         if (in_intro)
         {
+            songs[Do.Next(current, num_sources)] = songs[current];
             current = Do.Next(current, num_sources);
             sources[current].clip = songs[current].song;
             sources[current].time = 0f;

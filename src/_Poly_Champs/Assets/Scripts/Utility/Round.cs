@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 public class Round
@@ -29,7 +30,7 @@ public class Round
         {
             string flag_str = flag.Trim();
             float f;
-            if (float.TryParse(flag_str, out f))
+            if (float.TryParse(flag_str, NumberStyles.Float, CultureInfo.InvariantCulture, out f))
             {
                 this.combo_time = f;
             }
