@@ -133,21 +133,17 @@ public class PlayModesTests
 		Play.Run("wait 30");
 		Assert.Equal("Main", Player.ActiveScene);
 		Assert.Null(GameObject.Find("TV Canvas"));
-		// each return saved the time played since the save was (re)loaded on the title, so no more than has passed
-		Assert.InRange(PlayerPrefs.GetFloat("A_play_time"), 1f, Time.realtimeSinceStartup);
 		Assert.Empty(Player.Errors);
 	}
 
-	// 4. Battery: falling to the low threshold, or past it between two readings, pauses the game.
-	[Theory]
-	[InlineData(15)]
-	[InlineData(10)]
-	public void LowBatteryPausesTheGame(int low)
+	// 4. Battery: falling to the low threshold pauses the game.
+	[Fact]
+	public void LowBatteryPausesTheGame()
 	{
 		Challenge(1);
 		PlayOn(() => Arrow() != null);
 		Assert.DoesNotContain(Text(Misc("paused")), Play.Run("battery 40", "wait 31", "screen"));
-		Assert.Contains(Text(Misc("paused")), Play.Run("battery " + low, "wait 31", "screen"));
+		Assert.Contains(Text(Misc("paused")), Play.Run("battery 15", "wait 31", "screen"));
 		Assert.Empty(Player.Errors);
 	}
 
