@@ -145,7 +145,7 @@ public class NeoRiot : World {
 				fan.transform.localPosition = new Vector3(0f,108f);
 			}
 
-			Func<int, int, SpriteRenderer> STF_SIGN = delegate (int index, int x_mult) {
+			Func<int, int, SpriteRenderer> create_sign = delegate (int index, int x_mult) {
 				SpriteRenderer sign = Do.CreateSpriteRenderer();
 				SpriteData.AddTo(sign.gameObject, LoadSprites.Load(3, "sign_", 6, 0));
 				sign.name = "Sign "+(index+1)*x_mult;
@@ -161,8 +161,8 @@ public class NeoRiot : World {
 			left_signs = new RollingArray<SpriteRenderer>(3);
 			right_signs = new RollingArray<SpriteRenderer>(3);
 			for (int i = 0; i < 3; i++) {
-				left_signs.list[i] = STF_SIGN(i,1);
-				right_signs.list[i] = STF_SIGN(i,-1);
+				left_signs.list[i] = create_sign(i,1);
+				right_signs.list[i] = create_sign(i,-1);
 			}
 
 			this.Init(game);
@@ -323,8 +323,8 @@ public class NeoRiot : World {
 					}
 				}
 			}
-			float baseFS = (game.level_idx > 0) ? 1.3f : 1.5f;
-			BreakSign(left_signs.Offset(1), baseFS);
+			float break_fps = (game.level_idx > 0) ? 1.3f : 1.5f;
+			BreakSign(left_signs.Offset(1), break_fps);
 			if (game.level_idx == SHA) {
 				GameObject.Destroy(sparks.gameObject);
 			}
@@ -710,7 +710,7 @@ public class NeoRiot : World {
 
 
 	public override float CharX(SpriteChar c) {
-		return CharX((float)c.mult(), c.field_index);
+		return CharX(c.mult(), c.field_index);
 	}
 	public override float CharY(SpriteChar c) {
 		if (c.type == SpriteChar.Type.Opponent) {
