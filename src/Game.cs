@@ -678,7 +678,7 @@ public class Game : SceneBehaviour {
 
             // BOMB
             if (bomb_time >= 0) {
-                move_arrows.Current.SetBombProportion((float) bomb_time / (float) bomb_time_max);
+                move_arrows.Current.SetBombProportion((float) bomb_time / bomb_time_max);
                 bomb_time++;
             }
 
