@@ -24,7 +24,7 @@ public class HighScoreRow : MonoBehaviour, System.IComparable<HighScoreRow> {
 
     void Awake () {
         bg = gameObject.AddComponent<Image> ();
-        bg.GetComponent<RectTransform> ().sizeDelta = new Vector2 (650f, 90f);
+        bg.GetComponent<RectTransform> ().sizeDelta = new Vector2 (HighScores.WIDTH, 90f);
         bg.color = Do.GetColor ("dddddd");
 
         this.GetComponent<RectTransform>().pivot = new Vector2(.5f, 1f);

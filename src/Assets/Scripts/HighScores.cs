@@ -23,7 +23,7 @@ public class HighScores : MonoBehaviour {
     void Awake () {
 		bg = gameObject.AddComponent<Image> ();
         bg.GetComponent<RectTransform> ().sizeDelta = new Vector2 (WIDTH, HEIGHT);
-		bg.sprite = LoadSprites.Load (0, "skewed box");
+		bg.sprite = LoadSprites.Load (LoadSprites.UIALL, "skewed box");
 		bg.color = Color.white;
 
         header = UITextBox.NewText (this.transform, "High Scores", WIDTH, HEADER_HEIGHT, 70,

@@ -6,7 +6,7 @@ public class Lock : MonoBehaviour {
     public Text desc;
 
     void Awake () {
-        loc = Do.CreateImage (this.transform, LoadSprites.Load (2, "lock"), 100, 125);
+        loc = Do.CreateImage (this.transform, LoadSprites.Load (LoadSprites.UIMODE, "lock"), 100, 125);
         desc = UITextBox.NewText (this.transform, "", 800, 400,
              60, "Av-O", FontStyle.Normal, TextAnchor.MiddleCenter, Color.white);
        

@@ -34,7 +34,7 @@ public class MoreGames : MonoBehaviour {
 		
 		exit = Do.CreateImage (webViewBG.transform, new Color (1f, 1f, 1f, 0), 400, 275);
 
-        var exit_img = Do.CreateImage(exit.transform, LoadSprites.Load(0, "exit"), 150, 150);
+        var exit_img = Do.CreateImage(exit.transform, LoadSprites.Load(LoadSprites.UIALL, "exit"), 150, 150);
         exit_img.transform.localPosition = new Vector3(0, -30);
 
         exit.gameObject.AddComponent<Button> ().onClick.AddListener (Hide);

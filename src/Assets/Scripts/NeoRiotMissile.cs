@@ -44,7 +44,7 @@ class NeoRiotMissile: MonoBehaviour
         this.target = MotionPosTarget.AddTo(this.gameObject, this.dw);
         
         this.cross_hairs = Do.CreateSpriteRenderer();
-        SpriteData.AddTo(this.cross_hairs.gameObject, LoadSprites.Load(3, "missile-targeting_", 2));
+        SpriteData.AddTo(this.cross_hairs.gameObject, LoadSprites.Load(LoadSprites.WORLD, "missile-targeting_", 2));
         Do.SetPosition(this.cross_hairs, this.dw);
         this.cross_hairs.enabled = false;
         this.cross_hairs.sortingOrder = World.fg_order + 201;
@@ -56,7 +56,7 @@ class NeoRiotMissile: MonoBehaviour
         this.smoke_container.name = "Smoke";
         for(int i = 0; i < 5; ++i)
         {
-            this.smoke.Add(Do.CreateSpriteRenderer(LoadSprites.Load(3, "missile smoke")));
+            this.smoke.Add(Do.CreateSpriteRenderer(LoadSprites.Load(LoadSprites.WORLD, "missile smoke")));
             smoke[i].color = new Color(1,1,1,0);
             this.smoke[i].name = "Smoke " + i;
             this.smoke[i].transform.SetParent(smoke_container.transform, false);
@@ -169,7 +169,7 @@ class NeoRiotMissile: MonoBehaviour
      */
     public static NeoRiotMissile New(Vector3 shoot_from, Vector3 dw)
     {
-        NeoRiotMissile m = Do.CreateSpriteRenderer(LoadSprites.Load(3, "missile")).gameObject.AddComponent<NeoRiotMissile>();
+        NeoRiotMissile m = Do.CreateSpriteRenderer(LoadSprites.Load(LoadSprites.WORLD, "missile")).gameObject.AddComponent<NeoRiotMissile>();
         m.shoot_from = shoot_from;
         m.dw = dw;
         return m;

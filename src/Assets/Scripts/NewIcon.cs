@@ -5,7 +5,7 @@ public class NewIcon {
     public NewIcon () { }
 
     public static Image New (Transform canvas, float x, float y, float size = .8f) {
-        Image icon = Do.CreateImage (canvas.transform, LoadSprites.Load (0, "skewed box"), 200, 100);
+        Image icon = Do.CreateImage (canvas.transform, LoadSprites.Load (LoadSprites.UIALL, "skewed box"), 200, 100);
 
         icon.color = Color.blue;
         icon.transform.localPosition = new Vector3 (x, y);

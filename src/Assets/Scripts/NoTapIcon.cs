@@ -14,7 +14,7 @@ public class NoTapIcon :  MonoBehaviour {
         image = this.gameObject.AddComponent<Image>();
         this.GetComponent <RectTransform>().sizeDelta = new Vector2 (180, 210);
 
-        image.sprite = LoadSprites.Load (2, "no_tap");
+        image.sprite = LoadSprites.Load (LoadSprites.UIMODE, "no_tap");
 
         MotionPosTarget.AddTo(this.gameObject, new Vector3 (-250, 300), 0.5f, true).proportional = false;
         MotionScaleCycle.AddTo(this.gameObject, 0.1f, 0.1f, 1f, 0f, false);

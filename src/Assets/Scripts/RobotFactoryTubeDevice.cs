@@ -11,7 +11,7 @@ public class RobotFactoryTubeDevice : MonoBehaviour
     {
         transform.SetParent(parent, false);
         device = gameObject.AddComponent<SpriteRenderer>();
-        device.sprite = LoadSprites.Load(3, "tube device");
+        device.sprite = LoadSprites.Load(LoadSprites.WORLD, "tube device");
         device.sortingOrder = World.bg_order + 1;
         device.transform.localScale = new Vector3(0.8f, 0.8f);
         device.transform.localPosition = new Vector3[]
@@ -20,13 +20,13 @@ public class RobotFactoryTubeDevice : MonoBehaviour
             new Vector3(112, -230),
             new Vector3(310, 130),
         } [num];
-        switcherino = Do.CreateSpriteRenderer(transform, LoadSprites.Load(3, "tube device switch"));
+        switcherino = Do.CreateSpriteRenderer(transform, LoadSprites.Load(LoadSprites.WORLD, "tube device switch"));
         switcherino.sortingOrder = World.bg_order + 2;
         switcherino.transform.localPosition = new Vector3(0, 172);
-        tube = Do.CreateSpriteRenderer(transform, LoadSprites.Load(3, "tube device tube"));
+        tube = Do.CreateSpriteRenderer(transform, LoadSprites.Load(LoadSprites.WORLD, "tube device tube"));
         tube.sortingOrder = World.bg_order;
         tube.transform.localPosition = new Vector3(0, 194);
-        contents = Do.CreateSpriteRenderer(transform, LoadSprites.Load(3, "tube contents " + num));
+        contents = Do.CreateSpriteRenderer(transform, LoadSprites.Load(LoadSprites.WORLD, "tube contents " + num));
         contents.sortingOrder = World.bg_order + 3;
         contents.transform.localPosition = new Vector3(0, 410);
         MotionPosShake.AddTo(gameObject, 0, 0, 0.9f, 0);

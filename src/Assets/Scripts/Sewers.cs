@@ -96,7 +96,7 @@ public class Sewers : World {
             bg_overlays.Add(overlay);
             var wave = Do.CreateSpriteRenderer(bgs.Offset(i).transform);
             wave.sortingOrder = bg_order + 10;
-            SpriteData.AddTo(wave.gameObject, LoadSprites.Load(3, "wave_", 5));
+            SpriteData.AddTo(wave.gameObject, LoadSprites.Load(LoadSprites.WORLD, "wave_", 5));
             wave.transform.localScale = new Vector3(3f, 3f);
             wave.color = new Color(1f, 1f, 1f, 0.5f);
             if (i == 0) {
@@ -119,7 +119,7 @@ public class Sewers : World {
         }
 
         // other
-        fish = Do.CreateSpriteRenderer(LoadSprites.Load(3, "fish"));
+        fish = Do.CreateSpriteRenderer(LoadSprites.Load(LoadSprites.WORLD, "fish"));
         fish.name = "fish";
         fish.transform.localScale = new Vector3(2f, 2f, 1f);
         fish.sortingOrder = CharOrder(0) + 5;
@@ -134,7 +134,7 @@ public class Sewers : World {
                 var r = Do.CreateSpriteRenderer();
                 r.name = "Junk " + j;
                 r.transform.localScale = new Vector3(2f, 2f);
-                SpriteData.AddTo(r.gameObject, LoadSprites.Load(3, "junk", 3));
+                SpriteData.AddTo(r.gameObject, LoadSprites.Load(LoadSprites.WORLD, "junk", 3));
                 MotionPosTarget.AddTo(r.gameObject, new Vector3(-1472f, 0f), 120f, false, true);
                 Do.SetPosition(r.gameObject, -1472f, CharY(0) + (2-j)*lane_size - 30f);
                 junk[j] = r;
@@ -144,9 +144,9 @@ public class Sewers : World {
 
         // surf boards
         boards = new Dictionary<string, SpriteRenderer>{
-            {"DW", Do.CreateSpriteRenderer(LoadSprites.Load(3, "surfboard 2"))},
-            {"RAD", Do.CreateSpriteRenderer(LoadSprites.Load(3, "surfboard 0"))},
-            {"DEN", Do.CreateSpriteRenderer(LoadSprites.Load(3, "surfboard 1"))}
+            {"DW", Do.CreateSpriteRenderer(LoadSprites.Load(LoadSprites.WORLD, "surfboard 2"))},
+            {"RAD", Do.CreateSpriteRenderer(LoadSprites.Load(LoadSprites.WORLD, "surfboard 0"))},
+            {"DEN", Do.CreateSpriteRenderer(LoadSprites.Load(LoadSprites.WORLD, "surfboard 1"))}
         };
         foreach (var kvp in boards) {
             kvp.Value.transform.localScale = new Vector3(1.35f, 1.35f, 1f);
@@ -178,12 +178,12 @@ public class Sewers : World {
         }
 
         if (Data.follow_up) {
-            var subs = Do.CreateSpriteRenderer(LoadSprites.Load(3, "sub"));
+            var subs = Do.CreateSpriteRenderer(LoadSprites.Load(LoadSprites.WORLD, "sub"));
         }
 
         // splash
         splash = Do.CreateSpriteRenderer();
-        SpriteData.AddTo(splash.gameObject, LoadSprites.Load(3, "splash_", 4));
+        SpriteData.AddTo(splash.gameObject, LoadSprites.Load(LoadSprites.WORLD, "splash_", 4));
         splash.gameObject.AddComponent<SpriteAnimation>();
         splash.enabled = false;
         splash.transform.localScale = new Vector3(2f, 2f);
@@ -272,13 +272,13 @@ public class Sewers : World {
                     c.jump_to.Reset(Do.GetPosition(c), CharV(c), 30, 800f);
                 }
 
-                var fog1 = Do.CreateSpriteRenderer(game.opponents[0].transform, LoadSprites.Load(ACTION1, "fog puff 1"));
+                var fog1 = Do.CreateSpriteRenderer(game.opponents[0].transform, LoadSprites.Load(LoadSprites.ALLWORLDS, "fog puff 1"));
                 fog1.transform.localScale = new Vector3(3f, 3f);
                 fog1.transform.localPosition = new Vector3(7f, 350f);
                 MotionRotateOverTime.AddTo(fog1.gameObject, -2f, 1f, -1);
                 fog1.sortingOrder = CharOrder(0) - 2;
 
-                var fog2 = Do.CreateSpriteRenderer(game.opponents[0].transform, LoadSprites.Load(ACTION1, "fog puff 2"));
+                var fog2 = Do.CreateSpriteRenderer(game.opponents[0].transform, LoadSprites.Load(LoadSprites.ALLWORLDS, "fog puff 2"));
                 fog2.transform.localScale = new Vector3(2f, 2f);
                 fog2.transform.localPosition = new Vector3(-98f, 425f);
                 MotionRotateOverTime.AddTo(fog2.gameObject, 2.5f, 1f, -1);

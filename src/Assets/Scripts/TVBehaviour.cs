@@ -49,7 +49,7 @@ public class TVBehaviour : SceneBehaviour
             }}
         });
 
-		loading_ad = Do.CreateImage(transform, LoadSprites.Load(0, "loading"), 100, 100);
+		loading_ad = Do.CreateImage(transform, LoadSprites.Load(LoadSprites.UIALL, "loading"), 100, 100);
 		loading_ad.transform.localPosition = new Vector3(0, 840);
 		MotionRotateOverTime.AddTo(loading_ad.gameObject, 10, 1, -1, 0);
 		loading_ad.gameObject.SetActive(false);
@@ -121,7 +121,7 @@ public class TVBehaviour : SceneBehaviour
                         tap.GetComponent<MotionPosTarget>().speed = 0;
 
                         pause_button = Do.CreateImage(ui_canvas.transform, new Color(1, 1, 1, 0), 1000, 300);
-                        Image pause = Do.CreateImage(pause_button.transform, LoadSprites.Load(2, "pause"), 150, 140);
+                        Image pause = Do.CreateImage(pause_button.transform, LoadSprites.Load(LoadSprites.UIMODE, "pause"), 150, 140);
                         pause_button.name = "Pause Button";
                         pause_button.transform.localScale = Do.ScaleProportion(pause_button.transform.localScale);
                         Do.SetPosition(pause_button, 0, pause_button_y);
@@ -146,7 +146,7 @@ public class TVBehaviour : SceneBehaviour
                         tv.tv_text.text.text = Data.Instance.Text.misc["action-news"];
                         tv.tv_static.alpha = 0.1f;
                         tv.tv_slide.GetComponent<MotionColorTarget>().SetTarget(Color.white);
-                        watch_okko = Do.CreateImage(ui_canvas.transform, LoadSprites.Load(2, "watch okko"), 682, 150);
+                        watch_okko = Do.CreateImage(ui_canvas.transform, LoadSprites.Load(LoadSprites.UIMODE, "watch okko"), 682, 150);
                         watch_okko.name = "WatchOKKO";
                         watch_okko.transform.localScale = new Vector3(1.3f, 1.3f);
                         MotionPosTarget.AddTo(watch_okko.gameObject, new Vector3(32+238, -136), .4f, true);

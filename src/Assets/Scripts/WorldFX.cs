@@ -7,7 +7,7 @@ class Explosion : MonoBehaviour
     {
         SpriteRenderer exp = Do.CreateSpriteRenderer();
         exp.gameObject.AddComponent<Explosion>();
-        SpriteData.AddTo(exp.gameObject, LoadSprites.Load(1, "explosion_", 4));
+        SpriteData.AddTo(exp.gameObject, LoadSprites.Load(LoadSprites.ALLWORLDS, "explosion_", 4));
         exp.gameObject.AddComponent<SpriteAnimation>();
         MotionScaleTarget.AddTo(exp.gameObject, new Vector3(3, 3, 1), 0.05f, 1, true);
         MotionColorTarget.AddTo(exp.gameObject, new Color(1, 1, 1, 0), 0.1f, 1);
@@ -60,7 +60,7 @@ public class Fog : MonoBehaviour // Fog effect with drifting wisps, puffs and fa
             wafts[i] = new RollingArray<SpriteRenderer>(2);
             for (int j = 0; j < wafts[i].Count; j++)
             {
-                SpriteRenderer sp = Do.CreateSpriteRenderer(LoadSprites.Load(1, "fog waft"));
+                SpriteRenderer sp = Do.CreateSpriteRenderer(LoadSprites.Load(LoadSprites.ALLWORLDS, "fog waft"));
                 sp.name = "waft " + i + "-" + j;
                 sp.transform.SetParent(transform, false);
                 sp.transform.localScale = Do.ScaleProportion(new Vector3(1.8f + i / 2f, 1.5f + i, 1));
@@ -75,7 +75,7 @@ public class Fog : MonoBehaviour // Fog effect with drifting wisps, puffs and fa
         puffs = new RollingArray<SpriteRenderer>(4);
         for (int i = 0; i < puffs.Count; i++)
         {
-            SpriteRenderer sp = Do.CreateSpriteRenderer(LoadSprites.Load(1, "fog puff " + Random.Range(1, 3)));
+            SpriteRenderer sp = Do.CreateSpriteRenderer(LoadSprites.Load(LoadSprites.ALLWORLDS, "fog puff " + Random.Range(1, 3)));
             sp.name = "puff " + i;
             sp.transform.SetParent(transform, false);
             sp.transform.localScale = new Vector3(3, 3, 1);
@@ -89,7 +89,7 @@ public class Fog : MonoBehaviour // Fog effect with drifting wisps, puffs and fa
         faces = new RollingArray<SpriteRenderer>(6);
         for (int i = 0; i < faces.Count; i++)
         {
-            SpriteRenderer f = Do.CreateSpriteRenderer(LoadSprites.Load(1, "fog-face_" + Random.Range(0, 5)));
+            SpriteRenderer f = Do.CreateSpriteRenderer(LoadSprites.Load(LoadSprites.ALLWORLDS, "fog-face_" + Random.Range(0, 5)));
             f.name = "Fog Face";
             f.transform.SetParent(transform, false);
             f.sortingOrder = World.fg_order + 190;

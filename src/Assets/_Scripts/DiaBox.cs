@@ -16,25 +16,25 @@ public class DiaBox : MonoBehaviour
   {
     name = "Dia Box";
 
-    text_bg = Do.CreateImage(transform, LoadSprites.Load(2, "diabox"), 1100f, 300f);
+    text_bg = Do.CreateImage(transform, LoadSprites.Load(LoadSprites.UIMODE, "diabox"), 1100f, 300f);
     SpriteData.AddTo(text_bg.gameObject,
-      LoadSprites.Load(2, "diabox"),
-      LoadSprites.Load(2, "diabox_shout"),
-      LoadSprites.Load(2, "diabox_electronic")
+      LoadSprites.Load(LoadSprites.UIMODE, "diabox"),
+      LoadSprites.Load(LoadSprites.UIMODE, "diabox_shout"),
+      LoadSprites.Load(LoadSprites.UIMODE, "diabox_electronic")
     );
     text_bg.GetComponent<RectTransform>().pivot = new Vector2(.5f, 0f);
     text = UITextBox.NewText(text_bg.transform, string.Empty, 950f, 200f, 80, "Lakefont", FontStyle.Normal, TextAnchor.MiddleCenter, Color.black, null, ContentSizeFitter.FitMode.PreferredSize);
 
-    char_bg = Do.CreateImage(transform, LoadSprites.Load(0, "circle"), 250f, 250f);
+    char_bg = Do.CreateImage(transform, LoadSprites.Load(LoadSprites.UIALL, "circle"), 250f, 250f);
     char_icon = Do.CreateImage(char_bg.transform, 300f, 300f);
     MotionScaleCycle.AddTo(char_icon.gameObject, .05f, .05f, 1f, 0f, false);
 
-    name_bg = Do.CreateImage(transform, LoadSprites.Load(2, "diabox_name"), 800f, 100f);
+    name_bg = Do.CreateImage(transform, LoadSprites.Load(LoadSprites.UIMODE, "diabox_name"), 800f, 100f);
     name_text = UITextBox.NewText(name_bg.transform, string.Empty, 800f, 100f, 46, "Av-Heavy", FontStyle.Normal, TextAnchor.MiddleCenter, Color.white, ContentSizeFitter.FitMode.PreferredSize, null);
 
-    tap_bg = Do.CreateImage(transform, LoadSprites.Load(0, "circle"), 100f, 100f);
+    tap_bg = Do.CreateImage(transform, LoadSprites.Load(LoadSprites.UIALL, "circle"), 100f, 100f);
     MotionScaleCycle.AddTo(tap_bg.gameObject, .1f, .1f, 1f, 0f, false);
-    tap = Do.CreateImage(tap_bg.transform, LoadSprites.Load(0, "tap"), 90f, 90f);
+    tap = Do.CreateImage(tap_bg.transform, LoadSprites.Load(LoadSprites.UIALL, "tap"), 90f, 90f);
 
     Do.SetPosition(this, 0f, -2592f, false, false);
     MotionPosTarget.AddTo(gameObject, new Vector3(0f, -2592f), .26f, true, false, false);

@@ -18,23 +18,23 @@ public class GameOver : MonoBehaviour
   {
     name = "Game Over";
 
-    bg = Do.CreateImage(transform, LoadSprites.Load(2, "GameOver"), 1482f, 2602f);
+    bg = Do.CreateImage(transform, LoadSprites.Load(LoadSprites.UIMODE, "GameOver"), 1482f, 2602f);
     bg.transform.localScale = Do.ScaleProportion(bg.transform.localScale);
     MotionColorCycle.AddTo(bg.gameObject, Color.white, Do.GetColor("ECECECFF"), .01f, .003f);
 
     banner = UITextBox.New(transform, string.Empty, 1300f, 500f, 180, "av-blackO", FontStyle.Normal, TextAnchor.MiddleCenter, Color.white, Do.GetColor("160044FF"));
-    banner.GetComponent<Image>().sprite = LoadSprites.Load(0, "skewed box");
+    banner.GetComponent<Image>().sprite = LoadSprites.Load(LoadSprites.UIALL, "skewed box");
     Do.SetPosition(banner, 0f, 405f);
 
     buttons_bg = Do.CreateImage(transform, Do.GetColor("46007AFF"), Do.ScaleProportion(1200f), 400f);
     buttons_bg.transform.localPosition = new Vector3(0f, -1050f);
     MotionPosTarget.AddTo(buttons_bg.gameObject, Do.GetPosition(buttons_bg), .3f, true, false, false);
 
-    play = new GameObject().AddComponent<SkewedButton>().Init(buttons_bg.transform, Do.GetColor("00D82EFF"), false, LoadSprites.Load(0, "replay"));
+    play = new GameObject().AddComponent<SkewedButton>().Init(buttons_bg.transform, Do.GetColor("00D82EFF"), false, LoadSprites.Load(LoadSprites.UIALL, "replay"));
     play.transform.localScale = new Vector3(.8f, .8f);
     play.transform.localPosition = new Vector3(300, 0);
 
-    return_map = new GameObject().AddComponent<SkewedButton>().Init(buttons_bg.transform, Do.GetColor("FF0064FF"), false, LoadSprites.Load(0, "skewed box"));
+    return_map = new GameObject().AddComponent<SkewedButton>().Init(buttons_bg.transform, Do.GetColor("FF0064FF"), false, LoadSprites.Load(LoadSprites.UIALL, "skewed box"));
     return_map.transform.localScale = new Vector3(.8f, .8f);
     return_map.transform.localPosition = new Vector3(-300, 0);
 
@@ -43,13 +43,13 @@ public class GameOver : MonoBehaviour
     dynamite.transform.localScale = new Vector3(.7f, .7f);
     dynamite.gameObject.SetActive(false);
 
-    dialogue = Do.CreateImage(transform, LoadSprites.Load(2, "mini dialogue box"), 1000f, 500f);
+    dialogue = Do.CreateImage(transform, LoadSprites.Load(LoadSprites.UIMODE, "mini dialogue box"), 1000f, 500f);
     MotionPosTarget.AddTo(dialogue.gameObject, new Vector3(200, 400), .27f, true, false, false);
     dialogue_text = UITextBox.NewText(dialogue.transform, string.Empty, 900f, 350f, 70, "Lakefont", FontStyle.Normal, TextAnchor.MiddleCenter, Color.black);
     dialogue_text.transform.localPosition = new Vector3(0, 30f);
     dialogue.gameObject.SetActive(false);
 
-    loading_ad = Do.CreateImage(transform, LoadSprites.Load(0, "loading"), 100f, 100f);
+    loading_ad = Do.CreateImage(transform, LoadSprites.Load(LoadSprites.UIALL, "loading"), 100f, 100f);
     loading_ad.transform.localPosition = new Vector3(0f, 840f);
     MotionRotateOverTime.AddTo(loading_ad.gameObject, 10f, 1f, -1, 0f);
     loading_ad.gameObject.SetActive(false);

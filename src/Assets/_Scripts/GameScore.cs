@@ -18,11 +18,11 @@ public class GameScore : MonoBehaviour
   void Awake()
   {
     tv = gameObject.AddComponent<Image>();
-    tv.sprite = LoadSprites.Load(2, "viewers bg");
+    tv.sprite = LoadSprites.Load(LoadSprites.UIMODE, "viewers bg");
     tv.GetComponent<RectTransform>().sizeDelta = new Vector2(280f, 200f);
     tv.GetComponent<RectTransform>().pivot = new Vector2(.5f, 0f);
 
-    antennae = Do.CreateImage(transform, LoadSprites.Load(2, "viewers wiggle"), 180f, 80f);
+    antennae = Do.CreateImage(transform, LoadSprites.Load(LoadSprites.UIMODE, "viewers wiggle"), 180f, 80f);
     antennae.GetComponent<RectTransform>().pivot = new Vector2(.5f, 0f);
     antennae.transform.localPosition = new Vector3(0f, 190f);
     antennae.gameObject.AddComponent<MotionWiggle>();
@@ -31,7 +31,7 @@ public class GameScore : MonoBehaviour
     MotionScaleTarget.AddTo(total_viewers.gameObject, new Vector3(.8f, .8f), .3f, 1f, true);
     total_viewers.transform.localPosition = new Vector3(-60, 110);
 
-    streak_bg = Do.CreateImage(transform, LoadSprites.Load(2, "mini dialogue box"), 400f, 200f);
+    streak_bg = Do.CreateImage(transform, LoadSprites.Load(LoadSprites.UIMODE, "mini dialogue box"), 400f, 200f);
     streak_bg.color = Do.GetColor("5420ff");
     streak_bg.transform.localScale = new Vector3(-1, 1);
     MotionPosTarget.AddTo(streak_bg.gameObject, new Vector3(-100, 400), .3f, true, false, false);
@@ -41,7 +41,7 @@ public class GameScore : MonoBehaviour
     streak_viewers.transform.localPosition = new Vector3(75, 15);
     streak_bg.gameObject.SetActive(false);
 
-    pause_bg = Do.CreateImage(transform, LoadSprites.Load(2, "mini dialogue box"), 400f, 200f);
+    pause_bg = Do.CreateImage(transform, LoadSprites.Load(LoadSprites.UIMODE, "mini dialogue box"), 400f, 200f);
     pause_bg.color = Do.GetColor("ff0000");
     pause_bg.transform.localScale = new Vector3(-1, 1);
     MotionPosTarget.AddTo(pause_bg.gameObject, new Vector3(-100, 400), .3f, true, false, false);
@@ -51,7 +51,7 @@ public class GameScore : MonoBehaviour
     pause_viewers.transform.localPosition = new Vector3(75, 15);
     pause_bg.gameObject.SetActive(false);
 
-    perfect = Do.CreateImage(transform, LoadSprites.Load(0, "perfect"), 40f, 40f);
+    perfect = Do.CreateImage(transform, LoadSprites.Load(LoadSprites.UIALL, "perfect"), 40f, 40f);
     perfect.transform.localPosition = new Vector3(-95f, 170f);
     perfect.color = Do.GetColor("a759ff");
   }

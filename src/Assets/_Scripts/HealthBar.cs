@@ -24,7 +24,7 @@ internal class HealthBar : MonoBehaviour
 
     for (int i = 0; i < 13; i++)
     {
-      dividers.Add(Do.CreateImage(dividers_holder.transform, LoadSprites.Load(2, "health bar divider"), 50f, 160f));
+      dividers.Add(Do.CreateImage(dividers_holder.transform, LoadSprites.Load(LoadSprites.UIMODE, "health bar divider"), 50f, 160f));
       dividers[i].name = "Divider " + i;
       dividers[i].GetComponent<RectTransform>().pivot = new Vector2(.5f, .85f);
     }
@@ -36,7 +36,7 @@ internal class HealthBar : MonoBehaviour
     for (int i = 0; i < 15; i++)
     {
       nodes.Add(Do.CreateImage(nodes_holder.transform, 105, 70));
-      SpriteData.AddTo(nodes[i].gameObject, new Sprite[] { LoadSprites.Load(2, "health bar node"), LoadSprites.Load(2, "health bar node pain") });
+      SpriteData.AddTo(nodes[i].gameObject, new Sprite[] { LoadSprites.Load(LoadSprites.UIMODE, "health bar node"), LoadSprites.Load(LoadSprites.UIMODE, "health bar node pain") });
       nodes[i].name = "Node " + i;
       nodes[i].transform.localPosition = new Vector3(80 + i * 100, -210 - i * 19);
       nodes[i].gameObject.SetActive(false);

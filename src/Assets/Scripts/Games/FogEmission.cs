@@ -23,7 +23,7 @@ public class FogEmission : MonoBehaviour
     {
         if (puffs.Count < num)
         {
-            SpriteRenderer p = Do.CreateSpriteRenderer(transform, LoadSprites.Load(1, "fog puff " + (puffs.Count % 2 + 1)));
+            SpriteRenderer p = Do.CreateSpriteRenderer(transform, LoadSprites.Load(LoadSprites.ALLWORLDS, "fog puff " + (puffs.Count % 2 + 1)));
             p.name = "Fog Puff " + puffs.Count;
             MotionPosDir.AddTo(p.gameObject, Mathf.PI / 2, 3f);
             MotionScaleOverTime.AddTo(p.gameObject, new Vector3(0.02f, 0.02f));

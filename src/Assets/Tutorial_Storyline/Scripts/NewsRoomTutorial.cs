@@ -55,13 +55,13 @@ public class NewsRoomTutorial: World
         Do.SetBGScale(this.bg, false, false, true);
 
         // Load green screen
-        this.gs = Do.CreateSpriteRenderer(LoadSprites.Load(3, "green screen"));
+        this.gs = Do.CreateSpriteRenderer(LoadSprites.Load(LoadSprites.WORLD, "green screen"));
         this.gs.transform.SetParent(this.bg.transform, false);
         this.gs.transform.localPosition = new Vector3(0, -95);
         this.gs.sortingOrder = -6;
 
         // Load mountains
-        this.mountains = Do.CreateSpriteRenderer(LoadSprites.Load(3, "mountains"));
+        this.mountains = Do.CreateSpriteRenderer(LoadSprites.Load(LoadSprites.WORLD, "mountains"));
         this.mountains.transform.SetParent(this.gs.transform, false);
         this.mountains.sortingOrder = -5;
 
@@ -72,7 +72,7 @@ public class NewsRoomTutorial: World
         {
             this.snow_speeds.Add(Random.Range(-0.5f, -30));
 
-            var snow = Do.CreateSpriteRenderer(LoadSprites.Load(3, "snow"));
+            var snow = Do.CreateSpriteRenderer(LoadSprites.Load(LoadSprites.WORLD, "snow"));
             snow.transform.localPosition = new Vector3(Random.Range(-368 * 2, 368 * 2), Random.Range(-648 * 2, 648 * 2));
             snow.sortingOrder = i - 5;
             snow.transform.localScale = new Vector3(1 + i/15f, 1 + i/15f);
@@ -157,10 +157,10 @@ public class NewsRoomTutorial: World
             {
                 for(int i = 0; i < NUM_SNOW; ++i)
                 {
-                    if(Do.GetPosition(this.snows[(this.snow_idx+i)%20]).x <= -368 * 2 || Do.GetPosition(this.snows[(this.snow_idx+i)%20]).y <= -648 * 1.2f)
+                    if(Do.GetPosition(this.snows[(this.snow_idx+i)%NUM_SNOW]).x <= -368 * 2 || Do.GetPosition(this.snows[(this.snow_idx+i)%NUM_SNOW]).y <= -648 * 1.2f)
                     {
-                        Do.SetPosition(this.snows[(this.snow_idx+i)%20], Random.Range(0, 368*2 * 1.6f), 648 * 2);
-                        this.snow_idx = (this.snow_idx + 1) % 20;
+                        Do.SetPosition(this.snows[(this.snow_idx+i)%NUM_SNOW], Random.Range(0, 368*2 * 1.6f), 648 * 2);
+                        this.snow_idx = (this.snow_idx + 1) % NUM_SNOW;
                         break;
                     }
                 }

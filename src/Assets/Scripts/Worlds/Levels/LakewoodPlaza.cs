@@ -133,7 +133,7 @@ public class LakewoodPlaza : World
             fan.transform.localPosition = new Vector3(0, 536);
             fan.GetComponent<SpriteRenderer>().enabled = false;
 
-            SpriteRenderer cream = Do.CreateSpriteRenderer(LoadSprites.Load(0, "rounded rect"));
+            SpriteRenderer cream = Do.CreateSpriteRenderer(LoadSprites.Load(LoadSprites.UIALL, "rounded rect"));
             cream.transform.localPosition = new Vector3(0, 2500);
             cream.transform.localScale = new Vector3(10, 2);
             cream.color = Do.GetColor("FDF5D0FF");
@@ -146,7 +146,7 @@ public class LakewoodPlaza : World
             if (Data.game_type == Game.Type.Challenge || Data.follow_up)
                 Do.SetPosition(fog, 0, -2592, false, true);
 
-            ball = Do.CreateSpriteRenderer(LoadSprites.Load(3, "ball"));
+            ball = Do.CreateSpriteRenderer(LoadSprites.Load(LoadSprites.WORLD, "ball"));
         }
         else if (load_count == 7)
         {
