@@ -192,7 +192,7 @@ public class LakewoodPlaza : World
                     {
                         if (c.character.id == "ENID")
                         {
-                            c.GetComponent<SpriteRenderer>().sortingOrder = CharOrder(KO) + 20;
+                            c.GetComponent<SpriteRenderer>().sortingOrder = CharOrder(0) + 20;
                             c.jump_to.Reset(new Vector2(CharX(c), CharY(c)),
                                 new Vector2(1472, CharY(c) - 300), 15, 100);
                             Do.SetSpriteAnimation(c.gameObject, new List<int> {9}, 3, false);
@@ -321,7 +321,7 @@ public class LakewoodPlaza : World
             }
             if (!game.move_success && game.move.mods.Contains(Move.Mod.Bomb))
             {
-                ball.GetComponent<MotionPosJumpTo>().Reset(new Vector2(CharX(-1, KO), 400), new Vector2(175, -363), 10, 500);
+                ball.GetComponent<MotionPosJumpTo>().Reset(new Vector2(CharX(-1, 0), 400), new Vector2(175, -363), 10, 500);
             }
         }
     }
