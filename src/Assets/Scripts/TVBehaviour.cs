@@ -338,15 +338,15 @@ public class TVBehaviour : SceneBehaviour
                         }
                         break;
                     case "static":
-                        float static__;
-                        if (float.TryParse(code[1], out static__)) {
-                            tv.tv_static.alpha = static__;
+                        float static_alpha;
+                        if (float.TryParse(code[1], out static_alpha)) {
+                            tv.tv_static.alpha = static_alpha;
                         }
                         break;
                     case "shake":
-                        float shake__;
-                        if (float.TryParse(code[1], out shake__)) {
-                            tv.shake.SetRange(shake__);
+                        float shake_range;
+                        if (float.TryParse(code[1], out shake_range)) {
+                            tv.shake.SetRange(shake_range);
                         }
                         else {
                             tv.shake.SetRange(5);

@@ -170,12 +170,12 @@ public class ScoreData {
 	}
 	
 	public static int GetScoreIndex(Game.Type game_type, int world, int index) {
-		List<int> colors = new List<int>();
+		List<int> world_scores = new List<int>();
 		foreach (int score in scores[game_type][world-1].Values) {
-			colors.Add(score);
+			world_scores.Add(score);
 		}
-		colors.Sort();
-		return colors[index];		
+		world_scores.Sort();
+		return world_scores[index];		
 	}
 	
 	public static int StreakScore(int streak) {

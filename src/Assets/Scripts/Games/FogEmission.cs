@@ -3,7 +3,7 @@ using UnityEngine;
 
 public class FogEmission : MonoBehaviour
 {
-    static int num = 6;
+    static int max_puffs = 6;
     static int every = 10;
 
     List<SpriteRenderer> puffs = new List<SpriteRenderer>();
@@ -21,7 +21,7 @@ public class FogEmission : MonoBehaviour
 
     void Puff()
     {
-        if (puffs.Count < num)
+        if (puffs.Count < max_puffs)
         {
             SpriteRenderer p = Do.CreateSpriteRenderer(transform, LoadSprites.Load(LoadSprites.ALLWORLDS, "fog puff " + (puffs.Count % 2 + 1)));
             p.name = "Fog Puff " + puffs.Count;
@@ -31,7 +31,7 @@ public class FogEmission : MonoBehaviour
             puffs.Add(p);
         }
         SpriteRenderer puff = puffs[next];
-        next = (next + 1) % num;
+        next = (next + 1) % max_puffs;
         puff.sortingOrder = sorting_order;
         puff.transform.localPosition = offset;
         puff.transform.localScale = new Vector3(0.5f, 0.5f, 1);

@@ -29,37 +29,37 @@ public class BatteryData : MonoBehaviour
 		{
 			try
 			{
-				using (AndroidJavaClass androidJavaClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+				using (AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
 				{
-					if (androidJavaClass != null)
+					if (unityPlayer != null)
 					{
-						using (AndroidJavaObject androidJavaObject = androidJavaClass.GetStatic<AndroidJavaObject>("currentActivity"))
+						using (AndroidJavaObject activity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity"))
 						{
-							if (androidJavaObject != null)
+							if (activity != null)
 							{
-								using (AndroidJavaObject androidJavaObject2 = new AndroidJavaObject("android.content.IntentFilter", new object[] { "android.intent.action.BATTERY_CHANGED" }))
+								using (AndroidJavaObject intentFilter = new AndroidJavaObject("android.content.IntentFilter", new object[] { "android.intent.action.BATTERY_CHANGED" }))
 								{
-									using (AndroidJavaObject androidJavaObject3 = androidJavaObject.Call<AndroidJavaObject>("registerReceiver", new object[]
+									using (AndroidJavaObject batteryStatus = activity.Call<AndroidJavaObject>("registerReceiver", new object[]
 									{
 										null,
-										androidJavaObject2
+										intentFilter
 									}))
 									{
-										int num = androidJavaObject3.Call<int>("getIntExtra", new object[]
+										int level = batteryStatus.Call<int>("getIntExtra", new object[]
 										{
 											"level",
 											-1
 										});
-										int num2 = androidJavaObject3.Call<int>("getIntExtra", new object[]
+										int scale = batteryStatus.Call<int>("getIntExtra", new object[]
 										{
 											"scale",
 											-1
 										});
-										if (num == -1 || num2 == -1)
+										if (level == -1 || scale == -1)
 										{
 											return 50;
 										}
-										return (int)Math.Round((double)((float)num / (float)num2 * 100f));
+										return (int)Math.Round((double)((float)level / (float)scale * 100f));
 									}
 								}
 							}
