@@ -58,10 +58,8 @@ public class HighScoreRow : MonoBehaviour, System.IComparable<HighScoreRow> {
             title_text.transform.localScale = Vector3.one;
         }
         if (score_text.GetComponent<RectTransform>().sizeDelta.x > HighScoreRow.SCORE_WIDTH) {
-            var width = HighScoreRow.SCORE_WIDTH;
-
             score_text.transform.localScale = new Vector3(
-                    width / score_text.GetComponent<RectTransform>().sizeDelta.x, 1f, 1f);
+                    HighScoreRow.SCORE_WIDTH / score_text.GetComponent<RectTransform>().sizeDelta.x, 1f, 1f);
         } else {
             score_text.transform.localScale = Vector3.one;
         }

@@ -28,7 +28,7 @@ public class MoreGames : MonoBehaviour {
 		webView = new GameObject ().AddComponent<UniWebView> ();
 		webView.toolBarShow = false;
 		webView.zoomEnable = false;
-        webView.insets =  new UniWebViewEdgeInsets((int)((float)UniWebViewHelper.screenHeight / (float)Screen.height * 200f), 0, 0, 0);
+        webView.insets =  new UniWebViewEdgeInsets((int)((float)UniWebViewHelper.screenHeight / Screen.height * 200f), 0, 0, 0);
         webView.backButtonEnable = false;
 		webView.OnReceivedKeyCode += GetWebViewKey;
 		

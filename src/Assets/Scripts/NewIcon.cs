@@ -14,7 +14,7 @@ public class NewIcon {
 
         MotionScaleCycle.AddTo (icon.gameObject, 0.1f, 0.1f, 1f, 0f, false);
 
-        Text text = UITextBox.NewText(icon.transform, Data.Instance.Text.misc["new"], 200, 100,
+        UITextBox.NewText(icon.transform, Data.Instance.Text.misc["new"], 200, 100,
             60, "Av-BlackO", FontStyle.Normal, TextAnchor.MiddleCenter, Color.white);
 
         return icon;

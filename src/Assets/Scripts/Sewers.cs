@@ -178,7 +178,7 @@ public class Sewers : World {
         }
 
         if (Data.follow_up) {
-            var subs = Do.CreateSpriteRenderer(LoadSprites.Load(LoadSprites.WORLD, "sub"));
+            Do.CreateSpriteRenderer(LoadSprites.Load(LoadSprites.WORLD, "sub"));
         }
 
         // splash
@@ -375,8 +375,7 @@ public class Sewers : World {
                 game.opponents[0].jump_to.Reset(Do.GetPosition(game.opponents[0]), CharV(game.opponents[0]), 15, 500f);
                 var anim = game.opponents[0].GetComponent<SpriteAnimation>();
                 anim.SetAnimation(new List<int>{4,5,4}, 12f);
-                var anim2 = game.opponents[0].GetComponent<SpriteAnimation>();
-                anim2.SetAnimation(new List<int>{0,1}, 6f, true, true);
+                anim.SetAnimation(new List<int>{0,1}, 6f, true, true);
                 sounds.PlaySFX("SWR Splash");
             }
 
@@ -440,7 +439,7 @@ public class Sewers : World {
                 bg_boss_ready = true;
             }
             for (int i = 0; i < bgs.Count; i++) {
-                Do.SetPosition(bgs.Offset(i), 1472f * (i - (float)bg_move_time/(float)bg_move_time_total), bg_y);
+                Do.SetPosition(bgs.Offset(i), 1472f * (i - (float)bg_move_time/bg_move_time_total), bg_y);
             }
         }
 

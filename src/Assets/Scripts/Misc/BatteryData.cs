@@ -59,7 +59,7 @@ public class BatteryData : MonoBehaviour
 										{
 											return 50;
 										}
-										return (int)Math.Round((double)((float)level / (float)scale * 100f));
+										return (int)Math.Round((float)level / scale * 100f);
 									}
 								}
 							}
