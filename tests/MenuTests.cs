@@ -226,7 +226,7 @@ public class MenuTests
 		Assert.Empty(Player.Errors);
 	}
 
-	// ---- the unlock rules (src/Scripts/Data.cs, src/Scripts/menus/unlocks.cs)
+	// ---- the unlock rules (src/Scripts/Data.cs, src/Scripts/menus/Unlock.cs)
 
 	static bool[] Open(Data.WorldUnlockType type, int progress, int viewers)
 	{
