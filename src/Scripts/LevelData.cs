@@ -118,9 +118,9 @@ public class LevelData
             if (world == 1)
             {
                 int total_rounds = 4 + round;
-                int time = (int)Mathf.Max(100 - num_combos * 15, 40);
+                int time = Mathf.Max(100 - num_combos * 15, 40);
 
-                int choices = (int)Mathf.Min(5 + (num_combos / 3), 6);
+                int choices = Mathf.Min(5 + (num_combos / 3), 6);
                 List<Combo> combos = new List<Combo>();
                 bool flipped = false;
                 if (round > 3 && round % 2 == 0)
@@ -132,8 +132,7 @@ public class LevelData
 
                 for (int r = 0; r < total_rounds; r++)
                 {
-                    string mods = string.Empty;
-                    mods = MakeMods(which_combos[r], 2, (int)Mathf.Min(1 + num_combos / 5, 4));
+                    string mods = MakeMods(which_combos[r], 2, Mathf.Min(1 + num_combos / 5, 4));
 
                     combos.Add(new StandardCombo(which_combos[r], mods, false, flipped, false));
                 }
@@ -160,7 +159,7 @@ public class LevelData
             }
             else if (world == 3)
             {
-                int combo_time = (int)Mathf.Max(70 - round * 15, 30);
+                int combo_time = Mathf.Max(70 - round * 15, 30);
 
                 List<Combo> combos = new List<Combo>();
 
@@ -206,7 +205,7 @@ public class LevelData
             }
             else if (world == 5)
             {
-                int combo_time = (int)Mathf.Max(70 - round * 10, 30);
+                int combo_time = Mathf.Max(70 - round * 10, 30);
 
                 int choices = Mathf.Min(StandardCombo.combo_moves.Length, round + 5);
 

@@ -209,7 +209,7 @@ public class Main : SceneBehaviour
 
 			if(Data.todo == Data.Todo.ShowTitle)
             {
-				key_art = Do.CreateImage(ui_canvas.transform, Do.GetSprite("UI/KeyArt"), (float)Screen.width / (float)Screen.height * screen_height, screen_height);
+				key_art = Do.CreateImage(ui_canvas.transform, Do.GetSprite("UI/KeyArt"), (float)Screen.width / Screen.height * screen_height, screen_height);
                 key_art.transform.localPosition = new Vector2(0, 0);
 				MotionPosTarget.AddTo(key_art.gameObject, new Vector3(0, 0), 0.3f, true);
 				key_art.transform.localScale = new Vector3(1.05f, 1.05f);
