@@ -16,7 +16,7 @@ public class Init : MonoBehaviour {
 	// Set target frame rate etc
 	void Awake () {
 		QualitySettings.vSyncCount = 0;
-		Application.targetFrameRate = 30;
+		Application.targetFrameRate = Main.FPS;
         Screen.orientation = ScreenOrientation.Portrait;
 
 		data = new GameObject().AddComponent<Data>();

@@ -216,11 +216,11 @@ public class Notebook : MonoBehaviour {
 			desc_x_size = 1200;
 
 		if (index%6==0) {
-			pages[0].Add(Do.CreateImage(sections[0].transform,LoadSprites.Load(2,"notebook"),WIDTH,HEIGHT));
-			pages[0][pages[0].Count-1].type = Image.Type.Sliced;
+			pages[HEROES].Add(Do.CreateImage(sections[HEROES].transform,LoadSprites.Load(2,"notebook"),WIDTH,HEIGHT));
+			pages[HEROES][pages[HEROES].Count-1].type = Image.Type.Sliced;
 		}
 
-		Image this_hero = Do.CreateImage(pages[0][pages[0].Count-1].transform,170,180);
+		Image this_hero = Do.CreateImage(pages[HEROES][pages[HEROES].Count-1].transform,170,180);
 		this_hero.color = Do.GetColor("3E7FFF74");
 		this_hero.transform.Rotate(Vector3.forward,UnityEngine.Random.Range(-2f,2f));
 
@@ -239,7 +239,7 @@ public class Notebook : MonoBehaviour {
 	    this_hero.GetComponent<RectTransform>().pivot = new Vector2(0,1);
 		this_hero.transform.localPosition = new Vector3(-675,825-(index%6)*275-10);
 
-        Text this_hero_txt = UITextBox.NewText(pages[0][pages[0].Count-1].transform,"<size=75>"+Data.Instance.Text.characters[characters[index]].name+" - </size> "+Data.Instance.Text.misc[characters[index]+"-desc"],desc_x_size,100,60,"Lakefont",FontStyle.Normal,TextAnchor.UpperLeft,handwriting_color,null,ContentSizeFitter.FitMode.PreferredSize);
+        Text this_hero_txt = UITextBox.NewText(pages[HEROES][pages[HEROES].Count-1].transform,"<size=75>"+Data.Instance.Text.characters[characters[index]].name+" - </size> "+Data.Instance.Text.misc[characters[index]+"-desc"],desc_x_size,100,60,"Lakefont",FontStyle.Normal,TextAnchor.UpperLeft,handwriting_color,null,ContentSizeFitter.FitMode.PreferredSize);
         this_hero_txt.GetComponent<RectTransform>().pivot = new Vector2(0,1);
         this_hero_txt.transform.localPosition = new Vector3(-475,800-(index%6)*265);
         this_hero_txt.transform.localScale = new Vector3(TEXT_SCALE,TEXT_SCALE);
@@ -250,11 +250,11 @@ public class Notebook : MonoBehaviour {
 
     public void AddCombo(int index) {
     	if (index==0) {
-			pages[1].Add(Do.CreateImage(sections[1].transform,LoadSprites.Load(2,"notebook"),WIDTH,HEIGHT));
-			pages[1][pages[1].Count-1].type = Image.Type.Sliced;
+			pages[COMBOS].Add(Do.CreateImage(sections[COMBOS].transform,LoadSprites.Load(2,"notebook"),WIDTH,HEIGHT));
+			pages[COMBOS][pages[COMBOS].Count-1].type = Image.Type.Sliced;
     	}
 
-		Text combo_label = UITextBox.NewText(pages[1][0].transform,Data.Instance.Text.GetCombo(TextData.ComboType.Normal,index)+":",620,100,70,"Lakefont",FontStyle.Normal,TextAnchor.UpperRight,handwriting_color);
+		Text combo_label = UITextBox.NewText(pages[COMBOS][0].transform,Data.Instance.Text.GetCombo(TextData.ComboType.Normal,index)+":",620,100,70,"Lakefont",FontStyle.Normal,TextAnchor.UpperRight,handwriting_color);
         combo_label.GetComponent<RectTransform>().pivot = new Vector2(0,1);
         combo_label.transform.localScale = new Vector3(TEXT_SCALE,TEXT_SCALE);
         combo_label.transform.localPosition = new Vector3(-625,700-index*150);
@@ -262,7 +262,7 @@ public class Notebook : MonoBehaviour {
 
         for (int arrow_idx=0; arrow_idx<StandardCombo.combo_moves[index].Length; arrow_idx++) {
 	        int this_arrow = StandardCombo.combo_moves[index][arrow_idx];
-	        Image this_arrow_img = Do.CreateImage(pages[1][0].transform,75,75);
+	        Image this_arrow_img = Do.CreateImage(pages[COMBOS][0].transform,75,75);
 	        if (this_arrow==Move.TAP) {
 	        	this_arrow_img.sprite = LoadSprites.Load(0,"notebook arrows 3");
 	        } else {
@@ -279,11 +279,11 @@ public class Notebook : MonoBehaviour {
 			desc_x_size = 1000;
 
 		if (index%3==0) {
-			pages[2].Add(Do.CreateImage(sections[2].transform,LoadSprites.Load(2,"notebook"),WIDTH,HEIGHT));
-			pages[2][pages[2].Count-1].type = Image.Type.Sliced;
+			pages[NOTES].Add(Do.CreateImage(sections[NOTES].transform,LoadSprites.Load(2,"notebook"),WIDTH,HEIGHT));
+			pages[NOTES][pages[NOTES].Count-1].type = Image.Type.Sliced;
 		}
 
-        Text this_note_text = UITextBox.NewText(pages[2][pages[2].Count-1].transform,Data.Instance.Text.misc["notes-"+index],desc_x_size,100,75,"Lakefont",FontStyle.Normal,TextAnchor.UpperLeft,handwriting_color,null,ContentSizeFitter.FitMode.PreferredSize);
+        Text this_note_text = UITextBox.NewText(pages[NOTES][pages[NOTES].Count-1].transform,Data.Instance.Text.misc["notes-"+index],desc_x_size,100,75,"Lakefont",FontStyle.Normal,TextAnchor.UpperLeft,handwriting_color,null,ContentSizeFitter.FitMode.PreferredSize);
         this_note_text.GetComponent<RectTransform>().pivot = new Vector2(0,1);
         this_note_text.transform.localPosition = new Vector3(-360,750-(index%3)*500);
         this_note_text.transform.localScale = new Vector3(TEXT_SCALE,TEXT_SCALE);
@@ -319,9 +319,9 @@ public class Notebook : MonoBehaviour {
 			offset = -1;
 
 		// Cancel page turning if we're on the first or last page
-		if (current_section==0 && current_page+offset<0)
+		if (current_section==HEROES && current_page+offset<0)
 			return;
-		if (current_section==2 && current_page+offset>=pages[2].Count)
+		if (current_section==NOTES && current_page+offset>=pages[NOTES].Count)
 			return;
 
     	page_turn_anim_idx = offset;
@@ -360,7 +360,7 @@ public class Notebook : MonoBehaviour {
 	    			ChangeSection(current_section,current_page+offset,true);
 				}
 
-				if (current_section==2 && current_page>=pages[2].Count-1) {
+				if (current_section==NOTES && current_page>=pages[NOTES].Count-1) {
 					page_turn.gameObject.SetActive(false);
 				} else {
 					page_turn.gameObject.SetActive(true);	

@@ -147,7 +147,7 @@ public class SoundTestMenu : MonoBehaviour
 		}
 		scroll.content.GetComponent<RectTransform>().sizeDelta = new Vector2(0f, ENTRY_HEIGHT * entries.Count);
 		for (int i = 0; i < entries.Count; i++) {
-			entries[i].transform.localPosition = new Vector3(270f, (-i - 0.5f) * 150f);
+			entries[i].transform.localPosition = new Vector3(270f, (-i - 0.5f) * ENTRY_HEIGHT);
 		}
 
 		List<SoundTestVOData> sfx_entries = new List<SoundTestVOData>();
