@@ -37,7 +37,7 @@ namespace UnityEngine
 		// max inclusive
 		public static float Range(float min, float max)
 		{
-			return min + (float)value * (max - min);
+			return min + value * (max - min);
 		}
 
 		public static float value

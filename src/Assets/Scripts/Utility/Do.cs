@@ -178,7 +178,7 @@ public static class Do {
 
 	static float Proportion()
 	{
-		return ((float)Screen.width / (float)Screen.height) / (1472f / 2592f);
+		return ((float)Screen.width / Screen.height) / (1472f / 2592f);
 	}
 
 	public static float ScaleProportion(float x)
