@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// The ads module (issue 4) through its own public calls: interstitial, native ad, requests queued
+// The ads module through its own public calls: interstitial, native ad, requests queued
 // before the module starts, and the key values' threshold buckets.
 public class AdsTests
 {

@@ -6,7 +6,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// The game's data (issues 5 and 6): LevelData reading Data/Levels, StoryData and TextData reading the
+// The game's data: LevelData reading Data/Levels, StoryData and TextData reading the
 // tables, SaveLoad writing and reading back PlayerPrefs.
 public class DataTests : IDisposable
 {

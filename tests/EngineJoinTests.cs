@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// The first-commit scripts as the engine joins them: TouchInput and SpriteAnimation.
+// The game's scripts as the engine joins them: TouchInput and SpriteAnimation.
 public class EngineJoinTests
 {
 	public class Recorder : SceneBehaviour

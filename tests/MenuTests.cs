@@ -226,7 +226,7 @@ public class MenuTests
 		Assert.Empty(Player.Errors);
 	}
 
-	// ---- the unlock rules (src/Scripts/Data.cs, src/Scripts/menus/Unlock.cs)
+	// ---- the unlock rules (Data.world_unlocks)
 
 	static bool[] Open(Data.WorldUnlockType type, int progress, int viewers)
 	{

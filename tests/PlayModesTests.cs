@@ -26,7 +26,7 @@ public class PlayModesTests
 
 	static readonly string[] Keys = { "space", "right", "left", "down", "up" };
 
-	// 1. Challenge of each world: rising rounds, the challenge and fail lines, game over, results, the map.
+	// Challenge of each world: rising rounds, the challenge and fail lines, game over, results, the map.
 	[Theory]
 	[InlineData(1)]
 	[InlineData(2)]
@@ -65,7 +65,7 @@ public class PlayModesTests
 		Assert.Empty(Player.Errors);
 	}
 
-	// 2. Tutorial (here from the title on a first run): its rounds, then story world 1.
+	// Tutorial (here from the title on a first run): its rounds, then story world 1.
 	[Fact]
 	public void TutorialPlaysItsTwoLevelsThenStartsStoryWorldOne()
 	{
@@ -96,7 +96,7 @@ public class PlayModesTests
 		Assert.Empty(Player.Errors);
 	}
 
-	// 3. Pause: button, Escape, the application pausing; resume; mute there; return to the map, also from the TV.
+	// Pause: button, Escape, the application pausing; resume; mute there; return to the map, also from the TV.
 	[Fact]
 	public void PauseMenuFromButtonEscapeOrTheDeviceResumesMutesAndReturnsToTheMap()
 	{
@@ -136,7 +136,7 @@ public class PlayModesTests
 		Assert.Empty(Player.Errors);
 	}
 
-	// 4. Battery: falling to the low threshold pauses the game.
+	// Battery: falling to the low threshold pauses the game.
 	[Fact]
 	public void LowBatteryPausesTheGame()
 	{
@@ -147,7 +147,7 @@ public class PlayModesTests
 		Assert.Empty(Player.Errors);
 	}
 
-	// 5. Video ad: at the TV outro, its bonus on the results; at game over, then not again within the cool-down.
+	// Video ad: at the TV outro, its bonus on the results; at game over, then not again within the cool-down.
 	[Fact]
 	public void PrerollAdsPlayAtTheOutroAndGameOverAndTheBonusIsCounted()
 	{
@@ -184,7 +184,7 @@ public class PlayModesTests
 		Assert.Empty(Player.Errors);
 	}
 
-	// 6. Vibration: a failed move vibrates with vibration on (options or pause menu), not with it off.
+	// Vibration: a failed move vibrates with vibration on (options or pause menu), not with it off.
 	[Fact]
 	public void FailsVibrateOnlyWithVibrationOn()
 	{

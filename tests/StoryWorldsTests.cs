@@ -31,7 +31,7 @@ public class StoryWorldsTests
 	static int Pref(string key) { return PlayerPrefs.GetInt("A_" + key, -7); }
 	static SpriteChar Char(string id) { return GameObject.Find(id).GetComponent<SpriteChar>(); }
 
-	// Job 1. Each world's own level, continued from the save: surfing the Sewers (lanes, junk jumped, the fish let
+	// Each world's own level, continued from the save: surfing the Sewers (lanes, junk jumped, the fish let
 	// pass), running through the factory (walls smashed, the bomb bot ducked), the tower's copy round (the
 	// impostor shows the combo, the player repeats it unseen). One slip costs health; the level is won.
 	[Theory]
@@ -100,7 +100,7 @@ public class StoryWorldsTests
 		Assert.Empty(Player.Errors);
 	}
 
-	// Job 3, its end. The last level of the News Tower: the world is done, the credits roll, then the results.
+	// The last level of the News Tower: the world is done, the credits roll, then the results.
 	[Fact]
 	public void FinishingTheNewsTowerRollsTheCreditsThenShowsTheResults()
 	{
@@ -124,7 +124,7 @@ public class StoryWorldsTests
 		Assert.Empty(Player.Errors);
 	}
 
-	// Job 4. The follow-up episode of a finished world, offered once its viewers are reached: its one level from
+	// The follow-up episode of a finished world, offered once its viewers are reached: its one level from
 	// StoryExtra; its score and perfect kept apart from the story's (a slip loses the perfect); then the outro,
 	// or the credits after the tower.
 	[Theory]

@@ -6,7 +6,7 @@ using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using Xunit;
 
-// First-commit widget scripts whose own rule runs on its own (issue 3).
+// Widget scripts whose own rule runs on its own.
 public class WidgetTests
 {
 	// The prompt's options slide in; tapping one calls its action with the menu's MotionActive,
