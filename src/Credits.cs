@@ -93,7 +93,7 @@ public class Credits : MonoBehaviour
         this.bg_color = bg_color;
         MotionColorTarget.AddTo(gameObject, bg_color, 0.1f, 1.0f);
 
-        cn = Do.CreateImage(roll.transform, LoadSprites.Load(0, "brisato"), 1200, 750);
+        cn = Do.CreateImage(roll.transform, LoadSprites.Load(LoadSprites.UIALL, "brisato"), 1200, 750);
         wrg = Do.CreateImage(roll.transform, Resources.Load<Sprite>("Images/UI/RenneNixLogoNoText"), 800, 800);
 
         this.dance = dance;
@@ -191,7 +191,7 @@ public class Credits : MonoBehaviour
         OnExit = new UnityEvent();
 
         exit = Do.CreateImage(transform, new Color(1, 1, 1, 0), 400, 275);
-        Image exit_face = Do.CreateImage(exit.transform, LoadSprites.Load(0, "exit"), 150, 150);
+        Image exit_face = Do.CreateImage(exit.transform, LoadSprites.Load(LoadSprites.UIALL, "exit"), 150, 150);
         exit_face.transform.localPosition = new Vector3(0, -30);
         exit.gameObject.AddComponent<Button>().onClick.AddListener(delegate
         {
@@ -200,7 +200,7 @@ public class Credits : MonoBehaviour
         });
         exit.transform.localPosition = new Vector3(650, 1160);
         ff = Do.CreateImage(transform, new Color(1, 1, 1, 0), 400, 275);
-        Image ff_face = Do.CreateImage(ff.transform, LoadSprites.Load(0, "ff"), 150, 150);
+        Image ff_face = Do.CreateImage(ff.transform, LoadSprites.Load(LoadSprites.UIALL, "ff"), 150, 150);
         ff_face.transform.localPosition = new Vector3(0, 30);
         ff.transform.localPosition = new Vector3(650, -1160);
         EventTrigger handle = ff.gameObject.AddComponent<EventTrigger>();

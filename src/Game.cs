@@ -283,12 +283,12 @@ public class Game : SceneBehaviour {
         {
             this.camera_motion.SetZoom("wide", false);
 
-            this.top_border = Do.CreateImage(ui_canvas.transform, LoadSprites.Load(2, "top bg"), 2592, 290);
+            this.top_border = Do.CreateImage(ui_canvas.transform, LoadSprites.Load(LoadSprites.UIMODE, "top bg"), 2592, 290);
             Do.SetPosition(this.top_border, new Vector3(0, 1696));
             this.top_border.GetComponent<RectTransform>().pivot = new Vector2(0.5f, 1f);
             MotionPosTarget.AddTo(this.top_border.gameObject, Do.GetPosition(this.top_border), 0.3f, true);
 
-            this.bottom_border = Do.CreateImage(ui_canvas.transform, LoadSprites.Load(0, "skewed box"), 1572, Game.bottom_border_y);
+            this.bottom_border = Do.CreateImage(ui_canvas.transform, LoadSprites.Load(LoadSprites.UIALL, "skewed box"), 1572, Game.bottom_border_y);
             this.bottom_border.color = Do.GetColor("030020FF");
             this.bottom_border.GetComponent<RectTransform>().pivot = new Vector2(0.5f, 0f);
             MotionColorTarget.AddTo(this.bottom_border.gameObject, this.bottom_border.color, 0.05f, 1f);
@@ -345,7 +345,7 @@ public class Game : SceneBehaviour {
                 this.reaction_faces[i].gameObject.SetActive(false);
             }
 
-			this.round_label = Do.CreateImage(ui_canvas.transform, LoadSprites.Load(0, "button2 bg"), 1000, 250);
+			this.round_label = Do.CreateImage(ui_canvas.transform, LoadSprites.Load(LoadSprites.UIALL, "button2 bg"), 1000, 250);
             this.round_label.color = Do.GetColor("170050");
             this.round_label.transform.localPosition = new Vector3(0, 2592);
 			MotionPosTarget.AddTo(this.round_label.gameObject, new Vector3(0, 1696), 0.3f, true);
@@ -411,7 +411,7 @@ public class Game : SceneBehaviour {
 			opponent_health.gameObject.SetActive(false);
 
             pause_button = Do.CreateImage(this.ui_canvas.transform, new Color(1, 1, 1, 0), 1000, 300);
-            Image pause = Do.CreateImage(pause_button.transform, LoadSprites.Load(2, "pause"), 150, 140);
+            Image pause = Do.CreateImage(pause_button.transform, LoadSprites.Load(LoadSprites.UIMODE, "pause"), 150, 140);
             pause_button.transform.localScale = Do.ScaleProportion(pause_button.transform.localScale);
             Do.SetPosition(pause_button, 0, 1596);
             MotionPosTarget.AddTo(pause_button.gameObject, Do.GetPosition(pause_button), 0.2f, true);
@@ -424,7 +424,7 @@ public class Game : SceneBehaviour {
 			mini_dialogue.transform.SetParent(ui_canvas.transform, false);
             mini_dialogue.gameObject.SetActive(false);
 
-            this.game_over_overlay = Do.CreateSpriteRenderer(LoadSprites.Load(2, "GameOver"));
+            this.game_over_overlay = Do.CreateSpriteRenderer(LoadSprites.Load(LoadSprites.UIMODE, "GameOver"));
             this.game_over_overlay.transform.localScale = new Vector3(5f, 5f, 5f);
             this.game_over_overlay.color = Color.black;
             this.game_over_overlay.gameObject.SetActive(false);
@@ -469,7 +469,7 @@ public class Game : SceneBehaviour {
             Do.SetBGScale(excite_bg, false, false, true);
 			excite_bg.transform.localScale *= 2.3f;
 
-			excite_flash = Do.CreateSpriteRenderer(LoadSprites.Load(0, "circle"));
+			excite_flash = Do.CreateSpriteRenderer(LoadSprites.Load(LoadSprites.UIALL, "circle"));
 			excite_flash.transform.localScale = new Vector3(3f, 3f);
 			MotionColorTarget.AddTo(excite_flash.gameObject, new Color(1, 1, 1, 0), 0.1f, 1f);
 

@@ -10,7 +10,7 @@ public class Hit : MonoBehaviour
     void Awake()
     {
         name = "Hit";
-        flash = Do.CreateSpriteRenderer(transform, LoadSprites.Load(0, "circle"));
+        flash = Do.CreateSpriteRenderer(transform, LoadSprites.Load(LoadSprites.UIALL, "circle"));
         flash.sortingOrder = World.fg_order + 150;
         MotionScaleTarget.AddTo(flash.gameObject, new Vector3(3, 3, 1), 0.3f);
         MotionColorTarget.AddTo(flash.gameObject, new Color(1, 1, 1, 0), 0.25f);

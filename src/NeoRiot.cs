@@ -147,7 +147,7 @@ public class NeoRiot : World {
 
 			Func<int, int, SpriteRenderer> create_sign = delegate (int index, int x_mult) {
 				SpriteRenderer sign = Do.CreateSpriteRenderer();
-				SpriteData.AddTo(sign.gameObject, LoadSprites.Load(3, "sign_", 6, 0));
+				SpriteData.AddTo(sign.gameObject, LoadSprites.Load(LoadSprites.WORLD, "sign_", 6, 0));
 				sign.name = "Sign "+(index+1)*x_mult;
 				Do.SetSpriteIndex(sign, UnityEngine.Random.Range(0,3)*2);
 				sign.gameObject.AddComponent<SpriteAnimation>();

@@ -40,7 +40,7 @@ public class Sparks : MonoBehaviour
         {
             if (i >= sparks.Count)
             {
-                sparks.Add(Do.CreateSpriteRenderer(transform, LoadSprites.Load(0, "circle")));
+                sparks.Add(Do.CreateSpriteRenderer(transform, LoadSprites.Load(LoadSprites.UIALL, "circle")));
                 speeds.Add(Vector3.zero);
             }
             sparks[i].sortingOrder = order;

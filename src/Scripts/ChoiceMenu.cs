@@ -15,14 +15,14 @@ public class ChoiceMenu:MonoBehaviour {
         bg.GetComponent<RectTransform>().sizeDelta = new Vector2(2592f, 2592f);
         bg.color = Do.GetColor("01031CFF");
 
-        prompt_bg = Do.CreateImage(transform, LoadSprites.Load(0, "skewed box"), 1250f, 200f);
+        prompt_bg = Do.CreateImage(transform, LoadSprites.Load(LoadSprites.UIALL, "skewed box"), 1250f, 200f);
         prompt_bg.GetComponent<RectTransform>().pivot = new Vector2(0.5f, 0);
         prompt_bg.color = Do.GetColor("0D0056FE");
         MotionPosTarget.AddTo(prompt_bg.gameObject, new Vector3(-25f, -100f), 0.15f);
         
         prompt = UITextBox.New(transform, string.Empty, 1100f, 400f, 85, "Av", color: Do.GetColor("030028FE"), alignment: TextAnchor.UpperCenter);
         prompt.GetComponent<RectTransform>().pivot = new Vector2(0.5f, 0);
-        prompt.GetComponent<Image>().sprite = LoadSprites.Load(0, "skewed box");
+        prompt.GetComponent<Image>().sprite = LoadSprites.Load(LoadSprites.UIALL, "skewed box");
         MotionPosTarget.AddTo(prompt.gameObject, Vector3.zero, 0.7f);
         
         MotionLensFlare flare = MotionLensFlare.AddTo(prompt.gameObject, new Vector3(0f, 400f), new Vector3(400f, 0f), 400f);

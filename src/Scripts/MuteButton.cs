@@ -10,9 +10,9 @@ public class MuteButton : MonoBehaviour {
 	public static MuteButton AddTo(GameObject g_o, Sprite icon, bool active, UnityEngine.Events.UnityAction<bool> setAction) {
 		var mb = g_o.AddComponent<MuteButton>();
 		mb.bg = g_o.AddComponent<Image>();
-		mb.bg.sprite = LoadSprites.Load(0, "button bg");
+		mb.bg.sprite = LoadSprites.Load(LoadSprites.UIALL, "button bg");
 		mb.GetComponent<RectTransform>().sizeDelta = new Vector2(330f, 330f);
-		mb.fg = Do.CreateImage(mb.transform, LoadSprites.Load(0, "button bg"), 300f, 300f);
+		mb.fg = Do.CreateImage(mb.transform, LoadSprites.Load(LoadSprites.UIALL, "button bg"), 300f, 300f);
 		mb.icon = Do.CreateImage(mb.transform, icon, 250f, 250f);
 		MotionPosTarget.AddTo(mb.icon.gameObject, Vector3.zero, 0.3f);
 		mb.setAction = setAction;

@@ -103,7 +103,7 @@ public class Notebook : MonoBehaviour {
 			section_labels.Add(new List<Image>());
 			section_label_hilights.Add(new List<Image>());
 
-			sections.Add(Do.CreateImage(transform,LoadSprites.Load(2,"notebook"),WIDTH,HEIGHT));
+			sections.Add(Do.CreateImage(transform,LoadSprites.Load(LoadSprites.UIMODE,"notebook"),WIDTH,HEIGHT));
 			sections[sect].transform.localPosition = new Vector3(0,250);
 			sections[sect].type = Image.Type.Sliced;
 
@@ -112,7 +112,7 @@ public class Notebook : MonoBehaviour {
 			}
 		}
 
-		page_turn = Do.CreateImage(transform,LoadSprites.Load(0,"page turn"),100,100);
+		page_turn = Do.CreateImage(transform,LoadSprites.Load(LoadSprites.UIALL,"page turn"),100,100);
 		page_turn.GetComponent<RectTransform>().pivot = new Vector2(1,0);
 		page_turn.transform.localPosition = new Vector3(685,-572);
 		MotionScaleCycle.AddTo(page_turn.gameObject,.02f,.07f);
@@ -138,7 +138,7 @@ public class Notebook : MonoBehaviour {
 	        	tab.color = section_colors[sect] + new Color(0,idx*-0.2f,idx*-0.1f);
 		        tab.GetComponent<RectTransform>().pivot = new Vector2(0,0);
 		        tab.transform.localPosition = new Vector3(-686+LabelX(sect,idx),-725);
-		        Image tab_back = Do.CreateImage(tab.transform,LoadSprites.Load(0,"notebook tab shadow"),LabelSize(sect,idx),150);
+		        Image tab_back = Do.CreateImage(tab.transform,LoadSprites.Load(LoadSprites.UIALL,"notebook tab shadow"),LabelSize(sect,idx),150);
 		        tab_back.color = section_colors[sect] + new Color(0,idx*-0.2f,idx*-0.1f) + new Color(0,-.1f,-.2f);
 		        tab_back.transform.localPosition = new Vector3(LabelSize(sect,idx)/2,75);
 		        UITextBox.NewText(tab.transform,LabelName(sect,idx),300,100,60,"Lakefont",FontStyle.Normal,TextAnchor.MiddleCenter,handwriting_color,ContentSizeFitter.FitMode.PreferredSize);
@@ -171,10 +171,10 @@ public class Notebook : MonoBehaviour {
 
 
 
-		Image notes_label = Do.CreateImage(transform,LoadSprites.Load(0,"skewed box"),1000,200);
+		Image notes_label = Do.CreateImage(transform,LoadSprites.Load(LoadSprites.UIALL,"skewed box"),1000,200);
 		notes_label.color = Do.GetColor("0063E2FF");
 		notes_label.transform.localPosition = new Vector3(0,1170);
-		Image notes_label_back = Do.CreateImage(notes_label.transform,LoadSprites.Load(0,"skewed box"),985,170);
+		Image notes_label_back = Do.CreateImage(notes_label.transform,LoadSprites.Load(LoadSprites.UIALL,"skewed box"),985,170);
 		notes_label_back.color = Do.GetColor("22B5FEFF");
 		notes_label_back.transform.localPosition = new Vector3(3,10);
 		Text notes_text = UITextBox.NewText(notes_label.transform,"Notes",1500,180,140,"lakefont",FontStyle.Normal,TextAnchor.MiddleCenter,Do.GetColor("0063E2FF"));
@@ -183,7 +183,7 @@ public class Notebook : MonoBehaviour {
 
 
 		exit = Do.CreateImage(transform,new Color(1,1,1,0),400,275);
-		Image exit_icon = Do.CreateImage(exit.transform,LoadSprites.Load(0,"exit"),150,150);
+		Image exit_icon = Do.CreateImage(exit.transform,LoadSprites.Load(LoadSprites.UIALL,"exit"),150,150);
 		exit_icon.transform.localPosition = new Vector3(0,-30);
 		exit.gameObject.AddComponent<Button>().onClick.AddListener(delegate {
 			Toggle(false);
@@ -202,7 +202,7 @@ public class Notebook : MonoBehaviour {
 			section_label_hilights[section][tab].GetComponent<RectTransform>().sizeDelta = new Vector2(LabelSize(section,tab),50);
 			section_label_hilights[section][tab].transform.localPosition = new Vector3(LabelSize(section,tab)/2,175);
         } else {
-			section_label_hilights[section][tab].sprite = LoadSprites.Load(0,"notebook tab shadow");
+			section_label_hilights[section][tab].sprite = LoadSprites.Load(LoadSprites.UIALL,"notebook tab shadow");
 			section_label_hilights[section][tab].color = section_colors[section] + new Color(0,tab*-0.2f,tab*-0.1f)+new Color(0,-.1f,-.2f);
 			section_label_hilights[section][tab].GetComponent<RectTransform>().sizeDelta = new Vector2(LabelSize(section,tab),150);
 			section_label_hilights[section][tab].transform.localPosition = new Vector3(LabelSize(section,tab)/2,75);
@@ -216,7 +216,7 @@ public class Notebook : MonoBehaviour {
 			desc_x_size = 1200;
 
 		if (index%6==0) {
-			pages[HEROES].Add(Do.CreateImage(sections[HEROES].transform,LoadSprites.Load(2,"notebook"),WIDTH,HEIGHT));
+			pages[HEROES].Add(Do.CreateImage(sections[HEROES].transform,LoadSprites.Load(LoadSprites.UIMODE,"notebook"),WIDTH,HEIGHT));
 			pages[HEROES][pages[HEROES].Count-1].type = Image.Type.Sliced;
 		}
 
@@ -232,7 +232,7 @@ public class Notebook : MonoBehaviour {
 	    this_hero_face.color = Data.GetColor(characters[index],true);
 	    Image this_hero_face_sprite = Do.CreateImage(this_hero_face.transform,Data.face_sprites[characters[index]][0],150,150);
 
-		Image this_hero_clip = Do.CreateImage(this_hero.transform,LoadSprites.Load(0,"paperclip"),100,30);
+		Image this_hero_clip = Do.CreateImage(this_hero.transform,LoadSprites.Load(LoadSprites.UIALL,"paperclip"),100,30);
 		this_hero_clip.transform.localPosition = new Vector3(-60,50);
         this_hero_clip.color = Do.SetBrightness(Data.GetColor(characters[index],true),-0.8f);
 
@@ -250,7 +250,7 @@ public class Notebook : MonoBehaviour {
 
     public void AddCombo(int index) {
     	if (index==0) {
-			pages[COMBOS].Add(Do.CreateImage(sections[COMBOS].transform,LoadSprites.Load(2,"notebook"),WIDTH,HEIGHT));
+			pages[COMBOS].Add(Do.CreateImage(sections[COMBOS].transform,LoadSprites.Load(LoadSprites.UIMODE,"notebook"),WIDTH,HEIGHT));
 			pages[COMBOS][pages[COMBOS].Count-1].type = Image.Type.Sliced;
     	}
 
@@ -264,9 +264,9 @@ public class Notebook : MonoBehaviour {
 	        int this_arrow = StandardCombo.combo_moves[index][arrow_idx];
 	        Image this_arrow_img = Do.CreateImage(pages[COMBOS][0].transform,75,75);
 	        if (this_arrow==Move.TAP) {
-	        	this_arrow_img.sprite = LoadSprites.Load(0,"notebook arrows 3");
+	        	this_arrow_img.sprite = LoadSprites.Load(LoadSprites.UIALL,"notebook arrows 3");
 	        } else {
-	        	this_arrow_img.sprite = LoadSprites.Load(0,"notebook arrows "+UnityEngine.Random.Range(0,3));
+	        	this_arrow_img.sprite = LoadSprites.Load(LoadSprites.UIALL,"notebook arrows "+UnityEngine.Random.Range(0,3));
 				this_arrow_img.transform.Rotate(Vector3.forward,UIMoveArrow.Rotate(this_arrow,false)-90);
 	        }
 			this_arrow_img.transform.localPosition = new Vector3(arrow_idx*100+UnityEngine.Random.Range(-3,4),700-index*150-40+UnityEngine.Random.Range(-3,4));
@@ -279,7 +279,7 @@ public class Notebook : MonoBehaviour {
 			desc_x_size = 1000;
 
 		if (index%3==0) {
-			pages[NOTES].Add(Do.CreateImage(sections[NOTES].transform,LoadSprites.Load(2,"notebook"),WIDTH,HEIGHT));
+			pages[NOTES].Add(Do.CreateImage(sections[NOTES].transform,LoadSprites.Load(LoadSprites.UIMODE,"notebook"),WIDTH,HEIGHT));
 			pages[NOTES][pages[NOTES].Count-1].type = Image.Type.Sliced;
 		}
 

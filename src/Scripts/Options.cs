@@ -31,27 +31,27 @@ public class Options : MonoBehaviour {
 		transform.SetParent(canvas, false);
 		MotionPosTarget.AddTo(gameObject, new Vector3(0f, -2592f), 0.4f);
 
-		bg = Do.CreateImage(transform, LoadSprites.Load(0, "rounded rect"), 1372f, 1800f);
+		bg = Do.CreateImage(transform, LoadSprites.Load(LoadSprites.UIALL, "rounded rect"), 1372f, 1800f);
 		bg.transform.localPosition = new Vector3(0f, 250f);
 		bg.color = Do.GetColor("3A8CC7FF");
 
-		var inside1 = Do.CreateImage(bg.transform, LoadSprites.Load(0, "rounded rect"), 1350f, 1760f);
+		var inside1 = Do.CreateImage(bg.transform, LoadSprites.Load(LoadSprites.UIALL, "rounded rect"), 1350f, 1760f);
 		inside1.color = Do.GetColor("DBEDF4FF");
 		inside1.transform.localPosition = new Vector3(0f, 10f);
 
-		var inside2 = Do.CreateImage(bg.transform, LoadSprites.Load(0, "rounded rect"), 1200f, 1613f);
+		var inside2 = Do.CreateImage(bg.transform, LoadSprites.Load(LoadSprites.UIALL, "rounded rect"), 1200f, 1613f);
 		inside2.color = Do.GetColor("0F3652FF");
 		inside2.transform.localPosition = new Vector3(0f, 6f);
 		
-		var inside3 = Do.CreateImage(bg.transform, LoadSprites.Load(0, "rounded rect"), 1180f, 1588f);
+		var inside3 = Do.CreateImage(bg.transform, LoadSprites.Load(LoadSprites.UIALL, "rounded rect"), 1180f, 1588f);
 		inside3.color = Do.GetColor("160044FF");
 		inside3.transform.localPosition = new Vector3(0f, 4f);
 
-		var title_bg = Do.CreateImage(transform, LoadSprites.Load(0, "skewed box"), 1000f, 200f);
+		var title_bg = Do.CreateImage(transform, LoadSprites.Load(LoadSprites.UIALL, "skewed box"), 1000f, 200f);
 		title_bg.color = Do.GetColor("0063E2FF");
 		title_bg.transform.localPosition = new Vector3(0, 1170);
 
-		var title_bg2 = Do.CreateImage(title_bg.transform, LoadSprites.Load(0, "skewed box"), 985f, 170f);
+		var title_bg2 = Do.CreateImage(title_bg.transform, LoadSprites.Load(LoadSprites.UIALL, "skewed box"), 985f, 170f);
 		title_bg2.color = Do.GetColor("22B5FEFF");
 		title_bg2.transform.localPosition = new Vector3(3, 10);
 
@@ -60,7 +60,7 @@ public class Options : MonoBehaviour {
 		title.transform.localPosition = new Vector3(0, 17);
 
 		exit = Do.CreateImage(transform, new Color(1f, 1f, 1f, 0f), 400f, 275f);
-		var x = Do.CreateImage(exit.transform, LoadSprites.Load(0, "exit"), 150f, 150f);
+		var x = Do.CreateImage(exit.transform, LoadSprites.Load(LoadSprites.UIALL, "exit"), 150f, 150f);
 		x.transform.localPosition = new Vector3(0f, -30f);
 		exit.gameObject.AddComponent<Button>().onClick.AddListener(() => {
 			Toggle(false);
@@ -102,10 +102,10 @@ public class Options : MonoBehaviour {
 				);
 			} ) };
 		for (int i = 0; i < buttons.Count; i++) {
-			var bg = Do.CreateImage(transform, LoadSprites.Load(0, "button bg"), 540f, 220f);
+			var bg = Do.CreateImage(transform, LoadSprites.Load(LoadSprites.UIALL, "button bg"), 540f, 220f);
 			bg.color = Do.GetColor("DDF5FEFF");
 
-			var button = Do.CreateImage(bg.transform, LoadSprites.Load(0, "button bg"), 515f, 195f);
+			var button = Do.CreateImage(bg.transform, LoadSprites.Load(LoadSprites.UIALL, "button bg"), 515f, 195f);
 			var text = UITextBox.NewText(button.transform, buttons[i].Key, 515f, 195f, 60, "Av-BlackO", fc: Do.GetColor("DDF5FEFF"));
 			button.gameObject.AddComponent<Button>().onClick.AddListener(buttons[i].Value);
 
@@ -143,9 +143,9 @@ public class Options : MonoBehaviour {
 		var mute_buttons = Do.CreateImage(canvas, 1130f, 400f);
 		mute_buttons.color = Do.GetColor("28007AFF");
 		var buttons = new List<MuteButton>() {
-			MuteButton.AddTo( new GameObject(), LoadSprites.Load(0, "option icon 0"), Data.music, Data.ToggleMusic),
-			MuteButton.AddTo( new GameObject(), LoadSprites.Load(0, "option icon 1"), Data.sound, Data.ToggleSound),
-			MuteButton.AddTo( new GameObject(), LoadSprites.Load(0, "option icon 2"), Data.vibration, Data.ToggleVibration) };
+			MuteButton.AddTo( new GameObject(), LoadSprites.Load(LoadSprites.UIALL, "option icon 0"), Data.music, Data.ToggleMusic),
+			MuteButton.AddTo( new GameObject(), LoadSprites.Load(LoadSprites.UIALL, "option icon 1"), Data.sound, Data.ToggleSound),
+			MuteButton.AddTo( new GameObject(), LoadSprites.Load(LoadSprites.UIALL, "option icon 2"), Data.vibration, Data.ToggleVibration) };
 		for (int i = 0; i < buttons.Count; i++) {
 			buttons[i].transform.SetParent(mute_buttons.transform, false);
 			buttons[i].transform.localPosition = new Vector3(370 * (i-1), 0);

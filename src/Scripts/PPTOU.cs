@@ -26,7 +26,7 @@ public class PPTOU : MonoBehaviour {
 		webView.OnReceivedKeyCode += GetWebViewKey;
 
 		exit = Do.CreateImage(webViewBG.transform, new Color(1f, 1f, 1f, 0f), 400f, 275f);
-		var x = Do.CreateImage(exit.transform, LoadSprites.Load(0, "exit"), 150f, 150f);
+		var x = Do.CreateImage(exit.transform, LoadSprites.Load(LoadSprites.UIALL, "exit"), 150f, 150f);
 		x.transform.localPosition = new Vector3(0f, -30f);
 		exit.gameObject.AddComponent<Button>().onClick.AddListener(Hide);
 		exit.transform.localPosition = new Vector3(536f, 1196f);

@@ -41,12 +41,12 @@ public class PauseMenu : MonoBehaviour {
 		mute_buttons.transform.localPosition = new Vector3(0f, -600f);
 		MotionPosTarget.AddTo(mute_buttons.gameObject, Do.GetPosition(mute_buttons), 0.3f);
 
-		play = new GameObject().AddComponent<SkewedButton>().Init(transform, Do.GetColor("00D82EFF"), false, LoadSprites.Load(0, "play"));
+		play = new GameObject().AddComponent<SkewedButton>().Init(transform, Do.GetColor("00D82EFF"), false, LoadSprites.Load(LoadSprites.UIALL, "play"));
 		play.transform.localScale = new Vector3(0.8f, 0.8f);
 		play.transform.localPosition = new Vector3(300, -1050);
 		MotionPosTarget.AddTo(play.gameObject, Do.GetPosition(play), 0.3f);
 
-		return_map = new GameObject().AddComponent<SkewedButton>().Init(transform, Do.GetColor("FF0064FF"), false, LoadSprites.Load(0, "skewed box"));
+		return_map = new GameObject().AddComponent<SkewedButton>().Init(transform, Do.GetColor("FF0064FF"), false, LoadSprites.Load(LoadSprites.UIALL, "skewed box"));
 		return_map.transform.localScale = new Vector3(0.8f, 0.8f);
 		return_map.transform.localPosition = new Vector3(-300, -1050);
 		MotionPosTarget.AddTo(return_map.gameObject, Do.GetPosition(return_map), 0.3f);

@@ -48,8 +48,8 @@ class Results : MonoBehaviour {
             Data.result_streak + "<size=40>x" + ScoreData.BestStreak(1) + "</size>\n" +
             Data.result_ads + "<size=40>x" + ScoreData.Ad(1) + "</size>";
 
-        return_map.icon.sprite = LoadSprites.Load(0, "skewed box");
-        play.icon.sprite = LoadSprites.Load(0, "replay");
+        return_map.icon.sprite = LoadSprites.Load(LoadSprites.UIALL, "skewed box");
+        play.icon.sprite = LoadSprites.Load(LoadSprites.UIALL, "replay");
 
         if(Data.game_type == Game.Type.Story)
         {
@@ -62,7 +62,7 @@ class Results : MonoBehaviour {
                    gameObject.SetActive(false);
                });
 
-            play.icon.sprite = LoadSprites.Load(0, "play");
+            play.icon.sprite = LoadSprites.Load(LoadSprites.UIALL, "play");
             if(Data.story_progress < 5)
                 play.GetComponent<Button>().onClick.AddListener(
                     delegate
@@ -112,7 +112,7 @@ class Results : MonoBehaviour {
         pb.color = Do.GetColor("99A6A7FF");
         pb.transform.localPosition = new Vector3(-5, 5);
 
-        Image paper = Do.CreateImage(bg.transform, LoadSprites.Load(0, "newspaper"), 1477, 2602);
+        Image paper = Do.CreateImage(bg.transform, LoadSprites.Load(LoadSprites.UIALL, "newspaper"), 1477, 2602);
         paper.transform.localPosition = new Vector3(-15, 15);
 
         heading = UITextBox.NewText(bg.transform, "", 1472, 60, 38, "Av-Light", FontStyle.Normal, TextAnchor.MiddleCenter, Do.GetColor("4F4585FD"), ContentSizeFitter.FitMode.PreferredSize);
@@ -132,7 +132,7 @@ class Results : MonoBehaviour {
         story.transform.localPosition = new Vector3(0, 275);
 
         score_banner = UITextBox.New(bg.transform, "", 1300, 150, 100, "Av-BlackO", FontStyle.Normal, TextAnchor.MiddleCenter, Color.white, Do.GetColor("23348798"), null, null, false, new Vector2(1300, 150));
-        score_banner.GetComponent<Image>().sprite = LoadSprites.Load(2, "diabox");
+        score_banner.GetComponent<Image>().sprite = LoadSprites.Load(LoadSprites.UIMODE, "diabox");
         score_banner.transform.localPosition = new Vector3(0, -115);
 
         // score breakdown
@@ -143,7 +143,7 @@ class Results : MonoBehaviour {
         score_breakdown_values.transform.localPosition = new Vector3(-380, -420);
 
         // total viewers
-        total_viewers_box = Do.CreateImage(bg.transform, LoadSprites.Load(0, "skewed box"), 650, 500);
+        total_viewers_box = Do.CreateImage(bg.transform, LoadSprites.Load(LoadSprites.UIALL, "skewed box"), 650, 500);
         total_viewers_box.transform.localPosition = new Vector3(-360, -775);
 
         new_viewers = ViewersAmount.New(total_viewers_box.transform, Do.GetColor("1516FFFF"), ViewersAmount.Type.plus);
@@ -157,18 +157,18 @@ class Results : MonoBehaviour {
         high_scores.GetComponent<Image>().color = Do.GetColor("23348798");
 
         // buttons
-        fg_fade = Do.CreateImage(transform, LoadSprites.Load(0, "vertical gradient"), 2592, 500);
+        fg_fade = Do.CreateImage(transform, LoadSprites.Load(LoadSprites.UIALL, "vertical gradient"), 2592, 500);
         fg_fade.transform.localPosition = new Vector3(0, -1796);
         fg_fade.color = Do.GetColor("000033AB");
         MotionPosTarget.AddTo(fg_fade.gameObject, new Vector3(0, -1070), 0.2f, true).delay = 40;
 
         play = new GameObject().AddComponent<SkewedButton>().Init
-            (fg_fade.transform, Do.GetColor("00D82EFF"), false, LoadSprites.Load(0, "play"));
+            (fg_fade.transform, Do.GetColor("00D82EFF"), false, LoadSprites.Load(LoadSprites.UIALL, "play"));
         play.transform.localScale = new Vector3(0.8f, 0.8f);
         play.transform.localPosition = new Vector3(300, -50);
 
         return_map = new GameObject().AddComponent<SkewedButton>().Init
-            (fg_fade.transform, Do.GetColor("FF0064FF"), false, LoadSprites.Load(0, "skewed box"));
+            (fg_fade.transform, Do.GetColor("FF0064FF"), false, LoadSprites.Load(LoadSprites.UIALL, "skewed box"));
         return_map.transform.localScale = new Vector3(0.8f, 0.8f);
         return_map.transform.localPosition = new Vector3(-300, -50);
 

@@ -33,15 +33,15 @@ public class SkewedButton : MonoBehaviour {
         transform.SetParent(parent, false);
 
         bg = gameObject.AddComponent<Image>();
-        bg.sprite = LoadSprites.Load(0, "button bg");
+        bg.sprite = LoadSprites.Load(LoadSprites.UIALL, "button bg");
         bg.GetComponent<RectTransform>().sizeDelta = new Vector2(650, 350);
 
         bg.gameObject.AddComponent<Button>();
 
-        highlight = Do.CreateImage(bg.transform, LoadSprites.Load(0, "button bg"), 630, 330);
+        highlight = Do.CreateImage(bg.transform, LoadSprites.Load(LoadSprites.UIALL, "button bg"), 630, 330);
         highlight.transform.localPosition = new Vector3(6, 4);
 
-        inner = Do.CreateImage(bg.transform, LoadSprites.Load(0, "button bg"), 600, 300);
+        inner = Do.CreateImage(bg.transform, LoadSprites.Load(LoadSprites.UIALL, "button bg"), 600, 300);
         MotionScaleCycle.AddTo(inner.gameObject, 0.01f, 0.02f, 1.3f, 0.3f);
 
         text = UITextBox.NewText(inner.transform, string.Empty, 550, 300, 70, "Av-BlackO",

@@ -53,12 +53,12 @@ public class SoundTestMenu : MonoBehaviour
 		bg.transform.localPosition = new Vector3(0f, 250f);
 		bg.gameObject.AddComponent<RectMask2D>();
 		
-		Image top = Do.CreateImage(bg.transform, LoadSprites.Load(0, "button2 bg"), 1900f, 70f);
+		Image top = Do.CreateImage(bg.transform, LoadSprites.Load(LoadSprites.UIALL, "button2 bg"), 1900f, 70f);
 		top.color = Do.GetColor("4a83ed");
 		top.transform.Rotate(Vector3.forward, 90f);
 		top.transform.localPosition = new Vector3(-686f, 0f);
 
-		Image bottom = Do.CreateImage(bg.transform, LoadSprites.Load(0, "button2 bg"), 1900f, 70f);
+		Image bottom = Do.CreateImage(bg.transform, LoadSprites.Load(LoadSprites.UIALL, "button2 bg"), 1900f, 70f);
 		bottom.color = Do.GetColor("4a83ed");
 		bottom.transform.Rotate(Vector3.forward, -90f);
 		bottom.transform.localPosition = new Vector3(686f, 0f);
@@ -69,8 +69,8 @@ public class SoundTestMenu : MonoBehaviour
 		Image top_mid = Do.CreateImage(bg.transform, Do.GetColor("16172b"), 1172f, 350f);
 		top_mid.transform.localPosition = new Vector3(0f, 650f);
 		tape_spinners = new Image[] {
-			Do.CreateImage(top_mid.transform, LoadSprites.Load(2, "tape spinner"), 150f, 150f),
-			Do.CreateImage(top_mid.transform, LoadSprites.Load(2, "tape spinner"), 150f, 150f) };
+			Do.CreateImage(top_mid.transform, LoadSprites.Load(LoadSprites.UIMODE, "tape spinner"), 150f, 150f),
+			Do.CreateImage(top_mid.transform, LoadSprites.Load(LoadSprites.UIMODE, "tape spinner"), 150f, 150f) };
 		tape_spinners[0].transform.localPosition = new Vector3(-300f , 0f);
 		tape_spinners[1].transform.localPosition = new Vector3(300f, 0f);
 
@@ -80,14 +80,14 @@ public class SoundTestMenu : MonoBehaviour
 		Image mid = Do.CreateImage(bg.transform, Do.GetColor("0B0022FF"), 1272f, 1250f);
 		mid.transform.localPosition = new Vector3(0f, -225f);
 
-		Image mid2 = Do.CreateImage(mid.transform, LoadSprites.Load(0, "rounded rect"), 1242f, 1220f);
+		Image mid2 = Do.CreateImage(mid.transform, LoadSprites.Load(LoadSprites.UIALL, "rounded rect"), 1242f, 1220f);
 		mid2.color = Do.GetColor("160044FF");
 		
-		Image title_shadow = Do.CreateImage(transform, LoadSprites.Load(0, "skewed box"), 1000f, 200f);
+		Image title_shadow = Do.CreateImage(transform, LoadSprites.Load(LoadSprites.UIALL, "skewed box"), 1000f, 200f);
 		title_shadow.color = Do.GetColor("0063E2FF");
 		title_shadow.transform.localPosition = new Vector3(0f, 1170f);
 
-		Image title_box = Do.CreateImage(title_shadow.transform, LoadSprites.Load(0, "skewed box"), 985f, 170f);
+		Image title_box = Do.CreateImage(title_shadow.transform, LoadSprites.Load(LoadSprites.UIALL, "skewed box"), 985f, 170f);
 		title_box.color = Do.GetColor("22B5FEFF");
 		title_box.transform.localPosition = new Vector3(3f, 10f);
 
@@ -104,7 +104,7 @@ public class SoundTestMenu : MonoBehaviour
 						  ).transform.localPosition = new Vector3(0f, 17f);
 
 		exit = Do.CreateImage(transform, new Color(1f, 1f, 1f, 0f), 400f, 275f);
-		Image exit_image = Do.CreateImage(exit.transform, LoadSprites.Load(0, "exit"), 150f, 150f);
+		Image exit_image = Do.CreateImage(exit.transform, LoadSprites.Load(LoadSprites.UIALL, "exit"), 150f, 150f);
 		exit_image.transform.localPosition = new Vector3(0f, -30f);
 		exit.gameObject.AddComponent<Button>().onClick.AddListener(delegate {
 			Toggle(false);
@@ -129,7 +129,7 @@ public class SoundTestMenu : MonoBehaviour
 		for (int i = 0; i < Data.music_unlocks.Count; i++) {
 			MusicUnlock unlock = Data.music_unlocks[i];
 			if (unlock.unlock_viewers <= Data.viewers) {
-				Image option = Do.CreateImage(scroll.content.transform, LoadSprites.Load(0, "button bg"), 500f, 130f);
+				Image option = Do.CreateImage(scroll.content.transform, LoadSprites.Load(LoadSprites.UIALL, "button bg"), 500f, 130f);
 				option.color = unlock.color;
 				UITextBox.NewText(option.transform, Data.Instance.Text.misc[unlock.file], 500f, 140f, 50, "Av-HeavyO", FontStyle.Normal, TextAnchor.MiddleCenter, Color.white);
 				option.gameObject.AddComponent<Button>();
@@ -258,7 +258,7 @@ public class SoundTestMenu : MonoBehaviour
 		for (int i = 0; i < sfx_entries.Count; i++)
 		{
 			SoundTestVOData sound = sfx_entries[i];
-			Image option = Do.CreateImage(scroll.content.transform, LoadSprites.Load(0, "circle"), 150f, 150f);
+			Image option = Do.CreateImage(scroll.content.transform, LoadSprites.Load(LoadSprites.UIALL, "circle"), 150f, 150f);
 			option.color = Data.GetColor(sound.character, true) + new Color((float)cubes_rand.NextDouble() * -0.2f, (float)cubes_rand.NextDouble() * 0.1f, (float)cubes_rand.NextDouble() * 0.2f);
 			Image face = Do.CreateImage(option.transform, Data.face_sprites[sound.character][sound.icon_id], 140f, 140f);
 			option.gameObject.AddComponent<Button>();

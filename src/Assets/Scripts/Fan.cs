@@ -8,8 +8,8 @@ public class Fan : MonoBehaviour
 
   void Awake()
   {
-    GetComponent<SpriteRenderer>().sprite = LoadSprites.Load(3, "fan_0");
-    front.GetComponent<SpriteRenderer>().sprite = LoadSprites.Load(3, "fan_2");
+    GetComponent<SpriteRenderer>().sprite = LoadSprites.Load(LoadSprites.WORLD, "fan_0");
+    front.GetComponent<SpriteRenderer>().sprite = LoadSprites.Load(LoadSprites.WORLD, "fan_2");
   }
 
   void Update()
@@ -19,13 +19,13 @@ public class Fan : MonoBehaviour
 
   public void Fast()
   {
-    blades.GetComponent<SpriteRenderer>().sprite = LoadSprites.Load(3, "fan_3");
+    blades.GetComponent<SpriteRenderer>().sprite = LoadSprites.Load(LoadSprites.WORLD, "fan_3");
     speed = 40;
   }
 
   public void Slow()
   {
-    blades.GetComponent<SpriteRenderer>().sprite = LoadSprites.Load(3, "fan_1");
+    blades.GetComponent<SpriteRenderer>().sprite = LoadSprites.Load(LoadSprites.WORLD, "fan_1");
     speed = 20;
   }
 }

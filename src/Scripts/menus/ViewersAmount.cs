@@ -26,7 +26,7 @@ public class ViewersAmount : MonoBehaviour
   void Awake()
   {
     viewers_icon = gameObject.AddComponent<Image>();
-    viewers_icon.sprite = LoadSprites.Load(0, "viewers");
+    viewers_icon.sprite = LoadSprites.Load(LoadSprites.UIALL, "viewers");
 
     type_icon = Do.CreateImage(transform, 90, 90);
     type_icon.transform.localPosition = new Vector3(-90, 0);
@@ -56,7 +56,7 @@ public class ViewersAmount : MonoBehaviour
     if (type.HasValue)
     {
       type_icon.gameObject.SetActive(true);
-      type_icon.sprite = LoadSprites.Load(0, $"viewers-{type.ToString()}");
+      type_icon.sprite = LoadSprites.Load(LoadSprites.UIALL, $"viewers-{type.ToString()}");
       type_icon.transform.localScale = new Vector3(sizes[type.Value], sizes[type.Value]);
     }
     else
@@ -105,7 +105,7 @@ public class ViewersAmount : MonoBehaviour
     if (type.HasValue)
     {
       v.type_icon.gameObject.SetActive(true);
-      v.type_icon.sprite = LoadSprites.Load(0, $"viewers-{type.ToString()}");
+      v.type_icon.sprite = LoadSprites.Load(LoadSprites.UIALL, $"viewers-{type.ToString()}");
       v.type_icon.transform.localScale = new Vector3(sizes[type.Value], sizes[type.Value]);
     }
     else

@@ -16,20 +16,20 @@ public class WorldButton : MonoBehaviour
   {
     transform.SetParent(parent, false);
 
-    award1 = Do.CreateImage(transform, LoadSprites.Load(2, "award"), 70, 70);
+    award1 = Do.CreateImage(transform, LoadSprites.Load(LoadSprites.UIMODE, "award"), 70, 70);
     award1.transform.localPosition = new Vector3(243, -100);
-    award2 = Do.CreateImage(transform, LoadSprites.Load(2, "award"), 70, 70);
+    award2 = Do.CreateImage(transform, LoadSprites.Load(LoadSprites.UIMODE, "award"), 70, 70);
     award2.transform.localPosition = new Vector3(243, -20);
 
-    perfect1 = Do.CreateImage(transform, LoadSprites.Load(0, "perfect"), 50, 50);
+    perfect1 = Do.CreateImage(transform, LoadSprites.Load(LoadSprites.UIALL, "perfect"), 50, 50);
     perfect1.transform.localPosition = new Vector3(250, 54);
-    perfect2 = Do.CreateImage(transform, LoadSprites.Load(0, "perfect"), 50, 50);
+    perfect2 = Do.CreateImage(transform, LoadSprites.Load(LoadSprites.UIALL, "perfect"), 50, 50);
     perfect2.transform.localPosition = new Vector3(241, 85);
 
     SetAwards(world_num);
 
     icon = gameObject.AddComponent<Image>();
-    icon.sprite = LoadSprites.Load(2, $"world {world_num}");
+    icon.sprite = LoadSprites.Load(LoadSprites.UIMODE, $"world {world_num}");
     icon.GetComponent<RectTransform>().sizeDelta = new Vector2(600, 550);
     MotionScaleTarget.AddTo(icon.gameObject, Vector3.one, 0.3f, 1f).count = 6;
     icon.transform.localScale = new Vector3(0.01f, 0.01f);

@@ -63,19 +63,19 @@ public class WorldDetails : MonoBehaviour
     title.transform.localPosition = new Vector3(0, 950);
     title.transform.localScale = new Vector3(0.8f, 0.8f, 1f);
 
-    play_story_bg = Do.CreateImage(transform, LoadSprites.Load(0, "skewed box"), 640, 950);
+    play_story_bg = Do.CreateImage(transform, LoadSprites.Load(LoadSprites.UIALL, "skewed box"), 640, 950);
     play_story = new GameObject().AddComponent<SkewedButton>().Init(transform, Color.white, true, string.Empty);
-    play_challenge_bg = Do.CreateImage(transform, LoadSprites.Load(0, "skewed box"), 640, 950);
+    play_challenge_bg = Do.CreateImage(transform, LoadSprites.Load(LoadSprites.UIALL, "skewed box"), 640, 950);
     play_challenge = new GameObject().AddComponent<SkewedButton>().Init(transform, Color.white, true, string.Empty);
     scores_story = HighScores.New(transform);
     scores_challenge = HighScores.New(transform);
 
-    score_follow_up = Do.CreateImage(transform, LoadSprites.Load(0, "skewed box"), 1240, 200);
+    score_follow_up = Do.CreateImage(transform, LoadSprites.Load(LoadSprites.UIALL, "skewed box"), 1240, 200);
     score_follow_up_viewers = ViewersAmount.New(score_follow_up.transform, Color.white, null);
     score_follow_up_viewers.transform.localPosition = new Vector3(290, 0);
     score_follow_up_viewers.transform.localScale = new Vector3(0.85f, 0.85f);
     play_follow_up = new GameObject().AddComponent<SkewedButton>().Init(transform, Color.white, true, string.Empty);
-    exit = Do.CreateImage(transform, LoadSprites.Load(0, "exit"), 150, 150);
+    exit = Do.CreateImage(transform, LoadSprites.Load(LoadSprites.UIALL, "exit"), 150, 150);
     exit.gameObject.AddComponent<Button>();
 
     exit.transform.localPosition = new Vector3(625, 1075);

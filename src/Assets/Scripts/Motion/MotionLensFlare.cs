@@ -26,7 +26,7 @@ public class MotionLensFlare : MonoBehaviour {
 		mlf.from = from;
 		mlf.to = to;
 		mlf.color = color ?? Color.white;
-		mlf.flare = Do.CreateImage(g_o.transform, LoadSprites.Load(0, "lens flare"), size, size);
+		mlf.flare = Do.CreateImage(g_o.transform, LoadSprites.Load(LoadSprites.UIALL, "lens flare"), size, size);
 		mlf.flare.name = "Lens Flare";
 		MotionPosTarget.AddTo(mlf.flare.gameObject, to, 0.2f, true).proportional = false;
 		MotionRotateOverTime.AddTo(mlf.flare.gameObject, -2, 1, -1);

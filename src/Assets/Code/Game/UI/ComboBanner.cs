@@ -29,7 +29,7 @@ class ComboBanner : MonoBehaviour {
     void Awake() {
         transform.localScale = new Vector3(Do.ScaleProportion(1f), 1f, 1f);
 
-        rating_bg = Do.CreateImage(transform, LoadSprites.Load(2, "combo rating bg"), 1100f, 400f);
+        rating_bg = Do.CreateImage(transform, LoadSprites.Load(LoadSprites.UIMODE, "combo rating bg"), 1100f, 400f);
         rating_bg.color = Do.GetColor("ffffff");
         rating_bg.GetComponent<RectTransform>().pivot = new Vector2(1f, 0f);
         rating_bg.transform.localPosition = new Vector3(460f, 90f);
@@ -38,7 +38,7 @@ class ComboBanner : MonoBehaviour {
         MotionActive.AddTo(rating_bg.gameObject, 0);
         MotionColorTarget.AddTo(rating_bg.gameObject, new Color(1f, 1f, 1f, 0f), 0.2f, 1f);
 
-        rating_highlight = Do.CreateImage(rating_bg.transform, LoadSprites.Load(2, "combo rating bg"), 1100f, 400f);
+        rating_highlight = Do.CreateImage(rating_bg.transform, LoadSprites.Load(LoadSprites.UIMODE, "combo rating bg"), 1100f, 400f);
         rating_highlight.GetComponent<RectTransform>().pivot = new Vector2(1f, 0f);
         rating_highlight.transform.localPosition = Vector3.zero;
         MotionScaleTarget.AddTo(rating_highlight.gameObject, new Vector3(0.95f, 0.9f), 0.1f, 1f, true);
@@ -54,23 +54,23 @@ class ComboBanner : MonoBehaviour {
         MotionPosShake.AddTo(rating_text.gameObject, 0f, 0f, 0.9f, 0);
         MotionColorTarget.AddTo(rating_text.gameObject, Do.GetColor("03004900"), 0.3f, 1f);
 
-        rating_flash = Do.CreateImage(transform, LoadSprites.Load(0, "circle"), 1472f, 900f);
+        rating_flash = Do.CreateImage(transform, LoadSprites.Load(LoadSprites.UIALL, "circle"), 1472f, 900f);
         MotionColorTarget.AddTo(rating_flash.gameObject, new Color(1f, 1f, 1f, 0f), 0.2f, 1f);
 
-        news_logo_back = Do.CreateImage(transform, LoadSprites.Load(2, "news logo back"), 360f, 300f);
+        news_logo_back = Do.CreateImage(transform, LoadSprites.Load(LoadSprites.UIMODE, "news logo back"), 360f, 300f);
         news_logo_back.GetComponent<RectTransform>().pivot = new Vector2(1f, 0f);
         news_logo_back.transform.localPosition = new Vector3(736f, 0f);
         MotionScaleTarget.AddTo(news_logo_back.gameObject, Vector3.one, 0.3f, 1f, true);
 
-        crawler = Do.CreateImage(transform, LoadSprites.Load(2, "crawl"), 1472f, 113).gameObject.AddComponent<Crawler>();
+        crawler = Do.CreateImage(transform, LoadSprites.Load(LoadSprites.UIMODE, "crawl"), 1472f, 113).gameObject.AddComponent<Crawler>();
         crawler.GetComponent<RectTransform>().pivot = new Vector2(0.5f, 0f);
 
-        news_logo = Do.CreateImage(transform, LoadSprites.Load(2, "news logo"), 320f, 280f);
+        news_logo = Do.CreateImage(transform, LoadSprites.Load(LoadSprites.UIMODE, "news logo"), 320f, 280f);
         news_logo.GetComponent<RectTransform>().pivot = new Vector2(1f, 0f);
         news_logo.transform.localPosition = new Vector3(736f, 0f);
         MotionScaleTarget.AddTo(news_logo.gameObject, Vector3.one, 0.3f, 1f, true);
 
-        banner_bg = Do.CreateImage(transform, LoadSprites.Load(2, "combo banner"), 1300f, 260f);
+        banner_bg = Do.CreateImage(transform, LoadSprites.Load(LoadSprites.UIMODE, "combo banner"), 1300f, 260f);
         banner_bg.GetComponent<RectTransform>().pivot = new Vector2(0f, 0f);
         banner_bg.transform.localPosition = new Vector3(-1472f, banner_y);
         MotionPosTarget.AddTo(banner_bg.gameObject, new Vector3(-810f, banner_y), 0.5f).proportional = false;

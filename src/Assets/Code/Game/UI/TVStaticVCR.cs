@@ -29,7 +29,7 @@ public class TVStaticVCR : MonoBehaviour
 		move_lines = new List<Image>();
 		for (int i = 0; i < NUM_LINES; i++)
 		{
-			move_lines.Add(Do.CreateImage(scan_lines[i].transform, LoadSprites.Load(2, "tv static swoosh"), 1000f, 50f));
+			move_lines.Add(Do.CreateImage(scan_lines[i].transform, LoadSprites.Load(LoadSprites.UIMODE, "tv static swoosh"), 1000f, 50f));
 			MotionPosTarget.AddTo(move_lines[i].gameObject, new Vector3(-1772f, 0f), 0.1f, true, false, false);
 		}
 	}

@@ -50,34 +50,34 @@ public class UIMoveArrow : MonoBehaviour {
 		name = "arrow";
 
 		Vector2 main_img_size = new Vector2(300, 300);
-		tap_back = LoadSprites.Load(2, "tap_back");
-		arrow_back = LoadSprites.Load(2, "arrow_back");
-		unknown_back = LoadSprites.Load(2, "unknown_back");
+		tap_back = LoadSprites.Load(LoadSprites.UIMODE, "tap_back");
+		arrow_back = LoadSprites.Load(LoadSprites.UIMODE, "arrow_back");
+		unknown_back = LoadSprites.Load(LoadSprites.UIMODE, "unknown_back");
 
-		tap_front = LoadSprites.Load(2, "tap_front");
-		arrow_front = LoadSprites.Load(2, "arrow_front");
-		unknown_front = LoadSprites.Load(2, "unknown_front");
-		glow = Do.CreateImage(transform, LoadSprites.Load(0, "gradient circle"), main_img_size.x*1.5f, main_img_size.y*1.5f);
+		tap_front = LoadSprites.Load(LoadSprites.UIMODE, "tap_front");
+		arrow_front = LoadSprites.Load(LoadSprites.UIMODE, "arrow_front");
+		unknown_front = LoadSprites.Load(LoadSprites.UIMODE, "unknown_front");
+		glow = Do.CreateImage(transform, LoadSprites.Load(LoadSprites.UIALL, "gradient circle"), main_img_size.x*1.5f, main_img_size.y*1.5f);
 		glow.enabled = false;
 
 		back = Do.CreateImage(transform, main_img_size.x, main_img_size.y);
 		front = Do.CreateImage(back.transform, main_img_size.x, main_img_size.y);
 
-		description_bg = Do.CreateImage(transform, LoadSprites.Load(0, "button2 bg"), 200, 50);
+		description_bg = Do.CreateImage(transform, LoadSprites.Load(LoadSprites.UIALL, "button2 bg"), 200, 50);
 		description_bg.color = Do.GetColor("170050");
 		description_bg.transform.localPosition = new Vector3(30, 180);
 		description_bg.transform.Rotate(Vector3.forward, -2);
 		description = UITextBox.NewText(description_bg.transform, string.Empty, 300, 60, 30, "Av-Black", FontStyle.Normal, TextAnchor.MiddleCenter, Color.white, ContentSizeFitter.FitMode.PreferredSize);
 		description_bg.gameObject.SetActive(false);
 
-		lens_flare = Do.CreateImage(transform, LoadSprites.Load(0, "lens flare"), main_img_size.x*1.5f, main_img_size.y*1.5f);
+		lens_flare = Do.CreateImage(transform, LoadSprites.Load(LoadSprites.UIALL, "lens flare"), main_img_size.x*1.5f, main_img_size.y*1.5f);
 		MotionPosTarget.AddTo(lens_flare.gameObject, new Vector3(100, 50), 0.2f, true);
 		MotionColorTarget.AddTo(lens_flare.gameObject, new Color(1, 1, 1, 0), 0.05f, 1);
 		MotionRotateOverTime.AddTo(lens_flare.gameObject, -2, 1, -1);
 		lens_flare.GetComponent<MotionPosTarget>().proportional = false;
 		lens_flare.gameObject.SetActive(false);
 
-		multiplier = Do.CreateImage(transform, LoadSprites.Load(2, "arrow_mult"), 150, 70);
+		multiplier = Do.CreateImage(transform, LoadSprites.Load(LoadSprites.UIMODE, "arrow_mult"), 150, 70);
 		multiplier.transform.localPosition = new Vector3(130, -150);
 		multiplier_text = UITextBox.NewText(multiplier.transform, string.Empty, 1000, 500, 200, "Av-Black", FontStyle.Normal, TextAnchor.MiddleCenter, null, ContentSizeFitter.FitMode.PreferredSize);
 		multiplier_text.transform.localScale = new Vector3(0.2f, 0.2f);

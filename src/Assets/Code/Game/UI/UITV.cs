@@ -31,7 +31,7 @@ public class UITV : MonoBehaviour {
 		tv_text = UITextBox.New(transform, string.Empty, 800, 400, 70, "Av-HeavyO", FontStyle.Italic, TextAnchor.MiddleRight, Do.GetColor("144047FF"), Do.GetColor("F9BC26FD"));
 		tv_text.transform.SetPosition(-270, -360);
 		tv_text.text.transform.SetPosition(-30, 0, true);
-		tv_text.GetComponent<Image>().sprite = LoadSprites.Load(0, "skewed box");
+		tv_text.GetComponent<Image>().sprite = LoadSprites.Load(LoadSprites.UIALL, "skewed box");
 
 		tv_static = TVStatic.New(transform, 1542, 960, 20, 0.13f);
 		tv_static.transform.SetPosition(0, -50);
@@ -50,13 +50,13 @@ public class UITV : MonoBehaviour {
 		mask_up = Do.CreateImage(transform, Do.GetColor("160044FF"), 2592, 1000);
 		mask_up.transform.localPosition = new Vector3(0, 1000);
 
-		tv_frame = Do.CreateImage(transform, LoadSprites.Load(2, "TV"), 1400, 1100);
-		tv_overlay = Do.CreateImage(transform, LoadSprites.Load(2, "TV Overlay"), 1580, 1200);
+		tv_frame = Do.CreateImage(transform, LoadSprites.Load(LoadSprites.UIMODE, "TV"), 1400, 1100);
+		tv_overlay = Do.CreateImage(transform, LoadSprites.Load(LoadSprites.UIMODE, "TV Overlay"), 1580, 1200);
 
 		tv_overlay.transform.SetPosition(0, 20);
 		MotionColorCycle.AddTo(tv_overlay.gameObject, new Color(1, 1, 1, 0.7f), new Color(1, 1, 1, 0.5f), 0.04f);
 
-		tv_glow = Do.CreateImage(transform, LoadSprites.Load(2, "TV Glow"), 1700, 900);
+		tv_glow = Do.CreateImage(transform, LoadSprites.Load(LoadSprites.UIMODE, "TV Glow"), 1700, 900);
 		tv_glow.transform.SetPosition(0, -1100);
 		MotionColorCycle.AddTo(tv_glow.gameObject, new Color(1, 1, 1, 0.5f), new Color(1, 1, 1, 0.7f), 0.04f);
 

@@ -178,7 +178,7 @@ public class Main : SceneBehaviour
             overlay.gameObject.AddComponent<Canvas>();
             overlay.gameObject.AddComponent<GraphicRaycaster>();
 
-            desk = Do.CreateImage(ui_canvas.transform, LoadSprites.Load(2, "world map desk"), screen_height, 600);
+            desk = Do.CreateImage(ui_canvas.transform, LoadSprites.Load(LoadSprites.UIMODE, "world map desk"), screen_height, 600);
             desk.transform.localPosition = new Vector3(1200, -2000);
             desk.gameObject.AddComponent<Canvas>();
             desk.gameObject.AddComponent<GraphicRaycaster>();
@@ -189,7 +189,7 @@ public class Main : SceneBehaviour
             start_loading.transform.SetParent(ui_canvas.transform, false);
             start_loading.transform.localPosition = new Vector2(-300, -950);
 
-            start_game_tap = Do.CreateImage(start_loading.transform, LoadSprites.Load(0, "tap"), 130, 130);
+            start_game_tap = Do.CreateImage(start_loading.transform, LoadSprites.Load(LoadSprites.UIALL, "tap"), 130, 130);
             start_game_tap.transform.localPosition = new Vector3(130 + 248, 0);
             MotionScaleCycle.AddTo(start_game_tap.gameObject, 0.1f, 0.1f);
 
@@ -217,7 +217,7 @@ public class Main : SceneBehaviour
                 key_art.color = Color.black;
 				MotionColorTarget.AddTo(key_art.gameObject, Color.white, 0.1f, 1f);
                 options.transform.SetAsLastSibling();
-                title_play = new GameObject().AddComponent<SkewedButton>().Init(key_art.transform, Do.GetColor("00D82EFF"), false, LoadSprites.Load(0, "play"));
+                title_play = new GameObject().AddComponent<SkewedButton>().Init(key_art.transform, Do.GetColor("00D82EFF"), false, LoadSprites.Load(LoadSprites.UIALL, "play"));
                 title_play.transform.localPosition = new Vector2(0, -1000);
                 title_play.transform.localScale = new Vector2(0.7f, 0.7f);
                 MotionScaleCycle.AddTo(title_play.gameObject, 0.02f, 0.02f, 2f);
@@ -237,7 +237,7 @@ public class Main : SceneBehaviour
 
                 tutorial_transition = Do.CreateImage(ui_canvas.transform, 1572, 1346 * 2);
                 tutorial_transition.transform.localScale = Do.ScaleProportion(Vector3.one);
-                var tutorial_grad = Do.CreateImage(tutorial_transition.transform, LoadSprites.Load(0, "vertical gradient"), 1346 * 2, 800);
+                var tutorial_grad = Do.CreateImage(tutorial_transition.transform, LoadSprites.Load(LoadSprites.UIALL, "vertical gradient"), 1346 * 2, 800);
                 tutorial_grad.transform.localPosition = new Vector3(-1136, 0);
                 tutorial_grad.transform.Rotate(Vector3.forward, 90);
                 MotionPosTarget.AddTo(tutorial_transition.gameObject, new Vector2(0, 0), 0.4f, true);
@@ -341,13 +341,13 @@ public class Main : SceneBehaviour
             start_loading_text.text = Data.Instance.Text.misc["loading"].ToUpper();
             start_game_tap.gameObject.SetActive(false);
 
-            world_map = Do.CreateImage(main_bg.transform, LoadSprites.Load(2, "world map"), 1010f, 1300);
+            world_map = Do.CreateImage(main_bg.transform, LoadSprites.Load(LoadSprites.UIMODE, "world map"), 1010f, 1300);
             Do.SetBGScale(world_map, false, false, false);
             Do.SetPosition(world_map, 0, 273);
             MotionScaleTarget.AddTo(world_map.gameObject, world_map.transform.localScale, 0.2f, 1f, true).enabled = false;
             world_map.transform.localScale = new Vector3(0.8f, 0f);
 
-            world_map_back_mask = Do.CreateImage(world_map.transform, LoadSprites.Load(2, "world map"), 1010f, 1300);
+            world_map_back_mask = Do.CreateImage(world_map.transform, LoadSprites.Load(LoadSprites.UIMODE, "world map"), 1010f, 1300);
             world_map_back_mask.gameObject.AddComponent<Mask>().showMaskGraphic = false;
 
             UITextBox.NewText(world_map.transform, "WORLD SELECT", 800, 400, 100, "Av-Black").transform.localPosition = new Vector3(0, -690);
@@ -356,7 +356,7 @@ public class Main : SceneBehaviour
 
         else if (state.time == 2)
         {
-            var highlight = Do.CreateImage(world_map.transform, LoadSprites.Load(2, "world map highlight"), 1000, 550);
+            var highlight = Do.CreateImage(world_map.transform, LoadSprites.Load(LoadSprites.UIMODE, "world map highlight"), 1000, 550);
             highlight.transform.localPosition = new Vector3(0, -366f);
             MotionColorCycle.AddTo(highlight.gameObject, Color.white, new Color(1f, 1f, 1f, 0.8f), 0.03f, 0.5f);
 
@@ -398,18 +398,18 @@ public class Main : SceneBehaviour
             overlay.transform.SetAsLastSibling();
             desk.transform.SetAsLastSibling();
 
-            world_details_back_circle = Do.CreateImage(world_map_back_mask.transform, LoadSprites.Load(0, "circle"), 2800, 2800);
+            world_details_back_circle = Do.CreateImage(world_map_back_mask.transform, LoadSprites.Load(LoadSprites.UIALL, "circle"), 2800, 2800);
             MotionScaleTarget.AddTo(world_details_back_circle.gameObject, Vector3.one, 0.25f, 1f, true);
             world_details_back_circle.gameObject.SetActive(false);
 
-            world_map_front_mask = Do.CreateImage(main_bg.transform, LoadSprites.Load(2, "world map"), 1010, 1300);
+            world_map_front_mask = Do.CreateImage(main_bg.transform, LoadSprites.Load(LoadSprites.UIMODE, "world map"), 1010, 1300);
 
             Do.SetBGScale(world_map_front_mask, false, false, false);
             Do.SetPosition(world_map_front_mask, 0, 273);
 
             world_map_front_mask.gameObject.AddComponent<Mask>().showMaskGraphic = false;
             world_map_front_mask.gameObject.SetActive(false);
-            world_details_front_circle = Do.CreateImage(world_map_front_mask.transform, LoadSprites.Load(0, "circle"), 2800, 2800);
+            world_details_front_circle = Do.CreateImage(world_map_front_mask.transform, LoadSprites.Load(LoadSprites.UIALL, "circle"), 2800, 2800);
             MotionScaleTarget.AddTo(world_details_front_circle.gameObject, Vector3.one, 0.1f, 1f, true);
             world_details_front_circle.gameObject.SetActive(false);
 
@@ -424,7 +424,7 @@ public class Main : SceneBehaviour
                     0.25f,
                     true
                 );
-                world_details_backgrounds[i].sprite = LoadSprites.Load(2, "world preview " + (i+1));
+                world_details_backgrounds[i].sprite = LoadSprites.Load(LoadSprites.UIMODE, "world preview " + (i+1));
                 world_details_backgrounds[i].color = Do.GetColor("FEFEFEF8");
                 world_details_backgrounds[i].gameObject.SetActive(false);
             }
@@ -453,11 +453,11 @@ public class Main : SceneBehaviour
 
         else if(state.time == 4)
         {
-            notebook_btn = Do.CreateImage(desk.transform, LoadSprites.Load(0, "desk item 1"), 491, 402);
+            notebook_btn = Do.CreateImage(desk.transform, LoadSprites.Load(LoadSprites.UIALL, "desk item 1"), 491, 402);
             notebook_btn.transform.localPosition = new Vector3(11, 151);
             notebook_btn.transform.localScale = new Vector3(0.9f, 0.9f, 1f);
 
-            options_btn = Do.CreateImage(desk.transform, LoadSprites.Load(0, "desk item 0"), 708, 576);
+            options_btn = Do.CreateImage(desk.transform, LoadSprites.Load(LoadSprites.UIALL, "desk item 0"), 708, 576);
             options_btn.transform.localPosition = new Vector3(-490, 137);
             options_btn.transform.localScale = new Vector3(0.9f, 0.9f, 1f);
 
@@ -469,7 +469,7 @@ public class Main : SceneBehaviour
                 OpenSubMenu(-NOTEBOOK, false);
             });
             
-            sound_test_btn = Do.CreateImage(desk.transform, LoadSprites.Load(0, "desk item 2"), 722, 473);
+            sound_test_btn = Do.CreateImage(desk.transform, LoadSprites.Load(LoadSprites.UIALL, "desk item 2"), 722, 473);
             sound_test_btn.transform.localPosition = new Vector3(516, 139);
             sound_test_btn.transform.localScale = new Vector3(0.9f, 0.9f, 1f);
 
@@ -485,7 +485,7 @@ public class Main : SceneBehaviour
             {
                 var path = Do.CreateImage(
                     world_map.transform,
-                    LoadSprites.Load(2, "world map path " + (i + 1)),
+                    LoadSprites.Load(LoadSprites.UIMODE, "world map path " + (i + 1)),
                     new float[] { 92, 372, 336, 256 }[i],
                     new float[] { 550, 206, 351, 172 }[i]
                     );

@@ -127,13 +127,13 @@ class NewsTower : World
         {
             furniture[j] = new SpriteRenderer[]
             {
-                Do.CreateSpriteRenderer(bgs.Offset(j).transform, LoadSprites.Load(3, "green screen")),
-                Do.CreateSpriteRenderer(bgs.Offset(j).transform, LoadSprites.Load(3, "camera")),
-                Do.CreateSpriteRenderer(bgs.Offset(j).transform, LoadSprites.Load(3, "office desk")),
-                Do.CreateSpriteRenderer(bgs.Offset(j).transform, LoadSprites.Load(3, "tv")),
-                Do.CreateSpriteRenderer(bgs.Offset(j).transform, LoadSprites.Load(3, "tv")),
-                Do.CreateSpriteRenderer(bgs.Offset(j).transform, LoadSprites.Load(3, "pool")),
-                Do.CreateSpriteRenderer(bgs.Offset(j).transform, LoadSprites.Load(3, "ant crash"))
+                Do.CreateSpriteRenderer(bgs.Offset(j).transform, LoadSprites.Load(LoadSprites.WORLD, "green screen")),
+                Do.CreateSpriteRenderer(bgs.Offset(j).transform, LoadSprites.Load(LoadSprites.WORLD, "camera")),
+                Do.CreateSpriteRenderer(bgs.Offset(j).transform, LoadSprites.Load(LoadSprites.WORLD, "office desk")),
+                Do.CreateSpriteRenderer(bgs.Offset(j).transform, LoadSprites.Load(LoadSprites.WORLD, "tv")),
+                Do.CreateSpriteRenderer(bgs.Offset(j).transform, LoadSprites.Load(LoadSprites.WORLD, "tv")),
+                Do.CreateSpriteRenderer(bgs.Offset(j).transform, LoadSprites.Load(LoadSprites.WORLD, "pool")),
+                Do.CreateSpriteRenderer(bgs.Offset(j).transform, LoadSprites.Load(LoadSprites.WORLD, "ant crash"))
             };
             
             furniture[j][F_CAMERA].transform.localScale = new Vector3(2, 2);
@@ -167,7 +167,7 @@ class NewsTower : World
         
         if (Data.follow_up)
         {
-            SpriteRenderer rw = Do.CreateSpriteRenderer(LoadSprites.Load(0, "rounded rect"));
+            SpriteRenderer rw = Do.CreateSpriteRenderer(LoadSprites.Load(LoadSprites.UIALL, "rounded rect"));
             rw.sortingOrder = CharOrder(0) - 1;
             Do.SetPosition(rw, 300f, 253f);
         }

@@ -100,7 +100,7 @@ class RobotFactory : World
         const float FG_WIDTH = 960;
         for (int i = 0; i < FG_PIECES; i++)
         {
-            SpriteRenderer s = Do.CreateSpriteRenderer(fg.transform, LoadSprites.Load(3, "fg"));
+            SpriteRenderer s = Do.CreateSpriteRenderer(fg.transform, LoadSprites.Load(LoadSprites.WORLD, "fg"));
             s.transform.localPosition = new Vector3(i * -FG_WIDTH, 0);
             s.sortingOrder = bg_order - 8;
         }
@@ -112,15 +112,15 @@ class RobotFactory : World
         walls = new RollingArray<SpriteRenderer>(2);
         for (int i = 0; i < walls.Count; i++)
         {
-            SpriteRenderer s = NewBG(LoadSprites.Load(3, "wall"), bg_order - 5, true);
+            SpriteRenderer s = NewBG(LoadSprites.Load(LoadSprites.WORLD, "wall"), bg_order - 5, true);
             Do.SetPosition(s, -1472, wall_y, false, true);
             walls.list[i] = s;
         }
 
         room_stuff = new SpriteRenderer[] {
-            Do.CreateSpriteRenderer(room.transform, LoadSprites.Load(3, "BRF room0")),
-            Do.CreateSpriteRenderer(room.transform, LoadSprites.Load(3, "BRF room1")),
-            Do.CreateSpriteRenderer(room.transform, LoadSprites.Load(3, "BRF room2")),
+            Do.CreateSpriteRenderer(room.transform, LoadSprites.Load(LoadSprites.WORLD, "BRF room0")),
+            Do.CreateSpriteRenderer(room.transform, LoadSprites.Load(LoadSprites.WORLD, "BRF room1")),
+            Do.CreateSpriteRenderer(room.transform, LoadSprites.Load(LoadSprites.WORLD, "BRF room2")),
         };
         room_stuff[0].transform.localPosition = new Vector3(-165, 0);
         room_stuff[0].gameObject.SetActive(false);
@@ -131,10 +131,10 @@ class RobotFactory : World
         covers = new RollingArray<SpriteRenderer>(3);
         for (int i = 0; i < covers.Count; i++)
         {
-            SpriteRenderer s = NewBG(LoadSprites.Load(3, "cover1"),
+            SpriteRenderer s = NewBG(LoadSprites.Load(LoadSprites.WORLD, "cover1"),
                                      bg_order - 7, false);
             // Animation for when the destruction begins
-            SpriteData.AddTo(s.gameObject, LoadSprites.Load(3, "cover", 5, 0));
+            SpriteData.AddTo(s.gameObject, LoadSprites.Load(LoadSprites.WORLD, "cover", 5, 0));
             s.transform.localScale = new Vector3(1.5f, 1.5f);
             Do.SetPosition(s, -1472, cover_y, false, true);
             covers.list[i] = s;
@@ -163,7 +163,7 @@ class RobotFactory : World
         }
 
 
-        bomb_bot = Do.CreateSpriteRenderer(LoadSprites.Load(3, "explode bot"));
+        bomb_bot = Do.CreateSpriteRenderer(LoadSprites.Load(LoadSprites.WORLD, "explode bot"));
         Do.SetPosition(bomb_bot, -1036, bomb_y);
         MotionPosTarget.AddTo(bomb_bot.gameObject, Do.GetPosition(bomb_bot), 70, false);
         bomb_bot.sortingOrder = fg_order + 100;

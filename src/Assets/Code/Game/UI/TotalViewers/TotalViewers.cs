@@ -18,7 +18,7 @@ public class TotalViewers : MonoBehaviour {
 		transform.localPosition = new Vector3(0, 1796);
 		MotionPosTarget.AddTo(gameObject, new Vector3(0, 1296), 0.2f, true);
 
-		bg = Do.CreateImage(transform, LoadSprites.Load(2, "tv total viewers"), 460, 232);
+		bg = Do.CreateImage(transform, LoadSprites.Load(LoadSprites.UIMODE, "tv total viewers"), 460, 232);
 		bg.GetComponent<RectTransform>().pivot = new Vector2(0, 1);
 		bg.transform.localPosition = new Vector3(-686, 14);
 
